@@ -1,0 +1,7 @@
+namespace ralnoVel.Core.Audio.Sink
+{
+    public interface IVolumeListener
+    {
+        void NewVolume(double vol);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ralnoVel.Core.Enums
+{
+    public enum AnalyticsType
+    {
+        Google,
+        Firebase
+    }
+}

@@ -1,0 +1,8 @@
+namespace ralnoVel.Core.Enums.Music
+{
+    public enum KeyType
+    {
+        Major,
+        Minor
+    }
+}

@@ -1,0 +1,10 @@
+namespace ralnoVel.Core.Interfaces
+{
+    public interface IBaseMusicRenderer
+    {
+        /// <summary>
+        ///     Draw everything that needs to be drawn
+        /// </summary>
+        void OnDraw();
+    }
+}

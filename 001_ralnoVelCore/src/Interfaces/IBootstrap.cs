@@ -1,0 +1,10 @@
+namespace ralnoVel.Core.Interfaces
+{
+    public interface IBootstrap
+    {
+        /// <summary>
+        ///     Initialize the app
+        /// </summary>
+        void Start();
+    }
+}

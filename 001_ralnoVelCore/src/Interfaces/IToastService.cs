@@ -1,0 +1,11 @@
+namespace ralnoVel.Core.Interfaces
+{
+    public interface IToastService
+    {
+        /// <summary>
+        /// Short and long refer to how long the message stays visible.
+        /// </summary>
+        void ShortAlert(string message);
+        void LongAlert(string message);
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using ralnoVel.Core.Extensions.Music;
+using ralnoVel.Core.Model.Music;
+using ralnoVel.Core.Resources;
+using ScaleTrainer.Resources;
+
+namespace ScaleTrainer.Database.Extensions
+{
+    /// <summary>
+    /// Builds display text for scales: tonic, type, octave count and slur marker, using resource
+    /// strings.
+    /// </summary>
+    public static class SyllabusScaleExtensions
+    {
+        public static string Summary(this MusicScale type)
+        {
+            var desc = "";
+
+            // The tonic's spelling is adjusted by whether the scale type is minor, so the same
+            // tonic can read differently for major and minor.
+            desc += type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString();
+            // The result keeps a trailing space after the type name, and callers that append text
+            // get it after that space.
+            desc += " " + type.Type.DisplayableString() + " ";
+
+            return desc;
+        }
+
+        public static string Summary(this SyllabusScale type)
+        {
+            var desc = "";
+
+            desc += type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString();
+            desc += " " + type.Type.DisplayableString() + " ";
+
+            return desc;
+        }
+
+        /// <summary>
+        /// Fills Strings.ScaleLongSummary with the tonic and type text plus the OctaveShort text
+        /// built from the octave number.
+        /// </summary>
+        public static string ListSummary(this SyllabusScale type)
+        {
+            var desc = string.Format(Strings.ScaleLongSummary,
+                (type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString() + " " + type.Type.DisplayableString()),
+                string.Format(Strings.OctaveShort, type.OctaveNumberString()));
+
+            return desc;
+        }
+
+        /// <summary>
+        /// The slur note is added only when the scale is a SyllabusScale with Slurred set.
+        /// </summary>
+        public static string DetailString(this MusicScale type)
+        {
+            var desc = type.Summary() + ", " + type.OctaveString();
+
+            if (type is SyllabusScale syllScale && syllScale.Slurred)
+                desc += ", " + CoreStrings.WithSlurs + ".";
+            return desc;
+        }
+
+        public static string OctaveString(this MusicScale type)
+        {
+            string val = null;
+            // Any OctaveType other than One, Two or Three leaves the result null.
+            switch (type.NumOctaves)
+            {
+                case ralnoVel.Core.Enums.Music.OctaveType.One:
+                    val = CoreStrings.OctaveOne;
+                    break;
+                case ralnoVel.Core.Enums.Music.OctaveType.Two:
+                    val = string.Format(CoreStrings.OctaveSeveral, 2);
+                    break;
+                case ralnoVel.Core.Enums.Music.OctaveType.Three:
+                    val = string.Format(CoreStrings.OctaveSeveral, 3);
+                    break;
+            }
+
+            return val;
+        }
+        /// <summary>
+        /// Returns null for octave types outside One to Three.
+        /// </summary>
+        public static string OctaveNumberString(this MusicScale type)
+        {
+            string val = null;
+
+            switch (type.NumOctaves)
+            {
+                case ralnoVel.Core.Enums.Music.OctaveType.One:
+                    return "1";
+                case ralnoVel.Core.Enums.Music.OctaveType.Two:
+                    return "2";
+                case ralnoVel.Core.Enums.Music.OctaveType.Three:
+                    return "3";
+            }
+
+            return val;
+        }
+    }
+}

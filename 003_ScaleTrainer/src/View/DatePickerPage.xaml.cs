@@ -1,0 +1,40 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using GalaSoft.MvvmLight.Ioc;
+
+using ScaleTrainer.ViewModel;
+using ScaleTrainer.Database;
+
+using ralnoVel.Core.Views;
+using ralnoVel.Core;
+
+namespace ScaleTrainer.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DatePickerPage : BasePage
+    {
+        private TrainingPlanRecord _r = null;
+        /// <summary>
+        /// A null record opens the page for a new plan.
+        /// </summary>
+        public DatePickerPage(TrainingPlanRecord r = null)
+        {
+            InitializeComponent();
+            _r = r;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // The view model comes from a static locator and may be shared; without a record it
+            // keeps its previous state, and the record is set before IsEdit is switched on.
+            if (BindingContext is DatePickerViewModel vm)
+                if(_r != null)
+                {
+                    vm.PlanRecord = _r;
+                    vm.IsEdit = true;
+                }
+        }
+    }
+}
