@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ralnoVel.Core.Helpers.ValidationHelper;
 using ralnoVel.Core.Interfaces;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 namespace ralnoVel.Core.Control
 {
     [Preserve]
-    [XamlFilePath("Control/PopupPicker.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopupPicker : ContentView
     {

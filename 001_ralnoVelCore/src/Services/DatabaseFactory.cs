@@ -2,7 +2,7 @@ using Xamarin.Forms.Internals;
 using SQLite;
 
 namespace ralnoVel.Core.Services {
-	[Preserve (AllMembers = true, Conditional = true)]
+	[Xamarin.Forms.Internals.Preserve (AllMembers = true, Conditional = true)]
 	public class DatabaseFactory : Interfaces.IDatabaseFactory {
         public DatabaseFactory() {
 		}

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using GalaSoft.MvvmLight;
-using ralnoVel.Core.Common.Extensions;
 using ralnoVel.Core.Constants;
 using ralnoVel.Core.Control.PopupMultiPicker;
 using ralnoVel.Core.Resources;

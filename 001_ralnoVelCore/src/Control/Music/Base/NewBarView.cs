@@ -182,7 +182,7 @@ namespace ralnoVel.Core.Control.Music.Base
         /// </summary>
         protected void DrawStaff(int width = -1, int transX = int.MinValue)
         {
-            var y = RenderY;
+            float y = RenderY;
 
             var transValue = 0;
             GraphicsDelegate?.SetColor(Color.Black);

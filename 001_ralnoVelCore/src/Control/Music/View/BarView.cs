@@ -8,7 +8,6 @@ using SkiaSharp.Views.Forms;
 
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Model.Music;
-using ralnoVel.Core.Pages.Music;
 using ralnoVel.Core.Enums;
 using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Services.AudioPitchDetection;

@@ -1,18 +1,8 @@
 using ralnoVel.Core.Enums;
-using ralnoVel.Core.Extensions.Misc;
 using ralnoVel.Core.Extensions.Music;
-using ralnoVel.Core.Extensions.Service;
-using ralnoVel.Core.Interfaces.Service;
-using ralnoVel.Core.Iterator;
 using ralnoVel.Core.Model.Music;
-using ralnoVel.Core.Parser;
-using ralnoVel.Core.Pdf;
-using ralnoVel.Core.Rendering;
 using ralnoVel.Core.Services;
 using ralnoVel.Core.Services.AudioPitchDetection;
-using ralnoVel.Core.State;
-using ralnoVel.Core.Util;
-using ralnoVel.Resources;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.IO;
@@ -175,7 +165,7 @@ namespace ralnoVel.Core.Control.Music.View
         /// </summary>
         protected void DrawStaff(SKCanvas canvas, int width = -1, int transX = int.MinValue)
         {
-            var y = RenderY;
+            float y = RenderY;
             var xOffset = 0;
 
             SetColor(Color.Black);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ralnoVel.Core.Model.Music;
 using GalaSoft.MvvmLight.Helpers;
-using ralnoVel.Core.Control.Helpers;
 using ralnoVel.Core.Interfaces;
 using SkiaSharp;
 using Xamarin.Forms;
