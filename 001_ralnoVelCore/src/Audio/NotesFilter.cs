@@ -248,6 +248,7 @@ public class NotesFilter
                 if (d.MatchesNote(FilteredNotes[l]))
                 {
                     d.DigestCount++;
+                    d.ClosenessList.Add(FilteredNotes[l].Closeness);
                 }
                 else
                 {

@@ -336,6 +336,23 @@ namespace ralnoVel.Core.Extensions.Music
         }
 
         /// <summary>
+        /// True when both notes sound the same in any spelling, so A_Sharp matches B_Flat and
+        /// B_Sharp matches C.
+        /// </summary>
+        public static bool EnharmonicMatch(this NoteEnum a, NoteEnum b)
+        {
+            return a.SemitoneFromA() == b.SemitoneFromA();
+        }
+
+        /// <summary>
+        /// Semitones above A (0 to 11); spelling variants go through NoteEnumEnharmonic.
+        /// </summary>
+        internal static int SemitoneFromA(this NoteEnum n)
+        {
+            return (int)n < 12 ? (int)n : (int)System.Enum.Parse<NoteEnumEnharmonic>(n.ToString());
+        }
+
+        /// <summary>
         /// Gives the letter position from A = 0 through G = 6 and ignores the accidental. For
         /// example, B_Flat gives 1 and G_Sharp gives 6.
         /// </summary>

@@ -6,8 +6,8 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
         {
             NoteValue = e;
             Octave = octave;
-            // A null length falls back to Eighth, so Length is never null after construction.
-            Length = len == null ? AudioPitchDetection.Length.Eighth : len;
+            // A null length falls back to Quaver, so Length is never null after construction.
+            Length = len == null ? AudioPitchDetection.Length.Quaver : len;
         }
 
         public Length? Length { get; set; }

@@ -1,0 +1,35 @@
+using ralnoVel.Core.Enums.Music;
+using ralnoVel.Core.Services.AudioPitchDetection;
+using Xamarin.Forms;
+
+namespace ralnoVel.Core.Model.Music
+{
+    /// <summary>
+    /// An expected note of a test with what was heard for it: its state, colour and the ticks
+    /// (digest readings) where it was played.
+    /// </summary>
+    public class TimedNote : MusicNote
+    {
+        public TimedNote(MusicNote note, Color color) : base(note.NoteValue, note.Octave, note.Length)
+        {
+            IsDotted = note.IsDotted;
+            NoteColor = color;
+        }
+
+        public NoteState State { get; set; }
+
+        public Color NoteColor { get; set; }
+
+        public int StartTick { get; set; }
+
+        public int MiddleTick { get; set; }
+
+        public int EndTick { get; set; }
+
+        public int RhythmLength { get; set; }
+
+        public int ExpectedMiddleToNextMiddle { get; set; }
+
+        public int ExpectedTickLength { get; set; }
+    }
+}
