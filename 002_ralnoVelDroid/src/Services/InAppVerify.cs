@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using ralnoVel.Droid.Interfaces;
 using Plugin.InAppBilling.Abstractions;
-using Plugin.InAppBilling.InAppBillingImplementation;
+using static Plugin.InAppBilling.InAppBillingImplementation;
 using Xamarin.Forms;
 
 namespace ralnoVel.Droid.Services
