@@ -11,6 +11,14 @@ namespace ralnoVel.Core.Model
         /// <summary>
         /// The user is outside the EEA.
         /// </summary>
-        NonEea
+        NonEea,
+        /// <summary>
+        /// The user chose to buy ad removal instead of consenting; ads stay non-personalised.
+        /// </summary>
+        Premium,
+        /// <summary>
+        /// Both personalised and non-personalised ads are accepted.
+        /// </summary>
+        Both
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using ralnoVel.Core.Control;
+using ralnoVel.Core.Control.PopupMultiPicker;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.ViewModels;
 using Xamarin.Forms;
