@@ -15,9 +15,7 @@ public static class MidiWriter
     /// </summary>
     public static void GenerateMidiFile(IList<MusicNote> list, string filePath, short deltaTimeSpec = 256)
     {
-        // DeltaTimeSpec is 0 here, so the header's ticks-per-quarter value does not match
-        // deltaTimeSpec.
-        MidiMusic music = new MidiMusic { DeltaTimeSpec = 0, Format = 1 };
+        MidiMusic music = new MidiMusic { DeltaTimeSpec = deltaTimeSpec, Format = 1 };
         MidiTrack track = new MidiTrack();
 
         byte clocksPerClick = 24;
@@ -43,10 +41,10 @@ public static class MidiWriter
             switch (note.Length)
             {
                 case Core.Services.AudioPitchDetection.Length.Minim:
-                    noteLength = 4 * deltaTimeSpec;
+                    noteLength = 2 * deltaTimeSpec;
                     break;
                 case Core.Services.AudioPitchDetection.Length.Semibreve:
-                    noteLength = 2 * deltaTimeSpec;
+                    noteLength = 4 * deltaTimeSpec;
                     break;
                 case Core.Services.AudioPitchDetection.Length.Crotchet:
                     noteLength = deltaTimeSpec;
