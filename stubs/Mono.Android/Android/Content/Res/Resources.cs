@@ -1,8 +1,28 @@
-// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets.
+// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets, and finds a
+// resource id by its name in the app's generated Resource class instead of Android's resource table.
+using System;
+using System.Linq;
+using System.Reflection;
+
 namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
         public AssetManager Assets { get; } = new AssetManager();
+
+        /// <summary>
+        /// The id of the resource of that name and type (e.g. "drawable" looks in Resource.Drawable),
+        /// or 0 when there is none.
+        /// </summary>
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            var field = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource"))
+                .SelectMany(t => t.GetNestedTypes())
+                .Where(t => string.Equals(t.Name, defType, StringComparison.OrdinalIgnoreCase))
+                .Select(t => t.GetField(name, BindingFlags.Public | BindingFlags.Static))
+                .FirstOrDefault(f => f != null && f.FieldType == typeof(int));
+            return field == null ? 0 : (int)field.GetValue(null);
+        }
     }
 }
