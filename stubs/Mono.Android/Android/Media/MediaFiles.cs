@@ -94,6 +94,8 @@ namespace Android.Media
             BigEndian(reader, 2);
             var tracks = BigEndian(reader, 2);
             var division = BigEndian(reader, 2);
+            if (division == 0)
+                throw new InvalidDataException("the MIDI header gives no time division");
             stream.Seek(headerLength - 6, SeekOrigin.Current);
 
             // Tempo changes (tick, microseconds per quarter note) from every track, and the tick
