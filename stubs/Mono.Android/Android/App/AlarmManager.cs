@@ -1,0 +1,69 @@
+// Stand-in for Mono.Android's Android.App.AlarmManager: keeps each alarm (one per PendingIntent,
+// as Android does) and sends its PendingIntent when the device's clock reaches the trigger time:
+// the wall clock (SystemClock.CurrentTimeMillis) for Rtc alarms, the time since boot for the
+// others. A test that moves the wall clock (SystemClock.SetCurrentTimeMillis) sets off the alarms
+// that fall due in between at once.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.OS;
+
+namespace Android.App
+{
+    public class AlarmManager : Java.Lang.Object
+    {
+        readonly Dictionary<PendingIntent, (AlarmType Type, long At)> alarms = new Dictionary<PendingIntent, (AlarmType, long)>();
+        readonly Timer timer;
+
+        internal AlarmManager()
+        {
+            timer = new Timer(_ => Check());
+            SystemClock.WallTimeChanged += Check;
+        }
+
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => SetExact(type, triggerAtMillis, operation);
+
+        public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation)
+        {
+            lock (alarms)
+                alarms[operation] = (type, triggerAtMillis);
+            Check();
+        }
+
+        public void Cancel(PendingIntent operation)
+        {
+            lock (alarms)
+                alarms.Remove(operation);
+            Check();
+        }
+
+        static long Now(AlarmType type) => type == AlarmType.Rtc || type == AlarmType.RtcWakeup ? SystemClock.CurrentTimeMillis() : SystemClock.ElapsedRealtime();
+
+        /// <summary>Sends what is due and sets the timer for the next one.</summary>
+        void Check()
+        {
+            List<PendingIntent> due;
+            long next = Timeout.Infinite;
+            lock (alarms)
+            {
+                due = alarms.Where(a => a.Value.At <= Now(a.Value.Type)).Select(a => a.Key).ToList();
+                foreach (var pi in due)
+                    alarms.Remove(pi);
+                if (alarms.Count > 0)
+                    next = Math.Max(0, alarms.Values.Min(a => a.At - Now(a.Type)));
+                timer.Change(Math.Min(next, int.MaxValue - 1), Timeout.Infinite);
+            }
+            foreach (var pi in due)
+                pi.Send();
+        }
+    }
+
+    public enum AlarmType
+    {
+        RtcWakeup = 0,
+        Rtc = 1,
+        ElapsedRealtimeWakeup = 2,
+        ElapsedRealtime = 3,
+    }
+}

@@ -1,0 +1,143 @@
+// Stand-in for Mono.Android's Android.Views.View: a rectangle on the stand-in phone's screen with
+// no pixels. It keeps what Android's layout gives it (measured size, position), the animation it
+// was told to run and its listeners; Post runs work on the main thread; touch events go to
+// OnTouchEvent. Layout passes come from the window (Activity) after a RequestLayout.
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Views.Animations;
+
+namespace Android.Views
+{
+    public class View : Java.Lang.Object
+    {
+        ViewTreeObserver observer;
+        ViewGroup.LayoutParams layoutParameters;
+
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public int Id { get; set; }
+
+        public ViewStates Visibility { get; set; }
+
+        internal ViewGroup ParentGroup { get; set; }
+
+        public int Left { get; private set; }
+        public int Top { get; private set; }
+        public int Right { get; private set; }
+        public int Bottom { get; private set; }
+        public int Width => Right - Left;
+        public int Height => Bottom - Top;
+
+        public int MeasuredWidth { get; private set; }
+        public int MeasuredHeight { get; private set; }
+
+        public bool IsInLayout { get; private set; }
+        public bool IsLayoutRequested { get; private set; } = true;
+
+        public ViewGroup.LayoutParams LayoutParameters
+        {
+            get => layoutParameters;
+            set
+            {
+                layoutParameters = value;
+                RequestLayout();
+            }
+        }
+
+        /// <summary>The observer of the window the view is in (its own while it is in none).</summary>
+        public virtual ViewTreeObserver ViewTreeObserver => ParentGroup?.ViewTreeObserver ?? (observer ??= new ViewTreeObserver());
+
+        /// <summary>The animation last started on the view; nothing is drawn, so it stays as set.</summary>
+        public Animation Animation { get; private set; }
+
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
+
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+        }
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        {
+            MeasuredWidth = measuredWidth;
+            MeasuredHeight = measuredHeight;
+        }
+
+        public static int GetDefaultSize(int size, int measureSpec)
+        {
+            var mode = MeasureSpec.GetMode(measureSpec);
+            return mode == MeasureSpecMode.AtMost || mode == MeasureSpecMode.Exactly ? MeasureSpec.GetSize(measureSpec) : size;
+        }
+
+        public void Layout(int l, int t, int r, int b)
+        {
+            bool changed = l != Left || t != Top || r != Right || b != Bottom;
+            Left = l; Top = t; Right = r; Bottom = b;
+            IsInLayout = true;
+            try
+            {
+                OnLayout(changed, l, t, r, b);
+            }
+            finally
+            {
+                IsInLayout = false;
+                IsLayoutRequested = false;
+            }
+        }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+
+        /// <summary>Marks the view to be laid out again in the next layout pass.</summary>
+        public void ForceLayout() => IsLayoutRequested = true;
+
+        /// <summary>Asks the window for a layout pass.</summary>
+        public virtual void RequestLayout()
+        {
+            IsLayoutRequested = true;
+            ParentGroup?.RequestLayout();
+        }
+
+        public bool Post(Action action) => new Handler(Looper.MainLooper).Post(action);
+
+        public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
+
+        public void StartAnimation(Animation animation) => Animation = animation;
+
+        public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
+
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+
+        public static class MeasureSpec
+        {
+            const int ModeMask = unchecked((int)0xC0000000);
+
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
+
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
+
+            public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
+        }
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 0x40000000,
+        AtMost = unchecked((int)0x80000000),
+    }
+
+    public enum ViewStates
+    {
+        Visible = 0,
+        Invisible = 4,
+        Gone = 8,
+    }
+}
