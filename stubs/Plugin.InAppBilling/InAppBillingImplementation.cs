@@ -1,6 +1,7 @@
 // Stand-in for Plugin.InAppBilling's InAppBillingImplementation: instead of the store it answers
 // unpaid: it connects, owns nothing, and every purchase ends without one (null, as when the buyer
-// cancels). InAppBillingSecurity decodes no key and verifies no purchase.
+// cancels). InAppBillingSecurity decodes no key and verifies no purchase. HandleActivityResult
+// finds no purchase waiting for the store's answer, as every purchase has already ended.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.InAppBilling.Abstractions;
@@ -27,6 +28,10 @@ namespace Plugin.InAppBilling
         public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload, IInAppBillingVerifyPurchase verifyPurchase)
         {
             return Task.FromResult<InAppBillingPurchase>(null);
+        }
+
+        public static void HandleActivityResult(int requestCode, Android.App.Result resultCode, Android.Content.Intent data)
+        {
         }
 
         public static class InAppBillingSecurity
