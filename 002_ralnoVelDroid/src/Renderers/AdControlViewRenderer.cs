@@ -17,6 +17,8 @@ using AAVC = Android.Views.ViewGroup.LayoutParams;
 
 
 
+[assembly: ExportRenderer(typeof(AdControlView), typeof(ralnoVel.Droid.Renderers.AdControlViewRenderer))]
+
 namespace ralnoVel.Droid.Renderers
 {
 	[Preserve]

@@ -13,6 +13,8 @@ using Xamarin.Forms.Internals;
 using AView = Android.Views.View;
 using ralnoVel.Core.Resx;
 
+[assembly: ExportRenderer(typeof(CustomScrollView), typeof(ralnoVel.Droid.Renderers.CustomScrollViewRenderer))]
+
 namespace ralnoVel.Droid.Renderers
 {
 	/// <summary>
@@ -208,7 +210,7 @@ namespace ralnoVel.Droid.Renderers
 				(e as NewBaseView).CustomScale = clampedScale;
 
 				// Views not yet measured keep their current size.
-				if (e.Height > 0 && e.Width > 0)
+				if (((VisualElement)e).Height > 0 && ((VisualElement)e).Width > 0)
 				{
 					// E.g. a 1000 px bitmap at scale 2 with ScreenMultiplier 2 requests 1000
 					// units.
@@ -225,16 +227,16 @@ namespace ralnoVel.Droid.Renderers
 					{
 						Post(() =>
 						{
-							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + e.Height + "  W "
-												   + e.Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " normalisedScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " DELAYED ");
+							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+												   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " normalisedScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " DELAYED ");
 
 								(e as NewBaseView).ForceLayout();
 						});
 					}
 					else
 					{
-						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + e.Height + "  W "
-									   + e.Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " deltaScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " NOW  ");
+						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+									   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " deltaScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " NOW  ");
 
 						(e as NewBaseView).ForceLayout();
 					}

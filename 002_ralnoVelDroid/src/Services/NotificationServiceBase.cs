@@ -70,7 +70,7 @@ namespace ralnoVel.Droid.Services
 
 		protected Android.App.Notification CreateNotification(string title, string message, string largeIcon)
 		{
-			NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context);
+			NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, NotificationPublisherReceiverBase.NOTIFICATION_CHANNEL);
 			Type classType = ActivityToLaunch();
 			if (null != classType)
 			{
