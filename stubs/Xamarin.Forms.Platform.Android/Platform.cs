@@ -42,8 +42,8 @@ namespace Xamarin.Forms.Platform.Android
                     PostRefresh();
                 }
             };
-            application.DescendantAdded += (s, e) => Realize(e.Element);
-            Realize(application.MainPage);
+            application.DescendantAdded += (s, e) => Realize(e.Element, false);
+            Realize(application.MainPage, true);
         }
 
         /// <summary>The page a person sees now: the top page of the shown pages (null until the window is laid out).</summary>
@@ -88,8 +88,12 @@ namespace Xamarin.Forms.Platform.Android
             return true;
         }
 
-        /// <summary>Readies the element and its children as the renderers would: platform enabled, and given an exported renderer.</summary>
-        void Realize(Element element)
+        /// <summary>
+        /// Readies the element (and, when deep, its children) as the renderers would: platform
+        /// enabled, and given an exported renderer. Forms reports each element added below the
+        /// application by itself, so those are readied one by one.
+        /// </summary>
+        void Realize(Element element, bool deep)
         {
             if (element is VisualElement visual)
             {
@@ -110,9 +114,9 @@ namespace Xamarin.Forms.Platform.Android
                     if (containerProperties.Contains(e.PropertyName))
                         PostRefresh();
                 };
-            if (element != null)
+            if (element != null && deep)
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                    Realize(child);
+                    Realize(child, true);
         }
 
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
@@ -226,7 +230,7 @@ namespace Xamarin.Forms.Platform.Android
         Task INavigation.PushModalAsync(Page modal, bool animated)
         {
             modals.Add(modal);
-            Realize(modal);
+            Realize(modal, true);
             PostRefresh();
             return Task.CompletedTask;
         }
