@@ -11,7 +11,6 @@ using ralnoVel.Core;
 using System;
 using Xamarin.Forms.Internals;
 using AView = Android.Views.View;
-using ralnoVel.Core.Resx;
 
 [assembly: ExportRenderer(typeof(CustomScrollView), typeof(ralnoVel.Droid.Renderers.CustomScrollViewRenderer))]
 

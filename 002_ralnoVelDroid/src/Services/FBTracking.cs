@@ -38,7 +38,7 @@ namespace ralnoVel.Droid.Services
 				var analytics = DependencyService.Get<IAnalyticsConfig2>();
 				if (analytics != null)
 				{
-					if (analytics.AnalyticsType() == AnalyticsType.FirebaseAnalytics && GAInstance == null)
+					if (analytics.AnalyticsType() == AnalyticsType.Firebase && GAInstance == null)
 					{
 						FirebaseOptions options = new FirebaseOptions.Builder()
 							.SetApplicationId(analytics.AppId())
