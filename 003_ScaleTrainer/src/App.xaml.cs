@@ -21,7 +21,6 @@ using GalaSoft.MvvmLight.Views;
 
 namespace ScaleTrainer {
 
-	[XamlFilePath("App.xaml")]
 	public partial class App : ralnoVel.Core.BaseApp {
 		/// <summary>
 		/// Static, so the core init runs at most once per process even if App is constructed again.

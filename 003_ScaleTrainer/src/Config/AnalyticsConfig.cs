@@ -12,7 +12,7 @@ namespace ScaleTrainer.Config
     {
         public AnalyticsType AnalyticsType()
         {
-            return ralnoVel.Core.Enums.AnalyticsType.GoogleAnalytics;
+            return ralnoVel.Core.Enums.AnalyticsType.Google;
         }
 
         public string Key()

@@ -4,10 +4,8 @@ using Xamarin.Forms;
 using ScaleTrainer.Resources;
 using ralnoVel.Core;
 using ralnoVel.Core.Model.Music;
-using ralnoVel.Core.BaseClasses;
 using ralnoVel.Core.Control.Music;
 using ralnoVel.Core.Model;
-using DirectionEnum = ralnoVel.Core.Enums.Music.DirectionEnum;
 
 namespace ScaleTrainer.Control
 {
@@ -71,7 +69,7 @@ namespace ScaleTrainer.Control
 
         protected override void DrawNotes()
         {
-            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Normal, ralnoVel.Core.Interfaces.FontSize.Small);
+            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Default, ralnoVel.Core.Interfaces.FontSize.Small);
             var bottomsize = GraphicsDelegate.GetStringBounds(Strings.NoteLength, 5, (int)(NativeHeight - BOTTOM_BAR_HEIGHT / 2), CustomScale);
             var topsize = GraphicsDelegate.GetStringBounds(Strings.NoteComments, 5, TOP_BAR_HEIGHT, CustomScale);
             // The notes start to the right of the wider of the two band labels, plus 10 units,
@@ -84,7 +82,7 @@ namespace ScaleTrainer.Control
 
             var bottom = NativeHeight - BOTTOM_MARGIN - NOTE_PERIOD_HEIGHT;
 
-            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Normal, ralnoVel.Core.Interfaces.FontSize.Small);
+            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Default, ralnoVel.Core.Interfaces.FontSize.Small);
             GraphicsDelegate?.DrawString(Strings.NoteLength, 5, (int)bottom);
 
             GraphicsDelegate?.DrawString(Strings.NoteComments, 5, TOP_BAR_HEIGHT);
@@ -106,20 +104,20 @@ namespace ScaleTrainer.Control
             // Text is drawn rotated -90 degrees, so x and y are swapped and y is negated. The
             // rotation and colour are reset at the end.
             GraphicsDelegate?.Rotate(0, 0, -90);
-            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Normal, ralnoVel.Core.Interfaces.FontSize.Small);
+            GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Default, ralnoVel.Core.Interfaces.FontSize.Small);
             string val = null;
 
-            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Flatted)
+            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Flat)
             {
                 GraphicsDelegate?.SetColor(Color.Blue);
                 val = ralnoVel.Core.Resources.CoreStrings.Flat;
             }
-            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Sharped)
+            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Sharp)
             {
                 GraphicsDelegate?.SetColor(Color.Blue);
                 val = ralnoVel.Core.Resources.CoreStrings.Sharp;
             }
-            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Accidental)
+            if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Missing)
             {
                 GraphicsDelegate?.SetColor(Color.Red);
                 val = ralnoVel.Core.Resources.CoreStrings.Missing;
@@ -140,7 +138,7 @@ namespace ScaleTrainer.Control
                 var mul = (tn.EndTick - tn.StartTick) / _maxNoteActualTicks;
                 var size = new Size(HEAD_WIDTH / 2, NOTE_PERIOD_HEIGHT * mul);
 
-                GraphicsDelegate?.SetStyle(ralnoVel.Core.Interfaces.FillStyle.Filled);
+                GraphicsDelegate?.SetStyle(ralnoVel.Core.Interfaces.FillStyle.Fill);
                 GraphicsDelegate?.SetColor(Color.Blue);
 
                 GraphicsDelegate?.DrawRect(xPosition - HEAD_WIDTH / 2, (float)y, size);

@@ -40,7 +40,7 @@ namespace ScaleTrainer.Converters
             {
                 // The parameter must be a View whose BindingContext is a
                 // ScaleKeyViewModel.KeyItem.
-                var view = (View)parameter;
+                var view = (Xamarin.Forms.View)parameter;
                 var keyItem = view.BindingContext as ScaleKeyViewModel.KeyItem;
                 
                 var temp = dbService.GetSyllabusScales().Where(s => s.Tonic == keyItem.Note && s.Type == type).ToList();

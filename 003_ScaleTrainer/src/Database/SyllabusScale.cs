@@ -1,6 +1,5 @@
 using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Model.Music;
-using ScaleTrainer.Attributes;
 using ScaleTrainer.Database.Extensions;
 using SQLite;
 using SQLiteNetExtensions.Attributes;

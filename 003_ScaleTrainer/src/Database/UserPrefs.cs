@@ -6,7 +6,7 @@ namespace ScaleTrainer.Database
     /// <summary>
     /// Members are kept from the linker because SQLite fills them by reflection.
     /// </summary>
-    [Preserve(AllMembers = true, Conditional = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true, Conditional = true)]
     public class UserPrefs
     {
         [PrimaryKey,AutoIncrement]

@@ -10,13 +10,13 @@ namespace ScaleTrainer.Extensions
     public static class ScaleLogicExtensions
     {
         /// <summary>
-        /// Picks the lowest tonic the instrument can play. HigherTonic starts one octave above
+        /// Picks the lowest tonic the instrument can play. OneHigher starts one octave above
         /// that.
         /// </summary>
-        public static List<MusicNote> NotesForScale(SyllabusScale ss, Instrument inst, bool longTonic = true)
+        public static List<MusicNote> NotesForScale(this SyllabusScale ss, Instrument inst, bool longTonic = true)
         {
             var lowestNoteOnInstrument = ScaleLogic.LowestNoteOnInstrument(inst.LowestNote, ss.Tonic);
-            if(ss.OctaveStart == OctaveStart.HigherTonic)
+            if(ss.OctaveStart == OctaveStart.OneHigher)
             {
                 lowestNoteOnInstrument.Octave++;
             }

@@ -81,15 +81,15 @@ namespace ScaleTrainer.Services
             {
                 var vs = new Syllabus() { Name = Strings.SyllabusExample };
 
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.ArpeggioW, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.MiddleOctave });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.ArpeggioMajor });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.NaturalMinorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.ArpeggioMinor });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.ArpeggioMinor });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.ArpeggioSeven, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.MiddleOctave });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.OctaveOne, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.ArpeggioSeven });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorNaturalScale });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh });
 
                 // The syllabus is added first because the default user needs its id. If a syllabus
                 // with this name already exists, for example after an earlier run failed before

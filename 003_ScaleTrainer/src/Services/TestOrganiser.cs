@@ -224,7 +224,7 @@ namespace ScaleTrainer.Services
 					double avgCloseness = currentDigest.AvgCloseness;
 					if (avgCloseness >= 100 - TUNING_PC && avgCloseness <= 100 + TUNING_PC)
 					{
-						expectedNote.State = NoteState.Correct;
+						expectedNote.State = NoteState.Ok;
 						return;
 					}
 					else
@@ -255,7 +255,7 @@ namespace ScaleTrainer.Services
 			// States are reset first so notes no match reaches stay Untouched and show black.
 			foreach (TimedNote n in notes)
 			{
-				n.State = NoteState.Untouched;
+				n.State = NoteState.Undefined;
 			}
 
 			// Out-of-key digests are removed before pitch matching, so offsets below refer to the
@@ -266,13 +266,13 @@ namespace ScaleTrainer.Services
 
 			foreach (TimedNote n in notes)
 			{
-				if (n.State == NoteState.Correct)
+				if (n.State == NoteState.Ok)
 					n.NoteColor = Color.LimeGreen;
 				if (n.State == NoteState.Flat || n.State == NoteState.Sharp)
 					n.NoteColor = Color.Gold;
-				if (n.State == NoteState.NotPlayed)
+				if (n.State == NoteState.Missing)
 					n.NoteColor = Color.Red;
-				if (n.State == NoteState.Untouched)
+				if (n.State == NoteState.Undefined)
 					n.NoteColor = Color.Black;
 			}
 			PopulateScores(testRec, digList, ref notes);
@@ -300,7 +300,7 @@ namespace ScaleTrainer.Services
 			{
 				// Only pairs where both notes were played get a RhythmLength; the gap is shared in
 				// proportion to their lengths.
-				if (notes[i + 1].State != NoteState.NotPlayed && notes[i].State != NoteState.NotPlayed)
+				if (notes[i + 1].State != NoteState.Missing && notes[i].State != NoteState.Missing)
 				{
 					var actual = (float)(notes[i + 1].MiddleTick - notes[i].MiddleTick);
 					//take an average of the two note lengths 
@@ -352,7 +352,7 @@ namespace ScaleTrainer.Services
 				}
 				else if (counter == -1)
 				{
-					n.State = NoteState.NotPlayed;
+					n.State = NoteState.Missing;
 				}
 				else if (counter > 0)
 				{
@@ -475,7 +475,7 @@ namespace ScaleTrainer.Services
 			foreach (TimedNote n in notes)
 			{
 				float noteRating = 0;
-				if (n.State == NoteState.Correct)
+				if (n.State == NoteState.Ok)
 				{
 					// A correct note earns a full share and a sharp or flat note half: with 8
 					// notes that is 12.5 or 6.25.
@@ -494,7 +494,7 @@ namespace ScaleTrainer.Services
 			{
 				float noteRating = 0;
 				// Any played note, in tune or not, counts toward the correct-notes score.
-				if (n.State == NoteState.Correct || n.State == NoteState.Sharp || n.State == NoteState.Flat)
+				if (n.State == NoteState.Ok || n.State == NoteState.Sharp || n.State == NoteState.Flat)
 				{
 					noteRating += (100.0f / notes.Count);
 				}

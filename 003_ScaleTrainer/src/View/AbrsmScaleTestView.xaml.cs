@@ -74,20 +74,20 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.A, Type = ScaleType.HarmonicMinor, OctaveStart = OctaveStart.Two},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.C, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.A, Type = ScaleType.Chromatic},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.C, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio, OctaveStart = OctaveStart.Two},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A, Type = ScaleType.MinorHarmonicScale, OctaveStart = OctaveStart.OneHigher},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.C, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A, Type = ScaleType.ChromaticScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.C, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio, OctaveStart = OctaveStart.OneHigher},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.MinorArpeggio},
             };
 
             // FirstOrDefault gives null when no instrument has this id, and AddScale then throws
             // on its first use of inst.
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => (int)i.Id == (int)Enums.InstrumentEnum.GuitarHighE);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => (int)i.Id == (int)Enums.InstrumentEnum.Guitar);
             for (int i = 0; i < scales.Count; i++)
             {
                 var scale = scales[i];
@@ -105,18 +105,18 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.HarmonicMinor},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.Chromatic},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MinorHarmonicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.ChromaticScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorArpeggio},
             };
 
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.GuitarHighE);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Guitar);
 
             for (int i = 0; i < scales.Count; i++)
             {
@@ -133,19 +133,19 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Bb, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.HarmonicMinor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.F, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Fs, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.Chromatic},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.F, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Bb, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Fs, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.G, Type = ScaleType.DominantSeventh},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B_Flat, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorHarmonicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.F, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.F_Sharp, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.ChromaticScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.F, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B_Flat, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.F_Sharp, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.G, Type = ScaleType.DominantSeventh},
             };
 
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.GuitarHighE);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Guitar);
 
             for (int i = 0; i < scales.Count; i++)
             {
@@ -161,19 +161,19 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.HarmonicMinor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.Chromatic},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.DominantSeventh},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MinorHarmonicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.ChromaticScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.DominantSeventh},
             };
 
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.GuitarHighE);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Guitar);
 
             for (int i = 0; i < scales.Count; i++)
             {
@@ -191,25 +191,25 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.Ab, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.Eb, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.E, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Bb, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.Minor},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A_Flat, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E_Flat, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B_Flat, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MinorMelodicScale},
 
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.Ab, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.Eb, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Bb, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.D, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.Chromatic},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A_Flat, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E_Flat, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B_Flat, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.D, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.ChromaticScale},
             };
 
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.ViolinG);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Violin);
 
             for (int i = 0; i < scales.Count; i++)
             {
@@ -225,27 +225,27 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Ab, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.Ab, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.C, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.C, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.G, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.H, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.C, Type = ScaleType.Minor},
-                new SyllabusScale{NumOctaves = OctaveType.Two, Tonic = NoteEnum.C, Type = ScaleType.MinorArpeggio},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.C, Type = ScaleType.DominantSeventh},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.DominantSeventh},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.A, Type = ScaleType.Chromatic},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.E, Type = ScaleType.Chromatic},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A_Flat, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.A_Flat, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.C, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.C, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.E, Type = ScaleType.MajorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.G, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.B, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.C, Type = ScaleType.MinorMelodicScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave2, Tonic = NoteEnum.C, Type = ScaleType.MinorArpeggio},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.C, Type = ScaleType.DominantSeventh},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.DominantSeventh},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A, Type = ScaleType.ChromaticScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E, Type = ScaleType.ChromaticScale},
             };
 
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.ViolinG);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Violin);
 
             for (int i = 0; i < scales.Count; i++)
             {
@@ -264,13 +264,13 @@ namespace ScaleTrainer.View
         {
             List<SyllabusScale> scales = new List<SyllabusScale>()
             {
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.A, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.H, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.C, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.D, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.E, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.F, Type = ScaleType.Major},
-                new SyllabusScale{NumOctaves = OctaveType.One, Tonic = NoteEnum.G, Type = ScaleType.Major},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.A, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.B, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.C, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.D, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.E, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.F, Type = ScaleType.MajorScale},
+                new SyllabusScale{NumOctaves = OctaveType.Octave1, Tonic = NoteEnum.G, Type = ScaleType.MajorScale},
             };
 
             var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)instrument);
@@ -288,7 +288,7 @@ namespace ScaleTrainer.View
         /// The id is the row's position within its grade and only feeds the file name. inst is
         /// dereferenced for clef, offset and id, so a null from the instrument lookup throws here.
         /// </summary>
-        private void AddScale(SyllabusScale syllabusScale, Instrument inst, string pre, int id, TimeSig timeSig = TimeSig._4_4)
+        private void AddScale(SyllabusScale syllabusScale, Instrument inst, string pre, int id, TimeSig timeSig = TimeSig.Sig44)
         {
             // The notes are worked out for the given instrument before any view is built, so clef
             // and octave offset below match the pitches drawn.

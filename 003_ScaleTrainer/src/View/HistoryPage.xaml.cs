@@ -1,5 +1,4 @@
 using ralnoVel.Core.Control;
-using ralnoVel.Core.Helper;
 using ralnoVel.Core.Views;
 using ScaleTrainer.ViewModel;
 using Xamarin.Forms;

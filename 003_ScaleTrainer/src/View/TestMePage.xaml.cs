@@ -34,8 +34,9 @@ namespace ScaleTrainer.View
 
         public TestMePage() :base()
         {
+            // Named XAML elements such as view1 stay null until this runs.
             InitializeComponent();
-            Title = Resources.Strings.TestMeTitle;
+            Title = ScaleTrainer.Resources.Strings.TestMeTitle;
             Icon = "icon";
             ToolbarItems.Clear();
         }

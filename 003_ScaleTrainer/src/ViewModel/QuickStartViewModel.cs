@@ -12,6 +12,7 @@ using System.Text;
 using Xamarin.Forms;
 using ralnoVel.Core.Model.Music;
 using ScaleTrainer.Resources;
+using ScaleTrainer.Interfaces;
 
 namespace ScaleTrainer.ViewModel
 {
@@ -39,6 +40,12 @@ namespace ScaleTrainer.ViewModel
                 RaisePropertyChanged("TopMessage");
             }
         }
+
+        /// <summary>
+        /// The page shows TopMessage while this holds items and its summary text while it is empty.
+        /// Nothing on this page adds items, as TopMessage is never set either.
+        /// </summary>
+        public List<string> Summaries { get; } = new List<string>();
 
         private NoteEnum _note;
         public NoteEnum Note
@@ -182,7 +189,7 @@ namespace ScaleTrainer.ViewModel
         private void OnOctaveStart()
         {
             // Switches between the two OctaveStart values, and the setter saves the result.
-            OctaveStart = OctaveStart == OctaveStart.AllNotes ? OctaveStart.FirstNote : OctaveStart.AllNotes;
+            OctaveStart = OctaveStart == OctaveStart.LowestTonic ? OctaveStart.OneHigher : OctaveStart.LowestTonic;
         }
 
         private void OnShowNotePicker()
@@ -197,7 +204,7 @@ namespace ScaleTrainer.ViewModel
                 // Key names are spelled by scale type: the second argument is true for non-minor
                 // scales, so the same note can show differently for major and minor.
                 _noteList.Add(ScaleLogic.GetAdjustedKey(note, !ScaleType.IsMinor()).DisplayableString());
-                if (note == NoteEnum.GSharp)
+                if (note == NoteEnum.G_Sharp)
                     break;
             }
 
@@ -229,13 +236,13 @@ namespace ScaleTrainer.ViewModel
             // onto the filtered _scaleTypeList.
             foreach (ScaleType scaleType in Enum.GetValues(typeof(ScaleType)))
             {
-                if (scaleType == ScaleType.MinorMelodic && !settings.UseMinorMelodic)
+                if (scaleType == ScaleType.MinorMelodicScale && !settings.UseMinorMelodic)
                     continue;
 
-                if (scaleType == ScaleType.MinorHarmonic && !settings.UseMinorHarmonic)
+                if (scaleType == ScaleType.MinorHarmonicScale && !settings.UseMinorHarmonic)
                     continue;
 
-                if (scaleType == ScaleType.MinorNatural && !settings.UseMinorNatural)
+                if (scaleType == ScaleType.MinorNaturalScale && !settings.UseMinorNatural)
                     continue;
                 _scaleTypeList.Add(scaleType);
                 _scaleList.Add(scaleType.DisplayableString());
@@ -322,8 +329,8 @@ namespace ScaleTrainer.ViewModel
             else
             {
                 Note = NoteEnum.G;
-                ScaleType = ScaleType.Major;
-                OctaveType = OctaveType.One;
+                ScaleType = ScaleType.MajorScale;
+                OctaveType = OctaveType.Octave1;
             }
             CheckAddToSyllVisibility();
         }

@@ -92,7 +92,7 @@ namespace ScaleTrainer.ViewModel
                     Name = ScaleLogic.GetAdjustedKey(note, !ScaleType.IsMinor()).DisplayableString(),
                     ScaleType = ScaleType
                 });
-                if (note == NoteEnum.GSharp)
+                if (note == NoteEnum.G_Sharp)
                     break;
             }
 

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using ralnoVel.Core.Resources;
+using ralnoVel.Core.Services.AudioPitchDetection;
 
 namespace ScaleTrainer.ViewModel
 {
@@ -102,7 +103,7 @@ namespace ScaleTrainer.ViewModel
                 ScaleList.Add(
                     new SyllabusScale
                     {
-                        Type = ScaleType.Major,
+                        Type = ScaleType.MajorScale,
                         Tonic = NoteEnum.C
                     }
                     );
@@ -110,7 +111,7 @@ namespace ScaleTrainer.ViewModel
                 ScaleList.Add(
                     new SyllabusScale
                     {
-                        Type = ScaleType.Major,
+                        Type = ScaleType.MajorScale,
                         Tonic = NoteEnum.D
                     }
                     );
@@ -136,10 +137,10 @@ namespace ScaleTrainer.ViewModel
         /// </summary>
         private void UpdateOctave(SyllabusScale syllabusScale)
         {
-            if (syllabusScale.OctaveStart == OctaveStart.AllNotes)
-                syllabusScale.OctaveStart = OctaveStart.FirstNote;
+            if (syllabusScale.OctaveStart == OctaveStart.LowestTonic)
+                syllabusScale.OctaveStart = OctaveStart.OneHigher;
             else
-                syllabusScale.OctaveStart = OctaveStart.AllNotes;
+                syllabusScale.OctaveStart = OctaveStart.LowestTonic;
             DB.UpdateScale(syllabusScale);
             RaisePropertyChanged("ScaleList");
             ScaleList.ForceUpdate();

@@ -64,13 +64,13 @@ namespace ScaleTrainer.ViewModel
             var settings = DB.GetSettings();
             foreach (ScaleType scaleType in scaleTypes)
             {
-                if (scaleType == ScaleType.MinorMelodic && !settings.UseMinorMelodic)
+                if (scaleType == ScaleType.MinorMelodicScale && !settings.UseMinorMelodic)
                     continue;
 
-                if (scaleType == ScaleType.MinorHarmonic && !settings.UseMinorHarmonic)
+                if (scaleType == ScaleType.MinorHarmonicScale && !settings.UseMinorHarmonic)
                     continue;
 
-                if (scaleType == ScaleType.MinorNatural && !settings.UseMinorNatural)
+                if (scaleType == ScaleType.MinorNaturalScale && !settings.UseMinorNatural)
                     continue;
 
                 ScaleList.Add(

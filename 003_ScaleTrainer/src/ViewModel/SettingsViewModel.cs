@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using ScaleTrainer.Config;
 using ScaleTrainer.Interfaces;
-using ScaleTrainer.Model;
 using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using ScaleTrainer.Database;
 using ScaleTrainer.Config;
 using ScaleTrainer.Interfaces;
-using ScaleTrainer.Model;
 using ScaleTrainer.Resources;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -12,7 +11,6 @@ using ralnoVel.Core.Model;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Resources;
 using ralnoVel.Core.ViewModels;
-using ralnoVel.Core.CoreUtility;
 
 namespace ScaleTrainer.ViewModel
 {

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using ralnoVel.Core.Audio;
 using ralnoVel.Core.Audio.Interfaces;
 using ralnoVel.Core.Audio.Sink;
-using ralnoVel.Core.Config;
 using ralnoVel.Core.Extensions.Music;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Model;
@@ -445,9 +444,9 @@ namespace ScaleTrainer.ViewModel
 				}
 				// Expected starting octave is the lowest octave of the tonic the instrument can
 				// play, raised by one when the scale starts on octave One. Example: lowest tonic
-				// octave 3 with OctaveStart.One gives 4.
+				// octave 3 with OctaveStart.OneHigher gives 4.
 				int oct = instrument.LowestNote.Lowest(_ss.Tonic).Octave;
-				if (_ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.One)
+				if (_ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.OneHigher)
 					oct++;
 
 				ScaleName = Resources.Strings.Processing;
@@ -559,10 +558,10 @@ namespace ScaleTrainer.ViewModel
 					currentScale = 0;
 					EnableBackButtonOverride = false;
 					ShowPopup(
-						message: Resources.Strings.TestMeComplete, 
-						info: Resources.Strings.TestCompleteMessage,
-						option1Button: CoreStrings.BtnDone,
-						option1Action: () =>
+						Resources.Strings.TestMeComplete, 
+						Resources.Strings.TestCompleteMessage,
+						CoreStrings.BtnDone,
+						() =>
 						{
 							PopAsync();
 						}
@@ -754,7 +753,7 @@ namespace ScaleTrainer.ViewModel
                     RaisePropertyChanged(nameof(Notes));
 
                     int oct = instrument.LowestNote.Lowest(ss.Tonic).Octave;
-                    _ss.StartOctave = ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.One ? oct + 1 : oct;
+                    _ss.StartOctave = ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.OneHigher ? oct + 1 : oct;
                     ScaleName = ss.DetailString();
                 }
             }

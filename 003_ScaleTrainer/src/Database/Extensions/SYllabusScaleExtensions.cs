@@ -67,13 +67,13 @@ namespace ScaleTrainer.Database.Extensions
             // Any OctaveType other than One, Two or Three leaves the result null.
             switch (type.NumOctaves)
             {
-                case ralnoVel.Core.Enums.Music.OctaveType.One:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave1:
                     val = CoreStrings.OctaveOne;
                     break;
-                case ralnoVel.Core.Enums.Music.OctaveType.Two:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave2:
                     val = string.Format(CoreStrings.OctaveSeveral, 2);
                     break;
-                case ralnoVel.Core.Enums.Music.OctaveType.Three:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave3:
                     val = string.Format(CoreStrings.OctaveSeveral, 3);
                     break;
             }
@@ -89,11 +89,11 @@ namespace ScaleTrainer.Database.Extensions
 
             switch (type.NumOctaves)
             {
-                case ralnoVel.Core.Enums.Music.OctaveType.One:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave1:
                     return "1";
-                case ralnoVel.Core.Enums.Music.OctaveType.Two:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave2:
                     return "2";
-                case ralnoVel.Core.Enums.Music.OctaveType.Three:
+                case ralnoVel.Core.Enums.Music.OctaveType.Octave3:
                     return "3";
             }
 

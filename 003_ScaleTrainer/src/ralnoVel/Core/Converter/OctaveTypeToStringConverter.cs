@@ -19,13 +19,13 @@ namespace ralnoVel.Core.Converter
                 OctaveType type = (OctaveType) value;
                 switch (type)
                 {
-                    case OctaveType.OneOctave:
+                    case OctaveType.Octave1:
                         return Strings.OctaveLong;
-                    case OctaveType.TwoOctaves:
+                    case OctaveType.Octave2:
                         // The octave count is formatted into the plural resource string, so the
                         // number shown here must stay in step with the enum member.
                         return string.Format(Strings.OctavesLong, 2);
-                    case OctaveType.ThreeOctaves:
+                    case OctaveType.Octave3:
                         return string.Format(Strings.OctavesLong, 3);
                 }
             }

@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+using ScaleTrainer.Services;
+using Xamarin.Forms;
+
+namespace ScaleTrainer.Converters
+{
+    /// <summary>
+    /// True when the instrument id is the current user's instrument.
+    /// </summary>
+    public class IsCurrentInstrumentConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var user = DatabaseService.Instance().GetCurrentUser();
+            return user != null && value is int id && id == user.Instrument;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
