@@ -29,6 +29,8 @@ namespace ScaleTrainer.Services
 				{
 					_instance = new ScaleTrainer.Services.DatabaseService();
 					DependencyService.Get<IIoCGateway>().Register<IDatabaseServiceBase>(_instance);
+					// The converters and views that read IDatabaseService from DependencyService get this same instance.
+					DependencyService.RegisterSingleton<IDatabaseService>((IDatabaseService)_instance);
 				}
 				return (IDatabaseService)_instance;
 			}   
