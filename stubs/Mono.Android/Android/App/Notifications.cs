@@ -9,14 +9,15 @@ namespace Android.App
 {
     public class Notification : Java.Lang.Object, IParcelable
     {
-        internal Notification(string title, string text, int smallIcon, PendingIntent contentIntent, string channelId)
+        internal Notification(string title, string text, int smallIcon, Android.Graphics.Bitmap largeIcon, PendingIntent contentIntent, string channelId)
         {
-            Title = title; Text = text; SmallIcon = smallIcon; ContentIntent = contentIntent; ChannelId = channelId;
+            Title = title; Text = text; SmallIcon = smallIcon; LargeIcon = largeIcon; ContentIntent = contentIntent; ChannelId = channelId;
         }
 
         public string Title { get; }
         public string Text { get; }
         public int SmallIcon { get; }
+        public Android.Graphics.Bitmap LargeIcon { get; }
         public PendingIntent ContentIntent { get; }
         public string ChannelId { get; }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Android.Support.v4's NotificationCompat: builds the stand-in Notification
-// from what it is given (title, text, small icon, channel, tap intent).
+// from what it is given (title, text, icons, channel, tap intent).
 using Android.App;
 using Android.Content;
 
@@ -12,6 +12,7 @@ namespace Android.Support.V4.App
             string title, text, channelId;
             int smallIcon;
             PendingIntent contentIntent;
+            Android.Graphics.Bitmap largeIcon;
 
             public Builder(Context context)
             {
@@ -40,6 +41,12 @@ namespace Android.Support.V4.App
                 return this;
             }
 
+            public Builder SetLargeIcon(Android.Graphics.Bitmap icon)
+            {
+                largeIcon = icon;
+                return this;
+            }
+
             public Builder SetContentIntent(PendingIntent intent)
             {
                 contentIntent = intent;
@@ -52,7 +59,7 @@ namespace Android.Support.V4.App
                 return this;
             }
 
-            public Notification Build() => new Notification(title, text, smallIcon, contentIntent, channelId);
+            public Notification Build() => new Notification(title, text, smallIcon, largeIcon, contentIntent, channelId);
         }
     }
 }

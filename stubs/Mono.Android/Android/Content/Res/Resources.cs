@@ -1,5 +1,7 @@
 // Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets, and finds a
 // resource id by its name in the app's generated Resource class instead of Android's resource table.
+// DisplayMetrics are those of the stand-in phone's screen; of the framework's strings, GetString
+// knows those the app shows.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +11,30 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         public AssetManager Assets { get; } = new AssetManager();
+
+        public Android.Util.DisplayMetrics DisplayMetrics
+        {
+            get
+            {
+                var metrics = new Android.Util.DisplayMetrics();
+                Android.Views.Display.Default.GetMetrics(metrics);
+                return metrics;
+            }
+        }
+
+        public string GetString(int resId)
+        {
+            if (resId == Android.Resource.String.Ok)
+                return "OK";
+            throw new NotFoundException("String resource ID #0x" + resId.ToString("x"));
+        }
+
+        public class NotFoundException : Exception
+        {
+            public NotFoundException(string message) : base(message)
+            {
+            }
+        }
 
         /// <summary>
         /// The id of the resource of that name and type (e.g. "drawable" looks in Resource.Drawable),
