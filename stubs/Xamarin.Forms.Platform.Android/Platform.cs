@@ -26,7 +26,7 @@ namespace Xamarin.Forms.Platform.Android
 
         readonly Application application;
         readonly List<Page> modals = new List<Page>();
-        readonly HashSet<Page> appeared = new HashSet<Page>();
+        readonly List<Page> appeared = new List<Page>();
         readonly HashSet<Page> watched = new HashSet<Page>();
         bool attached, refreshPosted;
 
@@ -39,6 +39,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
                     modals.Clear();
+                    Realize(application.MainPage, true);
                     PostRefresh();
                 }
             };
