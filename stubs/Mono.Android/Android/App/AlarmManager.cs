@@ -22,8 +22,6 @@ namespace Android.App
             SystemClock.WallTimeChanged += Check;
         }
 
-        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => SetExact(type, triggerAtMillis, operation);
-
         public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
             lock (alarms)

@@ -62,8 +62,6 @@ namespace Android.Content
 
         public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
 
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
-
         /// <summary>Same action, type and component (extras do not count), as Android matches intents.</summary>
         public bool FilterEquals(Intent other) => other != null && Action == other.Action && Type == other.Type && Component == other.Component;
 

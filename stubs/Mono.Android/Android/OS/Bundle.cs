@@ -13,12 +13,6 @@ namespace Android.OS
 
         public void PutLong(string key, long value) => values[key] = value;
 
-        public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
-
-        public long GetLong(string key) => values.TryGetValue(key, out var v) && v is long l ? l : 0;
-
-        public ICollection<string> KeySet() => values.Keys;
-
         public override string ToString() => "Bundle[{" + string.Join(", ", values.Select(p => p.Key + "=" + p.Value)) + "}]";
     }
 }

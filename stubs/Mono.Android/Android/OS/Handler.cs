@@ -9,10 +9,6 @@ namespace Android.OS
 {
     public class Handler : Java.Lang.Object
     {
-        public Handler() : this(Looper.MyLooper() ?? throw new InvalidOperationException("Can't create handler inside thread that has not called Looper.Prepare()"))
-        {
-        }
-
         public Handler(Looper looper)
         {
             Looper = looper ?? throw new ArgumentNullException(nameof(looper));
@@ -20,13 +16,9 @@ namespace Android.OS
 
         public Looper Looper { get; }
 
-        public bool Post(Action action) => Looper.Enqueue(action, 0, null, this);
+        public bool Post(Action action) => Looper.Enqueue(action, 0, null);
 
-        public bool PostDelayed(Action action, long delayMillis) => Looper.Enqueue(action, delayMillis, null, this);
-
-        public void RemoveCallbacks(Action action) => Looper.Remove(this, action);
-
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, null);
+        public bool PostDelayed(Action action, long delayMillis) => Looper.Enqueue(action, delayMillis, null);
 
         /// <summary>
         /// Stand-in only: runs the action on the looper's thread and returns once it has run there
@@ -46,7 +38,7 @@ namespace Android.OS
                 {
                     try { action(); }
                     catch (Exception e) { fault = ExceptionDispatchInfo.Capture(e); }
-                }, 0, done, this))
+                }, 0, done))
                     throw new InvalidOperationException("The looper has quit.");
                 done.Wait();
             }

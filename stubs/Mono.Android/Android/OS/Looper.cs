@@ -33,8 +33,6 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread == Thread.CurrentThread;
 
-        public static Looper MyLooper() => current;
-
         public static void Prepare()
         {
             if (current != null)
@@ -126,13 +124,13 @@ namespace Android.OS
 
         internal static long Now => clock.ElapsedMilliseconds;
 
-        internal bool Enqueue(Action action, long delayMillis, ManualResetEventSlim done, object token = null)
+        internal bool Enqueue(Action action, long delayMillis, ManualResetEventSlim done)
         {
             lock (queue)
             {
                 if (quitting)
                     return false;
-                var m = new Message { Action = action, Due = Now + Math.Max(0, delayMillis), Done = done, Token = token };
+                var m = new Message { Action = action, Due = Now + Math.Max(0, delayMillis), Done = done };
                 int i = queue.Count;
                 while (i > 0 && queue[i - 1].Due > m.Due)
                     i--;
@@ -140,12 +138,6 @@ namespace Android.OS
                 Monitor.PulseAll(queue);
                 return true;
             }
-        }
-
-        internal void Remove(object token, Action action)
-        {
-            lock (queue)
-                queue.RemoveAll(m => m.Token == token && (action == null || m.Action == action));
         }
 
         Message Next()
@@ -178,7 +170,6 @@ namespace Android.OS
             public Action Action;
             public long Due;
             public ManualResetEventSlim Done;
-            public object Token;
         }
 
         sealed class LooperSynchronizationContext : SynchronizationContext

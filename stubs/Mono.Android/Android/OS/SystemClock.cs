@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android's Android.OS.SystemClock: the device's clocks. Uptime runs from the
-// start of the process; the wall clock is the machine's time plus an offset that only
+// Stand-in for Mono.Android's Android.OS.SystemClock: the device's clocks. The time since boot
+// runs from the start of the process; the wall clock is the machine's time plus an offset that only
 // SetCurrentTimeMillis changes, so a test may move the device's time forward and see alarms
 // (AlarmManager) that fall due in between go off.
 using System;
@@ -11,8 +11,6 @@ namespace Android.OS
         static long offsetMillis;
 
         internal static event Action WallTimeChanged;
-
-        public static long UptimeMillis() => Looper.Now;
 
         public static long ElapsedRealtime() => Looper.Now;
 

@@ -8,8 +8,6 @@ namespace Android.Util
         public int HeightPixels;
         public float Density;
         public DisplayMetricsDensity DensityDpi;
-        public float Xdpi;
-        public float Ydpi;
     }
 
     public enum DisplayMetricsDensity

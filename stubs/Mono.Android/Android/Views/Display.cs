@@ -17,7 +17,6 @@ namespace Android.Views
             outMetrics.HeightPixels = 1920;
             outMetrics.DensityDpi = DisplayMetricsDensity.Xxhigh;
             outMetrics.Density = (int)outMetrics.DensityDpi / 160f;
-            outMetrics.Xdpi = outMetrics.Ydpi = (int)outMetrics.DensityDpi;
         }
     }
 }

@@ -23,8 +23,6 @@ namespace Android.Views
 
         public int Id { get; set; }
 
-        public ViewStates Visibility { get; set; }
-
         internal ViewGroup ParentGroup { get; set; }
 
         public int Left { get; private set; }
@@ -132,12 +130,5 @@ namespace Android.Views
         Unspecified = 0,
         Exactly = 0x40000000,
         AtMost = unchecked((int)0x80000000),
-    }
-
-    public enum ViewStates
-    {
-        Visible = 0,
-        Invisible = 4,
-        Gone = 8,
     }
 }

@@ -9,15 +9,12 @@ namespace Android.Widget
     {
         readonly string text;
 
-        Toast(string text, ToastLength duration)
+        Toast(string text)
         {
             this.text = text;
-            Duration = duration;
         }
 
-        public ToastLength Duration { get; }
-
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
         public virtual void Show() => Console.WriteLine("[toast] " + text);
     }

@@ -17,21 +17,18 @@ namespace Android.Support.Design.Widget
         Action<Android.Views.View> action;
         readonly Android.Views.View view;
 
-        Snackbar(Android.Views.View view, string text, int duration)
+        Snackbar(Android.Views.View view, string text)
         {
             this.view = view;
             this.text = text;
-            Duration = duration;
         }
 
         /// <summary>Stand-in only: the last snackbar shown with an action, until its action is performed.</summary>
         public static Snackbar Shown { get; private set; }
 
-        public int Duration { get; }
-
         public string Text => text;
 
-        public static Snackbar Make(Android.Views.View view, string text, int duration) => new Snackbar(view, text, duration);
+        public static Snackbar Make(Android.Views.View view, string text, int duration) => new Snackbar(view, text);
 
         public Snackbar SetAction(string text, Action<Android.Views.View> clickHandler)
         {

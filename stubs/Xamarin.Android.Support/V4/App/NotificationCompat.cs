@@ -53,12 +53,6 @@ namespace Android.Support.V4.App
                 return this;
             }
 
-            public Builder SetChannelId(string channelId)
-            {
-                this.channelId = channelId;
-                return this;
-            }
-
             public Notification Build() => new Notification(title, text, smallIcon, largeIcon, contentIntent, channelId);
         }
     }
