@@ -1,6 +1,8 @@
-// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets, and finds a
-// resource id by its name in the app's generated Resource class instead of Android's resource table.
+// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets and the stand-in
+// screen's metrics, finds a resource id by its name in the app's generated Resource class instead of
+// Android's resource table, and gives the text of the framework strings the app uses.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -8,7 +10,27 @@ namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
+        static readonly Dictionary<int, string> FrameworkStrings = new Dictionary<int, string>
+        {
+            [Android.Resource.String.Ok] = "OK",
+        };
+
         public AssetManager Assets { get; } = new AssetManager();
+
+        public Android.Util.DisplayMetrics DisplayMetrics
+        {
+            get
+            {
+                var metrics = new Android.Util.DisplayMetrics();
+                Android.Views.Display.Default.GetMetrics(metrics);
+                return metrics;
+            }
+        }
+
+        public string GetString(int resId)
+        {
+            return FrameworkStrings[resId];
+        }
 
         /// <summary>
         /// The id of the resource of that name and type (e.g. "drawable" looks in Resource.Drawable),
