@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
+using Android.OS;
 
 namespace Android.Media
 {
@@ -52,15 +53,15 @@ namespace Android.Media
         }
 
         /// <summary>
-        /// The events come later, on the starting thread's synchronization context when it has
-        /// one (as Android posts them to the starting thread's looper), else on a pool thread.
+        /// The events come later, as Android's do, on the starting thread's looper, else on the
+        /// main looper (on a pool thread when there is no looper at all).
         /// </summary>
         public void Start()
         {
             playing?.Cancel();
             playing = new CancellationTokenSource();
             var token = playing.Token;
-            var context = SynchronizationContext.Current;
+            var looper = Looper.MyLooper() ?? Looper.MainLooper;
             TimeSpan delay;
             Action raise;
             if (problem != null)
@@ -77,8 +78,8 @@ namespace Android.Media
             }
             Task.Delay(delay, token).ContinueWith(t =>
             {
-                if (context != null)
-                    context.Post(_ => { if (!token.IsCancellationRequested) raise(); }, null);
+                if (looper != null)
+                    new Handler(looper).Post(() => { if (!token.IsCancellationRequested) raise(); });
                 else
                     raise();
             }, token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Default);

@@ -33,6 +33,8 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread == Thread.CurrentThread;
 
+        public static Looper MyLooper() => current;
+
         public static void Prepare()
         {
             if (current != null)

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
-using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using SkiaSharp;
@@ -29,7 +28,7 @@ namespace Android.Support.V4.Content
             var file = name == null || !Directory.Exists(folder) ? null
                 : Directory.EnumerateFiles(folder).FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
             if (file == null)
-                throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+                throw new System.Collections.Generic.KeyNotFoundException("Resource ID #0x" + id.ToString("x"));
             return new BitmapDrawable(context.Resources, new Bitmap(SKBitmap.Decode(file)));
         }
     }

@@ -1,8 +1,8 @@
-// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets, and finds a
-// resource id by its name in the app's generated Resource class instead of Android's resource table.
-// DisplayMetrics are those of the stand-in phone's screen; of the framework's strings, GetString
-// knows those the app shows.
+// Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets and the stand-in
+// screen's metrics, finds a resource id by its name in the app's generated Resource class instead of
+// Android's resource table, and gives the text of the framework strings the app uses.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -10,6 +10,11 @@ namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
+        static readonly Dictionary<int, string> FrameworkStrings = new Dictionary<int, string>
+        {
+            [Android.Resource.String.Ok] = "OK",
+        };
+
         public AssetManager Assets { get; } = new AssetManager();
 
         public Android.Util.DisplayMetrics DisplayMetrics
@@ -24,16 +29,7 @@ namespace Android.Content.Res
 
         public string GetString(int resId)
         {
-            if (resId == Android.Resource.String.Ok)
-                return "OK";
-            throw new NotFoundException("String resource ID #0x" + resId.ToString("x"));
-        }
-
-        public class NotFoundException : Exception
-        {
-            public NotFoundException(string message) : base(message)
-            {
-            }
+            return FrameworkStrings[resId];
         }
 
         /// <summary>
