@@ -4,7 +4,6 @@
 // a view with a renderer is measured through its native view.
 using System;
 using System.Linq;
-using Android.Util;
 using Android.Views;
 using AView = Android.Views.View;
 
@@ -53,9 +52,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The renderer's native view measured in pixels within the constraints, given back in dp.</summary>
         static SizeRequest Native(IVisualElementRenderer renderer, double widthConstraint, double heightConstraint)
         {
-            var metrics = new DisplayMetrics();
-            global::Android.Views.Display.Default.GetMetrics(metrics);
-            float density = metrics.Density;
+            float density = renderer.View.Context.Resources.DisplayMetrics.Density;
             int Spec(double dp) => double.IsInfinity(dp) || double.IsNaN(dp)
                 ? AView.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified)
                 : AView.MeasureSpec.MakeMeasureSpec((int)(dp * density), MeasureSpecMode.AtMost);

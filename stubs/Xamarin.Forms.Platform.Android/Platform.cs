@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using Android.Widget;
 using Xamarin.Forms.Internals;
 
@@ -167,9 +166,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Lays the root page out over the content view, and the pages inside it within their containers.</summary>
         void Lay(Page root)
         {
-            var metrics = new DisplayMetrics();
-            global::Android.Views.Display.Default.GetMetrics(metrics);
-            float density = metrics.Density;
+            float density = Context.Resources.DisplayMetrics.Density;
             var bounds = new Rectangle(0, 0, Width / density, Height / density);
             foreach (var flyout in Shown(root).OfType<MasterDetailPage>())
             {
