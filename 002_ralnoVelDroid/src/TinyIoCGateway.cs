@@ -4,6 +4,7 @@ using ralnoVel.Core.Interfaces;
 using ralnoVel.Droid.Extensions;
 using TinyIoC;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.TinyIoCGateway))]
 namespace ralnoVel.Droid
 {
 	/// <summary>

@@ -2,7 +2,6 @@ using System;
 using HockeyApp;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Droid;
-using ralnoVel.Droid.Audio.Services;
 using ralnoVel.Droid.Services;
 using ScaleTrainer.Config;
 using ScaleTrainer.Droid.Services;

@@ -224,9 +224,9 @@ namespace ScaleTrainer.Droid
             pp.IsVisible = !pp.IsVisible;
         }
 
-        public void Include(ralnoVel.Core.Control.PopupMultiPicker pp)
+        public void Include(ralnoVel.Core.Control.PopupMultiPicker.PopupMultiPicker pp)
         {
-            pp = new ralnoVel.Core.Control.PopupMultiPicker();
+            pp = new ralnoVel.Core.Control.PopupMultiPicker.PopupMultiPicker();
             pp.IsVisible = !pp.IsVisible;
         }
 

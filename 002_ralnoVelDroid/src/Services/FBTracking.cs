@@ -11,6 +11,7 @@ using ralnoVel.Core.Enums;
 using ralnoVel.Droid.HockeyApp;
 using Firebase.Analytics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.FBTracking))]
 namespace ralnoVel.Droid.Services
 {
 	/// <summary>

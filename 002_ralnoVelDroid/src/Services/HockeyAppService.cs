@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HockeyApp.Android.Metrics;
 using ralnoVel.Core.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.HockeyAppService))]
 namespace ralnoVel.Droid.Services
 {
 	/// <summary>

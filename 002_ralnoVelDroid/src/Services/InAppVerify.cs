@@ -4,6 +4,7 @@ using Plugin.InAppBilling.Abstractions;
 using static Plugin.InAppBilling.InAppBillingImplementation;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.InAppVerify))]
 namespace ralnoVel.Droid.Services
 {
 	public class InAppVerify : IInAppBillingVerifyPurchase

@@ -2,6 +2,7 @@ using System.Globalization;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Resources;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.Localize))]
 namespace ralnoVel.Droid.Services
 {
 	public class Localize : ILocalize

@@ -1,6 +1,7 @@
 using ralnoVel.Core.Interfaces;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.PlatformDebug))]
 namespace ralnoVel.Droid.Services
 {
 	/// <summary>

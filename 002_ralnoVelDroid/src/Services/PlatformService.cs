@@ -7,6 +7,7 @@ using ralnoVel.Core.Interfaces;
 using ralnoVel.Droid.HockeyApp;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.PlatformService))]
 namespace ralnoVel.Droid.Services
 {
 	/// <summary>

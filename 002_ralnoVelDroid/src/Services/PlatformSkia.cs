@@ -4,6 +4,7 @@ using Android.Graphics;
 using ralnoVel.Core.Interfaces;
 using SkiaSharp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.PlatformSkia))]
 namespace ralnoVel.Droid.Services
 {
 	/// <summary>

@@ -2,6 +2,7 @@ using ralnoVel.Core.Interfaces;
 using Android.App;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Services.ToastService))]
 namespace ralnoVel.Droid.Services
 {
 	public class ToastService : IToastService

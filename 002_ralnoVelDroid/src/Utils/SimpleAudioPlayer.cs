@@ -3,6 +3,7 @@ using Android.App;
 using Android.Media;
 using ralnoVel.Core.Audio.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Utils.SimpleAudioPlayer))]
 namespace ralnoVel.Droid.Utils
 {
 	/// <summary>

@@ -1,6 +1,7 @@
 using ralnoVel.Core.Interfaces;
 using Pnu = ScaleTrainer.Resources.Strings;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScaleTrainer.Config.AboutConfig))]
 namespace ScaleTrainer.Config
 {
     /// <summary>

@@ -2,6 +2,7 @@ using ralnoVel.Core.Enums;
 using ralnoVel.Core.Interfaces;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScaleTrainer.Config.AnalyticsConfig))]
 namespace ScaleTrainer.Config
 {
     /// <summary>
@@ -12,7 +13,7 @@ namespace ScaleTrainer.Config
     {
         public AnalyticsType AnalyticsType()
         {
-            return ralnoVel.Core.Enums.AnalyticsType.Google;
+            return ralnoVel.Core.Enums.AnalyticsType.Firebase;
         }
 
         public string Key()

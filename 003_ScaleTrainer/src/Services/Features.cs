@@ -1,5 +1,6 @@
 using ralnoVel.Core.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScaleTrainer.Services.Features))]
 namespace ScaleTrainer.Services
 {
 	public class Features : IFeatures

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using ralnoVel.Core.Audio.Interfaces;
 using ralnoVel.Core.Services.AudioPitchDetection;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Core.Audio.Sink.AudioPitchDetectionSink))]
 namespace ralnoVel.Core.Audio.Sink;
 
 /// <summary>

@@ -11,6 +11,7 @@ using ralnoVel.Core.Audio.Interfaces;
 using ralnoVel.Core.Resources;
 using ralnoVel.Droid.HockeyApp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Audio.Sink.AudioFileSink))]
 namespace ralnoVel.Droid.Audio.Sink
 {
     /// <summary>

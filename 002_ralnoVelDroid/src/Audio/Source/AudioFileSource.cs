@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using ralnoVel.Core.Audio.Interfaces;
 using ralnoVel.Core.Audio.Source;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Audio.Source.AudioFileSource))]
 namespace ralnoVel.Droid.Audio.Source
 {
     /// <summary>

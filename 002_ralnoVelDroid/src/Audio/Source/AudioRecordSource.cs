@@ -12,6 +12,7 @@ using ralnoVel.Core.Audio.Source;
 using ralnoVel.Core.Resources;
 using ralnoVel.Droid.HockeyApp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ralnoVel.Droid.Audio.Source.AudioRecordSource))]
 namespace ralnoVel.Droid.Audio.Source
 {
     /// <summary>
