@@ -26,13 +26,7 @@ namespace ScaleTrainer.Tests.Jobs
         {
             var intro = Assert.IsType<IntroPage>(_app.FirstPage);
             Assert.Equal(4, ((IntroViewModel)intro.BindingContext).Pages.Count);
-            if (_app.Page is IntroPage)
-            {
-                _app.Tap(ralnoVel.Core.Resources.CoreStrings.BtnNext);
-                _app.Tap(ralnoVel.Core.Resources.CoreStrings.BtnNext);
-                _app.Tap(ralnoVel.Core.Resources.CoreStrings.BtnNext);
-                _app.Tap(ralnoVel.Core.Resources.CoreStrings.BtnDone);
-            }
+            _app.FinishIntro();
 
             var home = Assert.IsType<HomePage>(_app.Page);
             Assert.IsType<RootPage>(_app.Run(() => Application.Current.MainPage));
@@ -46,7 +40,7 @@ namespace ScaleTrainer.Tests.Jobs
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             };
-            second.Environment["HOME"] = _app.Home;
+            second.Environment["HOME"] = _app.HomeFolder;
             using var process = Process.Start(second);
             string line;
             while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("[page]"))

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ralnoVel.Core.Views;
+using ScaleTrainer.View;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -14,15 +16,15 @@ namespace ScaleTrainer.Tests.Jobs
     /// </summary>
     public class StartedApp
     {
-        public string Home { get; } = Path.Combine(Path.GetTempPath(), "scaletrainer-" + Guid.NewGuid());
+        public string HomeFolder { get; } = Path.Combine(Path.GetTempPath(), "scaletrainer-" + Guid.NewGuid());
         public FormsAppCompatActivity Activity { get; }
         /// <summary>The page shown right after the start.</summary>
         public Page FirstPage { get; }
 
         public StartedApp()
         {
-            Directory.CreateDirectory(Home);
-            Environment.SetEnvironmentVariable("HOME", Home);
+            Directory.CreateDirectory(HomeFolder);
+            Environment.SetEnvironmentVariable("HOME", HomeFolder);
             Activity = (FormsAppCompatActivity)AndroidHost.Host.Launch();
             FirstPage = Activity.CurrentPage;
         }
@@ -61,14 +63,61 @@ namespace ScaleTrainer.Tests.Jobs
             }
         }
 
-        /// <summary>Taps the visible button with the text, as a person would.</summary>
+        /// <summary>True when the view and everything it sits in are visible.</summary>
+        public static bool IsShown(Element e)
+        {
+            for (; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+
+        /// <summary>The views of the type a person sees on the current page.</summary>
+        public List<T> Shown<T>() where T : Element
+        {
+            return Run(() => Descendants(Activity.CurrentPage).OfType<T>().Where(IsShown).ToList());
+        }
+
+        /// <summary>Taps the shown button with the text, as a person would.</summary>
         public void Tap(string text)
         {
+            var button = Shown<Button>().Last(b => b.Text == text);
+            Run(() => button.Command.Execute(button.CommandParameter));
+        }
+
+        /// <summary>Types the text into the shown entry (e.g. a popup's name field).</summary>
+        public void Type(string text)
+        {
+            var entry = Shown<Entry>().Last();
+            Run(() => entry.Text = text);
+        }
+
+        /// <summary>Taps through the intro if it is still shown.</summary>
+        public void FinishIntro()
+        {
+            while (Page is IntroPage)
+            {
+                var button = Shown<Button>().Last();
+                Run(() => button.Command.Execute(null));
+            }
+        }
+
+        /// <summary>
+        /// Back to Home on the root page, with the intro finished and the menu closed: where each
+        /// job starts.
+        /// </summary>
+        public HomePage Home()
+        {
+            FinishIntro();
             Run(() =>
             {
-                var button = Descendants(Activity.CurrentPage).OfType<Button>().First(b => b.Text == text && b.IsVisible);
-                button.Command.Execute(button.CommandParameter);
+                var root = (RootPage)Application.Current.MainPage;
+                root.IsPresented = false;
+                while (root.Navigation.ModalStack.Count > 0)
+                    root.Navigation.PopModalAsync(false);
+                ((NavigationPage)root.Detail).PopToRootAsync(false);
             });
+            return (HomePage)Page;
         }
     }
 
