@@ -514,7 +514,6 @@ namespace ScaleTrainer.ViewModel
 				_restartIsNext = false;
 
 				HasRecording = false;
-				DoStartRecord();
 				IsRecording = !IsRecording;
 				EnableBackButtonOverride = true;
 				SetScale(_ss);

@@ -119,11 +119,9 @@ namespace Android.App
         /// </summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
-            var denied = (Environment.GetEnvironmentVariable("ANDROID_DENY_PERMISSIONS") ?? "")
-                .Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
             var results = permissions.Select(p =>
             {
-                bool deny = denied.Any(d => d == p || "android.permission." + d == p);
+                bool deny = DeniedBySetting(p);
                 Console.WriteLine("[permission] " + p + (deny ? " denied" : " allowed"));
                 lock (deniedOnce)
                 {

@@ -1,9 +1,11 @@
 // Stand-in for Mono.Android's Android.Content.Context: what the app asks of its environment. The
 // system services are the stand-in device's own (notifications, alarms, the window); permissions
-// are the device's table (see Activity.RequestPermissions); starting an activity prints the intent,
+// are the device's table (see Activity.RequestPermissions), less those ANDROID_DENY_PERMISSIONS
+// names, as if taken back in the system settings; starting an activity prints the intent,
 // as there is no other app to hand it to.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -43,7 +45,15 @@ namespace Android.Content
         public Permission CheckSelfPermission(string permission)
         {
             lock (GrantedPermissions)
-                return GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
+                return GrantedPermissions.Contains(permission) && !DeniedBySetting(permission) ? Permission.Granted : Permission.Denied;
+        }
+
+        /// <summary>True when the setting ANDROID_DENY_PERMISSIONS names the permission (full or short name).</summary>
+        internal static bool DeniedBySetting(string permission)
+        {
+            return (Environment.GetEnvironmentVariable("ANDROID_DENY_PERMISSIONS") ?? "")
+                .Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Any(d => d == permission || "android.permission." + d == permission);
         }
 
         public virtual void StartActivity(Intent intent)

@@ -1,0 +1,76 @@
+using System.Linq;
+using ralnoVel.Core.Enums;
+using ralnoVel.Core.Enums.Music;
+using ralnoVel.Core.Resources;
+using ralnoVel.Core.Services.AudioPitchDetection;
+using ScaleTrainer.Database;
+using ScaleTrainer.Database.Extensions;
+using ScaleTrainer.Resources;
+using ScaleTrainer.Services;
+using ScaleTrainer.View;
+using ScaleTrainer.ViewModel;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ScaleTrainer.Tests.Jobs
+{
+    [Collection("App")]
+    public class TestMeTests
+    {
+        readonly StartedApp _app;
+
+        public TestMeTests(StartedApp app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void TestMeMarksEachScalePlayed_OneRightOneWithAWrongNote_AndStoresTheResults()
+        {
+            _app.WithSyllabus(syllabus =>
+            {
+                var db = DatabaseService.Instance();
+                _app.TapTile(Strings.HomeTestMe);
+                var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
+                Assert.Equal(5, db.GetSettings().NumTestScales);
+                Assert.Equal(string.Format(Strings.TestMeXofY, 1, 2), vm.ScaleXofY);
+                var played = new[] { "right", "wrong" }.Select(take =>
+                {
+                    var scale = syllabus.Scales.Single(s => vm.ScaleName == s.DetailString());
+                    Practice.Hears("test-me-" + take, vm.Notes, take == "wrong");
+                    _app.Run(() => vm.RecordCommand.Execute(null));
+                    Assert.Equal(CoreStrings.BtnAssess, vm.LeftButtonText);
+                    System.Threading.Thread.Sleep((int)(Practice.Seconds(vm.Notes.Count) * 1000));
+                    _app.Run(() => vm.RecordCommand.Execute(null));
+                    Assert.True(_app.WaitFor(() => vm.ResultsPopupVisible, 5), vm.ScaleName);
+                    var marks = vm.Notes.Select(n => n.State).ToList();
+                    var result = vm.TestRecord;
+                    _app.Tap(CoreStrings.BtnNext);
+                    return (scale, marks, result);
+                }).ToList();
+
+                Assert.All(played[0].marks, m => Assert.Equal(NoteState.Ok, m));
+                Assert.Equal(100, played[0].result.ScoreCorrectNotes);
+                Assert.Equal(100, played[0].result.ScoreIntonation);
+                Assert.Equal(new[] { NoteState.Ok, NoteState.Undefined, NoteState.Ok, NoteState.Ok, NoteState.Ok, NoteState.Ok, NoteState.Ok }, played[1].marks);
+                Assert.Equal(85, played[1].result.ScoreCorrectNotes);
+                Assert.Equal(85, played[1].result.ScoreIntonation);
+                Assert.NotEqual(played[0].scale.Id, played[1].scale.Id);
+                var stored = db.GetTestRecords();
+                Assert.Equal(2, stored.Count);
+                foreach (var (scale, _, result) in played)
+                {
+                    var record = stored.Single(r => r.ScaleId == scale.Id);
+                    Assert.Equal((db.GetCurrentUserId(), db.GetCurrentUser().Instrument, syllabus.Id), (record.UserId, record.InstrumentId, record.SyllabusId));
+                    Assert.Equal((result.ScoreTotal, result.ScoreCorrectNotes, result.ScoreIntonation), (record.ScoreTotal, record.ScoreCorrectNotes, record.ScoreIntonation));
+                }
+
+                Assert.Equal(Strings.TestMeComplete, vm.PopupTitle);
+                _app.Tap(CoreStrings.BtnDone);
+                Assert.IsType<HomePage>(_app.Page);
+            },
+                new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 },
+                new SyllabusScale { Tonic = NoteEnum.C, Type = ScaleType.MinorArpeggio, NumOctaves = OctaveType.Octave1 });
+        }
+    }
+}
