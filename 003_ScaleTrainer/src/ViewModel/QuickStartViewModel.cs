@@ -140,7 +140,11 @@ namespace ScaleTrainer.ViewModel
         /// </summary>
         private void AddToSyllabus()
         {
-            DB.AddNewScale(DB.GetCurrentSyllabus().Id, Scale());
+            var scale = Scale();
+            // Scale() gives -1 to a scale not in the syllabus; 0 lets the database give the new
+            // row its id, as for a scale added from the key page.
+            scale.Id = 0;
+            DB.AddNewScale(DB.GetCurrentSyllabus().Id, scale);
             AddToSyllabusVisible = false;
         }
 
