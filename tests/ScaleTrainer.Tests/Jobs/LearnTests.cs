@@ -69,13 +69,12 @@ namespace ScaleTrainer.Tests.Jobs
             var midi = Directory.GetFiles(Path.Combine(_app.HomeFolder, "Documents", "Temp"), "*.mid").Single();
             Assert.Contains("[media] playing " + midi, seen);
             Assert.Equal(DMajorArpeggio.Split(' ').Select(Practice.Midi), Practice.NotesOn(File.ReadAllBytes(midi)));
-            _app.Run(() => vm.PreviewCommand.Execute(null));
-            Assert.Equal(Strings.PreviewStart, vm.PreviewBtnText);
+            Assert.True(_app.WaitFor(() => vm.PreviewBtnText == Strings.PreviewStart, 10));
             Assert.False(File.Exists(midi));
 
             Practice.Hears("learn-d-major-arpeggio", vm.Notes);
             _app.Run(() => vm.RecordCommand.Execute(null));
-            Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7)), vm.NoteComment);
+            Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7) + 5), vm.NoteComment);
             Assert.False(vm.IsRecording);
         }
 

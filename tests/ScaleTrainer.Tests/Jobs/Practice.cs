@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ralnoVel.Core.Control;
+using ralnoVel.Core.Model;
+using ralnoVel.Core.Model.Music;
 using ralnoVel.Core.Services.AudioPitchDetection;
 using ScaleTrainer.Database;
 using ScaleTrainer.Resources;
@@ -70,10 +72,26 @@ namespace ScaleTrainer.Tests.Jobs
                     w.Write(s);
             }
             Environment.SetEnvironmentVariable("ANDROID_MIC_WAV", path);
+            // A recording stopped just before ends with its last read (a tenth of a second); a
+            // person takes longer than that to start the next.
+            Thread.Sleep(200);
         }
 
         /// <summary>Seconds the microphone needs for that many notes, with some to spare.</summary>
         public static double Seconds(int notes) => notes * NoteSeconds + 1;
+
+        /// <summary>
+        /// True once the app has heard as many notes as were played (its digests, runs of one
+        /// pitch, counted once each) and silence after them: the player has finished.
+        /// </summary>
+        public static bool HeardAll(ObservableCollectionFast<Digest> digests, int played)
+        {
+            List<Digest> heard;
+            lock (digests)
+                heard = digests.ToList();
+            var pitches = heard.Where(d => d.Note.NoteValue != null).Select(d => d.Note.NoteValue + "" + d.Note.Octave).ToList();
+            return pitches.Where((n, i) => i == 0 || pitches[i - 1] != n).Count() >= played && heard.Last().Note.NoteValue == null;
+        }
 
         /// <summary>Waits (at most the time given) until the condition, read on the main thread, holds.</summary>
         public static bool WaitFor(this StartedApp app, Func<bool> condition, double seconds)

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using ralnoVel.Core.Enums;
 using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Resources;
@@ -40,11 +41,14 @@ namespace ScaleTrainer.Tests.Jobs
                     Practice.Hears("test-me-" + take, vm.Notes, take == "wrong");
                     _app.Run(() => vm.RecordCommand.Execute(null));
                     Assert.Equal(CoreStrings.BtnAssess, vm.LeftButtonText);
-                    System.Threading.Thread.Sleep((int)(Practice.Seconds(vm.Notes.Count) * 1000));
+                    Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, vm.Notes.Count), Practice.Seconds(vm.Notes.Count) + 5));
                     _app.Run(() => vm.RecordCommand.Execute(null));
                     Assert.True(_app.WaitFor(() => vm.ResultsPopupVisible, 5), vm.ScaleName);
                     var marks = vm.Notes.Select(n => n.State).ToList();
                     var result = vm.TestRecord;
+                    // A person reads the results before going on; meanwhile the microphone's last
+                    // read (a tenth of a second) ends.
+                    Thread.Sleep(300);
                     _app.Tap(CoreStrings.BtnNext);
                     return (scale, marks, result);
                 }).ToList();
