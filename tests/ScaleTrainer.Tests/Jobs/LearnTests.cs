@@ -72,7 +72,7 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.True(_app.WaitFor(() => vm.PreviewBtnText == Strings.PreviewStart, 10));
             Assert.False(File.Exists(midi));
 
-            Practice.Hears("learn-d-major-arpeggio", vm.Notes);
+            Practice.Hears("learn-d-major-arpeggio", Practice.Spelled(vm.Notes));
             _app.Run(() => vm.RecordCommand.Execute(null));
             Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7) + 5), vm.NoteComment);
             Assert.False(vm.IsRecording);
@@ -82,7 +82,7 @@ namespace ScaleTrainer.Tests.Jobs
         public void RecordWithTheMicrophoneRefused_SaysWhyAndHearsNothing_ThenAsksAgainWithTheReason()
         {
             var vm = _app.OpenLearn("A natural minor, 1 oct.");
-            Practice.Hears("learn-refused", vm.Notes);
+            Practice.Hears("learn-refused", Practice.Spelled(vm.Notes));
             string seen;
             Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", "RECORD_AUDIO");
             try

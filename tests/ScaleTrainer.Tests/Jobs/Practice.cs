@@ -43,13 +43,13 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         /// <summary>
-        /// The microphone hears the notes one after another, NoteSeconds each, between short
-        /// silences, from when recording starts; with wrongSecond, the second note is a semitone
-        /// above the first, a note of no scale.
+        /// The microphone hears the notes (spelled as a score shows them) one after another,
+        /// NoteSeconds each, between short silences, from when recording starts; with
+        /// wrongSecond, the second note is a semitone above the first, a note of no scale.
         /// </summary>
-        public static void Hears(string name, IEnumerable<SimpleNote> notes, bool wrongSecond = false)
+        public static void Hears(string name, string notes, bool wrongSecond = false)
         {
-            var pitches = Spelled(notes).Split(' ').Select(n => (double)Midi(n)).ToList();
+            var pitches = notes.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(n => (double)Midi(n)).ToList();
             if (wrongSecond)
                 pitches[1] = pitches[0] + 1;
             Directory.CreateDirectory(Folder);
@@ -90,7 +90,7 @@ namespace ScaleTrainer.Tests.Jobs
             lock (digests)
                 heard = digests.ToList();
             var pitches = heard.Where(d => d.Note.NoteValue != null).Select(d => d.Note.NoteValue + "" + d.Note.Octave).ToList();
-            return pitches.Where((n, i) => i == 0 || pitches[i - 1] != n).Count() >= played && heard.Last().Note.NoteValue == null;
+            return pitches.Where((n, i) => i == 0 || pitches[i - 1] != n).Count() >= played && heard.LastOrDefault()?.Note.NoteValue == null;
         }
 
         /// <summary>Waits (at most the time given) until the condition, read on the main thread, holds.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using ralnoVel.Core.Enums;
@@ -33,12 +34,12 @@ namespace ScaleTrainer.Tests.Jobs
                 var db = DatabaseService.Instance();
                 _app.TapTile(Strings.HomeTestMe);
                 var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
-                Assert.Equal(5, db.GetSettings().NumTestScales);
-                Assert.Equal(string.Format(Strings.TestMeXofY, 1, 2), vm.ScaleXofY);
+                // As many scales as the settings ask for (5 at first), of the two the syllabus has.
+                Assert.Equal(string.Format(Strings.TestMeXofY, 1, Math.Min(db.GetSettings().NumTestScales, 2)), vm.ScaleXofY);
                 var played = new[] { "right", "wrong" }.Select(take =>
                 {
                     var scale = syllabus.Scales.Single(s => vm.ScaleName == s.DetailString());
-                    Practice.Hears("test-me-" + take, vm.Notes, take == "wrong");
+                    Practice.Hears("test-me-" + take, Practice.Spelled(vm.Notes), take == "wrong");
                     _app.Run(() => vm.RecordCommand.Execute(null));
                     Assert.Equal(CoreStrings.BtnAssess, vm.LeftButtonText);
                     Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, vm.Notes.Count), Practice.Seconds(vm.Notes.Count) + 5));
@@ -75,6 +76,27 @@ namespace ScaleTrainer.Tests.Jobs
             },
                 new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 },
                 new SyllabusScale { Tonic = NoteEnum.C, Type = ScaleType.MinorArpeggio, NumOctaves = OctaveType.Octave1 });
+        }
+
+        [Theory]
+        [InlineData("", null)]
+        [InlineData("E3 G#3 B3 E4 B3 G#3 E3", "E major arpeggio , 1 octave")]
+        public void TestMeHearingNoScaleOrAnother_SaysSo_OffersToTryAgain_AndStoresNothing(string played, string heard)
+        {
+            _app.WithSyllabus(syllabus =>
+            {
+                _app.TapTile(Strings.HomeTestMe);
+                var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
+                Practice.Hears("test-me-other", played);
+                _app.Run(() => vm.RecordCommand.Execute(null));
+                Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, played.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length), Practice.Seconds(7) + 5));
+                _app.Run(() => vm.RecordCommand.Execute(null));
+                var expected = heard == null ? Strings.ScaleUnheard : string.Format(Strings.ScaleUnexpected, syllabus.Scales[0].DetailString(), heard);
+                Assert.True(_app.WaitFor(() => vm.ScaleName == expected, 5), vm.ScaleName);
+                Assert.Equal((CoreStrings.BtnTryAgain, CoreStrings.BtnNext), (vm.LeftButtonText, vm.MidButtonText));
+                Assert.False(vm.ResultsPopupVisible);
+                Assert.Empty(DatabaseService.Instance().GetTestRecords());
+            }, new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 });
         }
     }
 }
