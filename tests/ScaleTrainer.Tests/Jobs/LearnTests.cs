@@ -1,12 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Support.Design.Widget;
 using ralnoVel.Core.Control;
 using ralnoVel.Core.Control.Music;
+using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Control.PopupMultiPicker;
 using ralnoVel.Core.Resources;
+using ralnoVel.Core.Services.AudioPitchDetection;
 using ScaleTrainer.Database;
 using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
@@ -32,80 +35,86 @@ namespace ScaleTrainer.Tests.Jobs
         [Fact]
         public void LearnDrawsTheScale_ShowsTabAndFingerboard_MovesTheFretRange_PlaysIt_AndHearsItPlayedInTune()
         {
-            var vm = _app.OpenLearn("D major arpeggio, 1 oct.");
-            Assert.Equal(DMajorArpeggio, Practice.Spelled(vm.Notes));
-            var score = _app.Shown<NewBarMusicView>().Single();
-            var png = Path.Combine(_app.HomeFolder, "learn-score.png");
-            _app.Run(() => { score.SaveBmpPath = png; score.SaveBmpOnNextDraw = true; });
-
-            var options = _app.Run(() => _app.Page.ToolbarItems.Single());
-            _app.Run(() => options.Command.Execute(null));
-            foreach (var box in _app.Shown<CheckBox>().Where(b => ((PickerOption)b.BindingContext).Name != Strings.BtnNotes))
-                _app.Run(() => box.IsChecked = true);
-            _app.Tap("OK");
-            Assert.Single(_app.Shown<NewTabChart>());
-            Assert.Single(_app.Shown<NewFingerboardChart>());
-
-            var fret = _app.Shown<TintedImage>();
-            _app.Run(() => fret[0].Command.Execute(null));
-            Assert.Equal(string.Format(Strings.TabMinFret, 1), vm.MinFretString);
-            var db = DatabaseService.Instance();
-            var user = db.GetCurrentUser();
-            var scale = db.GetCurrentSyllabus().Scales.First(s => s.ListSummary == "D major arpeggio, 1 oct.");
-            Assert.Equal(1, db.GetScaleUpdate(user.Id, scale.Id, user.Instrument).MinFret);
-            Assert.True(db.GetUserInstrumentPrefs(user.Id, user.Instrument, scale.Id).ShowTab);
-            _app.Run(() => fret[1].Command.Execute(null));
-            Assert.Equal(Strings.TabMinFretAll, vm.MinFretString);
-
-            using (var bitmap = SKBitmap.Decode(png))
+            _app.WithSyllabus(syllabus =>
             {
-                Assert.Equal(score.BmpWidth(), bitmap.Width);
-                var dark = bitmap.Pixels.Count(p => p.Red < 100 && p.Green < 100 && p.Blue < 100);
-                Assert.True(dark > bitmap.Width * bitmap.Height / 100, "the saved score is blank");
-            }
+                var vm = _app.OpenLearn("D major arpeggio, 1 oct.");
+                Assert.Equal(DMajorArpeggio, Practice.Spelled(vm.Notes));
+                var score = _app.Shown<NewBarMusicView>().Single();
+                var png = Path.Combine(_app.HomeFolder, "learn-score.png");
+                _app.Run(() => { score.SaveBmpPath = png; score.SaveBmpOnNextDraw = true; });
 
-            var seen = Practice.Seen(() => _app.Run(() => vm.PreviewCommand.Execute(null)));
-            Assert.Equal(Strings.PreviewStop, vm.PreviewBtnText);
-            var midi = Directory.GetFiles(Path.Combine(_app.HomeFolder, "Documents", "Temp"), "*.mid").Single();
-            Assert.Contains("[media] playing " + midi, seen);
-            Assert.Equal(DMajorArpeggio.Split(' ').Select(Practice.Midi), Practice.NotesOn(File.ReadAllBytes(midi)));
-            Assert.True(_app.WaitFor(() => vm.PreviewBtnText == Strings.PreviewStart, 10));
-            Assert.False(File.Exists(midi));
+                var options = _app.Run(() => _app.Page.ToolbarItems.Single());
+                _app.Run(() => options.Command.Execute(null));
+                foreach (var box in _app.Shown<CheckBox>().Where(b => ((PickerOption)b.BindingContext).Name != Strings.BtnNotes))
+                    _app.Run(() => box.IsChecked = true);
+                _app.Tap(CoreStrings.BtnOk);
+                Assert.Single(_app.Shown<NewTabChart>());
+                Assert.Single(_app.Shown<NewFingerboardChart>());
 
-            Practice.Hears("learn-d-major-arpeggio", Practice.Spelled(vm.Notes));
-            _app.Run(() => vm.RecordCommand.Execute(null));
-            Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7) + 5), vm.NoteComment);
-            Assert.False(vm.IsRecording);
+                var fret = _app.Shown<TintedImage>();
+                _app.Run(() => fret[0].Command.Execute(null));
+                Assert.Equal(string.Format(Strings.TabMinFret, 1), vm.MinFretString);
+                var db = DatabaseService.Instance();
+                var user = db.GetCurrentUser();
+                var scale = syllabus.Scales.Single();
+                Assert.Equal(1, db.GetScaleUpdate(user.Id, scale.Id, user.Instrument).MinFret);
+                Assert.True(db.GetUserInstrumentPrefs(user.Id, user.Instrument, scale.Id).ShowTab);
+                _app.Run(() => fret[1].Command.Execute(null));
+                Assert.Equal(Strings.TabMinFretAll, vm.MinFretString);
+
+                using (var bitmap = SKBitmap.Decode(png))
+                {
+                    Assert.Equal(score.BmpWidth(), bitmap.Width);
+                    var dark = bitmap.Pixels.Count(p => p.Red < 100 && p.Green < 100 && p.Blue < 100);
+                    Assert.True(dark > bitmap.Width * bitmap.Height / 100, "the saved score is blank");
+                }
+
+                var seen = Practice.Seen(() => _app.Run(() => vm.PreviewCommand.Execute(null)));
+                Assert.Equal(Strings.PreviewStop, vm.PreviewBtnText);
+                var midi = Regex.Match(seen, @"\[media\] playing (\S+\.mid) ").Groups[1].Value;
+                Assert.StartsWith(Path.Combine(_app.HomeFolder, "Documents"), midi);
+                Assert.Equal(DMajorArpeggio.Split(' ').Select(Practice.Midi), Practice.NotesOn(File.ReadAllBytes(midi)));
+                Assert.True(_app.WaitFor(() => vm.PreviewBtnText == Strings.PreviewStart, 10));
+                Assert.False(File.Exists(midi));
+
+                Practice.Hears("learn-d-major-arpeggio", Practice.Spelled(vm.Notes));
+                _app.Run(() => vm.RecordCommand.Execute(null));
+                Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7) + 5), vm.NoteComment);
+                Assert.False(vm.IsRecording);
+            }, new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 });
         }
 
         [Fact]
         public void RecordWithTheMicrophoneRefused_SaysWhyAndHearsNothing_ThenAsksAgainWithTheReason()
         {
-            var vm = _app.OpenLearn("A natural minor, 1 oct.");
-            Practice.Hears("learn-refused", Practice.Spelled(vm.Notes));
-            string seen;
-            Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", "RECORD_AUDIO");
-            try
+            _app.WithSyllabus(syllabus =>
             {
-                seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", null);
-            }
-            Assert.Contains("[snackbar] " + CoreStrings.RecordingPermissionFailure, seen);
-            Thread.Sleep(500);
-            Assert.False(vm.IsRecording);
-            Assert.Equal(Strings.RecordStart, vm.RecordText);
-            Assert.Empty(vm.Digests);
+                var vm = _app.OpenLearn("A natural minor, 1 oct.");
+                Practice.Hears("learn-refused", Practice.Spelled(vm.Notes));
+                string seen;
+                Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", "RECORD_AUDIO");
+                try
+                {
+                    seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", null);
+                }
+                Assert.Contains("[snackbar] " + CoreStrings.RecordingPermissionFailure, seen);
+                Thread.Sleep(500);
+                Assert.False(vm.IsRecording);
+                Assert.Equal(Strings.RecordStart, vm.RecordText);
+                Assert.Empty(vm.Digests);
 
-            seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
-            Assert.Contains("[snackbar] " + CoreStrings.RecordingPermissionRationale + " [OK]", seen);
-            Assert.False(vm.IsRecording);
-            _app.Run(() => Snackbar.Shown.PerformAction());
-            Assert.True(vm.IsRecording);
-            _app.Run(() => vm.RecordCommand.Execute(null));
-            Assert.False(vm.IsRecording);
+                seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
+                Assert.Contains("[snackbar] " + CoreStrings.RecordingPermissionRationale + " [OK]", seen);
+                Assert.False(vm.IsRecording);
+                _app.Run(() => Snackbar.Shown.PerformAction());
+                Assert.True(vm.IsRecording);
+                _app.Run(() => vm.RecordCommand.Execute(null));
+                Assert.False(vm.IsRecording);
+            }, new SyllabusScale { Tonic = NoteEnum.A, Type = ScaleType.MinorNaturalScale, NumOctaves = OctaveType.Octave1 });
         }
     }
 }

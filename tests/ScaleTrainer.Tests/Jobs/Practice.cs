@@ -44,8 +44,8 @@ namespace ScaleTrainer.Tests.Jobs
 
         /// <summary>
         /// The microphone hears the notes (spelled as a score shows them) one after another,
-        /// NoteSeconds each, between short silences, from when recording starts; with
-        /// wrongSecond, the second note is a semitone above the first, a note of no scale.
+        /// NoteSeconds each, with a short silence before and after, from when recording starts;
+        /// with wrongSecond, the second note is a semitone above the first, a note of no scale.
         /// </summary>
         public static void Hears(string name, string notes, bool wrongSecond = false)
         {
