@@ -72,6 +72,9 @@ namespace ScaleTrainer.Messages
             MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, UIEvents.ShowSettingsPage,
                 async a => { await OnShowSettingsPage(); });
 
+            MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, UIEvents.ShowTrainingPlan,
+                async a => { await OnShowTrainingPlan(); });
+
             // A syllabus sends its id, so the scale list opens filtered to that syllabus.
             MessagingCenter.Subscribe<ViewModel.SyllabusViewModel, int>(this, UIEvents.ShowScalePage,
                 async (a, id) => { await OnShowScalePage(id); });
@@ -171,6 +174,11 @@ namespace ScaleTrainer.Messages
         private async Task OnShowSessionPage(ViewModel.TrainingPlanViewModel trainingPlanViewModel)
         {
             await _gateway.Resolve<NavigationService>().PushAsync(new View.DatePickerPage(null));
+        }
+
+        private async Task OnShowTrainingPlan()
+        {
+            await _gateway.Resolve<NavigationService>().PushAsync(new View.TrainingPlanPage());
         }
 
         private async Task OnShowHistory()

@@ -149,7 +149,7 @@ namespace ScaleTrainer.ViewModel
                 }
 
 
-                // Fixed order: about, settings, then the purchase entries last.
+                // Fixed order: about, settings, training plan, then the purchase entries last.
                 SideItems.Add(_about);
                 var ss = new MasterPageItem()
                 {
@@ -158,6 +158,12 @@ namespace ScaleTrainer.ViewModel
                     OnSelectionAction = () => MessagingCenter.Instance.Send(Application.Current, "ShowSettingsPage"),
                 };
                 SideItems.Add(ss);
+                SideItems.Add(new MasterPageItem()
+                {
+                    IconSource = "history",
+                    Title = Strings.TrainingPlanTitle,
+                    OnSelectionAction = () => MessagingCenter.Send(Application.Current, "ShowTrainingPlan"),
+                });
                 // Purchase entries are shown only when ads apply and the ad-removal product is not
                 // recorded as purchased.
                 if (includeAds && !db.GetPurchasedState(inappAdSku))

@@ -69,6 +69,7 @@ namespace ScaleTrainer.ViewModel
 					{
 						// Reminders for this plan are removed before the plan itself, so no
 						// pending notification is left pointing at a deleted plan id.
+						Services.NotificationHelper.CancelNotification(r.Id);
 						List<PendingNotification> prList = DB.GetPendingNotificationsForUser(DB.GetCurrentUserId())
 						                                     .Where(n => n.PlanId == r.Id)
 						                                     .ToList();

@@ -26,7 +26,7 @@ namespace ScaleTrainer.Tests.Jobs
         {
             var intro = Assert.IsType<IntroPage>(_app.FirstPage);
             Assert.Equal(4, ((IntroViewModel)intro.BindingContext).Pages.Count);
-            _app.FinishIntro();
+            _app.Home();
 
             var home = Assert.IsType<HomePage>(_app.Page);
             Assert.IsType<RootPage>(_app.Run(() => Application.Current.MainPage));

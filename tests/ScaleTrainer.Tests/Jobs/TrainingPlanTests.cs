@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using Android.OS;
+using ralnoVel.Core.Model;
+using ralnoVel.Core.Resources;
+using ScaleTrainer.Database;
+using ScaleTrainer.Database.Extensions;
+using ScaleTrainer.Enums;
+using ScaleTrainer.Extensions;
+using ScaleTrainer.Resources;
+using ScaleTrainer.Services;
+using ScaleTrainer.View;
+using ScaleTrainer.ViewModel;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ScaleTrainer.Tests.Jobs
+{
+    [Collection("App")]
+    public class TrainingPlanTests
+    {
+        readonly StartedApp _app;
+
+        public TrainingPlanTests(StartedApp app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void APlanAddedEditedAndDeletedThroughTheDatePicker_RemindsAtItsTimeUntilDeleted()
+        {
+            _app.Home();
+            var root = _app.Run(() => (RootPage)Application.Current.MainPage);
+            _app.Run(() => root.IsPresented = true);
+            var menu = _app.Shown<ListView>().Single();
+            _app.Run(() => menu.SelectedItem = menu.ItemsSource.Cast<MasterPageItem>().Single(i => i.Title == Strings.TrainingPlanTitle));
+            Assert.IsType<TrainingPlanPage>(_app.Page);
+
+            // A session two days ahead, so it is the next one whatever the time now.
+            var day = DateTime.UtcNow.Date.AddDays(2);
+            _app.Tap(CoreStrings.BtnAdd);
+            Assert.IsType<DatePickerPage>(_app.Page);
+            var save = _app.Shown<Button>().Single(b => b.Text == CoreStrings.BtnAdd);
+            Assert.False(save.IsEnabled);
+            var dayIndex = ((int)day.DayOfWeek + 6) % 7;
+            _app.Run(() => _app.Shown<Switch>()[dayIndex].IsToggled = true);
+            _app.Run(() => _app.Shown<TimePicker>().Single().Time = new TimeSpan(10, 0, 0));
+            Assert.True(save.IsEnabled);
+            _app.Tap(CoreStrings.BtnAdd);
+
+            var plan = Assert.Single(DatabaseService.Instance().GetTestingPlanRecords());
+            Assert.True(plan.IsDaySet(day.DayOfWeek));
+            Assert.Equal((10, 0), (plan.Hour, plan.Min));
+            var list = _app.Shown<ListView>().Single();
+            Assert.Equal(plan.Summary, _app.Run(() => list.ItemsSource.Cast<TrainingPlanRecord>().Single().Summary));
+
+            // Edited to 11:00: the reminder moves with it.
+            _app.Run(() => list.SelectedItem = list.ItemsSource.Cast<TrainingPlanRecord>().Single());
+            Assert.IsType<DatePickerPage>(_app.Page);
+            _app.Run(() => _app.Shown<TimePicker>().Single().Time = new TimeSpan(11, 0, 0));
+            _app.Tap(CoreStrings.BtnEdit);
+            Assert.Equal(11, DatabaseService.Instance().GetTestingPlanRecords().Single().Hour);
+
+            var user = DatabaseService.Instance().GetCurrentUser();
+            var reminder = "[notification] " + string.Format(Strings.NotificationTitle, user.Username, ((InstrumentEnum)user.Instrument).ToShortName()) + ": " + Strings.NotificationBody;
+            try
+            {
+                Assert.Empty(PrintedAt(day.AddHours(10).AddSeconds(30)));
+                Assert.Equal(new[] { reminder }, (string[])PrintedAt(day.AddHours(11).AddSeconds(30)));
+                SetClock(DateTime.UtcNow);
+
+                // Saved again it is queued again; deleted after the confirm popup, it is cancelled.
+                list = _app.Shown<ListView>().Single();
+                _app.Run(() => list.SelectedItem = list.ItemsSource.Cast<TrainingPlanRecord>().Single());
+                _app.Tap(CoreStrings.BtnEdit);
+                list = _app.Shown<ListView>().Single();
+                _app.Run(() =>
+                {
+                    var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0];
+                    ((IMenuItemController)cell.ContextActions.Single()).Activate();
+                });
+                Assert.NotNull(DatabaseService.Instance().GetTestingPlanRecords().SingleOrDefault());
+                _app.Tap(CoreStrings.BtnYes);
+                Assert.Empty(DatabaseService.Instance().GetTestingPlanRecords());
+                Assert.Empty(_app.Run(() => list.ItemsSource.Cast<TrainingPlanRecord>().ToList()));
+                Assert.Empty(PrintedAt(day.AddHours(11).AddSeconds(30)));
+            }
+            finally
+            {
+                SetClock(DateTime.UtcNow);
+            }
+        }
+
+        /// <summary>The notifications shown when the device's clock is moved to the time.</summary>
+        string[] PrintedAt(DateTime utc)
+        {
+            using var printed = new Printed();
+            SetClock(utc);
+            _app.Run(() => { });
+            return printed.Starting("[notification]");
+        }
+
+        static void SetClock(DateTime utc) => SystemClock.SetCurrentTimeMillis(new DateTimeOffset(utc, TimeSpan.Zero).ToUnixTimeMilliseconds());
+    }
+}
