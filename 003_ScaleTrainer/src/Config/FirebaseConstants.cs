@@ -10,6 +10,7 @@ namespace ScaleTrainer.Config
         public static string HomePage = "Home Page";
         public static string InstrumentPage = "Instrument Page";
         public static string LearnPage = "Learn Page";
+        public static string QuickStartPage = "Quick Start Page";
         public static string ScaleKeyPage = "Scale Key Page";
         public static string ScaleListPage = "Scale List Page";
         public static string ScaleTypePage = "Scale Type Page";

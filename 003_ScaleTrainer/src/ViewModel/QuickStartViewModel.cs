@@ -24,7 +24,7 @@ namespace ScaleTrainer.ViewModel
     {
         public override string PageName()
         {
-            return FirebaseConstants.HistoryPage;
+            return FirebaseConstants.QuickStartPage;
         }
         public string BannerUnitId => ShowAds ? Device.OnPlatform(AdConfig.HistoryBannerIdIOS, AdConfig.HistoryBannerIdDroid, null) : "";
         private string _topMessage;

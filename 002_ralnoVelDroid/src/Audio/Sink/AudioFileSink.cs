@@ -50,7 +50,7 @@ namespace ralnoVel.Droid.Audio.Sink
 
         /// <summary>
         /// Seeks to the end to measure the total length, then rewrites the first 44 bytes. The
-        /// stored data length equals the file length, including the header.
+        /// stored data length is the file length without the header.
         /// </summary>
         public void WriteWavHeader()
         {
@@ -61,10 +61,10 @@ namespace ralnoVel.Droid.Audio.Sink
                 if (_fs != null)
                 {
                     _fs?.Seek(0, SeekOrigin.End);
-                    DataBytesLen = (int)_fs?.Position;
-                    // The RIFF chunk size is the file length minus 4. For a 1044-byte file, the
-                    // value is 1084.
-                    var len1 = BitConverter.GetBytes((int)(_fs.Position + 44 - 4));
+                    DataBytesLen = (int)_fs?.Position - WAV_HEADER_SIZE;
+                    // The RIFF chunk size is the file length minus 8. For a 1044-byte file, the
+                    // value is 1036.
+                    var len1 = BitConverter.GetBytes((int)(_fs.Position - 8));
                     var len2 = BitConverter.GetBytes(16);
                     var format = BitConverter.GetBytes((short)1);
                     var numChannels = BitConverter.GetBytes((short)Channels);
