@@ -1,5 +1,6 @@
 // Stand-in for SkiaSharp.Views.Forms' SKGLView: there is no GL surface here, so InvalidateSurface
-// paints into an offscreen raster SKSurface of the view's size and raises PaintSurface with it.
+// paints into an offscreen raster SKSurface of the view's size in pixels, as a GL surface on the
+// screen would be, and raises PaintSurface with it.
 using System;
 using Xamarin.Forms;
 
@@ -18,7 +19,8 @@ namespace SkiaSharp.Views.Forms
             {
                 return;
             }
-            var info = new SKImageInfo((int)Math.Ceiling(Width), (int)Math.Ceiling(Height));
+            var density = Device.Info.ScalingFactor;
+            var info = new SKImageInfo((int)Math.Ceiling(Width * density), (int)Math.Ceiling(Height * density));
             using (var surface = SKSurface.Create(info))
             {
                 PaintSurface?.Invoke(this, new SKPaintGLSurfaceEventArgs(surface));

@@ -54,6 +54,7 @@ namespace ralnoVel.Core.Control
             if (e.Status == GestureStatus.Started)
             {
                 startScale = CustomScale;
+                currentScale = startScale;
                 // Anchoring at the top-left corner makes the zoom grow from that corner.
                 Content.AnchorX = 0;
                 Content.AnchorY = 0;

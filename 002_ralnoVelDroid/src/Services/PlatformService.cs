@@ -44,6 +44,7 @@ namespace ralnoVel.Droid.Services
 				&& (int)ContextCompat.CheckSelfPermission(BaseHockeyFormsActivity.ActivityContext, Android.Manifest.Permission.ReadExternalStorage) == 0)
 			{
 				a?.Invoke();
+				return;
 			}
 			BaseHockeyFormsActivity.PermissionObject permissionObject = new BaseHockeyFormsActivity.PermissionObject();
 			permissionObject.OnAllowed = async () =>

@@ -182,7 +182,7 @@ namespace ralnoVel.Core.Control.Music.View
             for (int i = 0; i < 5; i++)
             {
                 y += INTER_LINE_DISTANCE;
-                DrawLine(canvas, float.MinValue, (float)y, float.MaxValue, (float)y);
+                DrawLine(canvas, xOffset, (float)y, (float)(xOffset + w), (float)y);
 
             }
 

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ralnoVel.Core.Control;
+using ralnoVel.Core.Control.Music;
+using ralnoVel.Core.Control.Music.View;
+using ralnoVel.Core.Control.XLabs;
+using ralnoVel.Core.Enums.Music;
+using ralnoVel.Core.Extensions.Music;
+using ralnoVel.Core.Interfaces;
+using ralnoVel.Core.Model.Music;
+using ralnoVel.Core.Resources;
+using ralnoVel.Core.Services;
+using ralnoVel.Core.Services.AudioPitchDetection;
+using ralnoVel.Core.Views;
+using ScaleTrainer.Resources;
+using ScaleTrainer.View;
+using ScaleTrainer.ViewModel;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ScaleTrainer.Tests.Jobs
+{
+    /// <summary>
+    /// The library's test views and controls that no page of the app shows are built here as
+    /// their code expects, on the main thread of the started program, and shown on a page of
+    /// their own.
+    /// </summary>
+    [Collection("App")]
+    public class LibraryViewTests
+    {
+        const string AbrsmFolder = "/mnt/sdcard/android/data/scaletrainer_tests/";
+        readonly StartedApp _app;
+
+        public LibraryViewTests(StartedApp app)
+        {
+            _app = app;
+        }
+
+        void Show(Page page) => _app.Run(() => DependencyService.Get<IIoCGateway>().Resolve<NavigationService>().PushAsync(page));
+
+        static int DarkPixels(SKBitmap b)
+        {
+            var n = 0;
+            foreach (var c in b.Pixels)
+                if (c.Alpha > 128 && c.Red + c.Green + c.Blue < 200)
+                    n++;
+            return n;
+        }
+
+        static SKBitmap Drawn(NewBarMusicView view)
+        {
+            var stream = new MemoryStream();
+            ((Android.Graphics.Bitmap)view.GraphicsDelegate.GetBitmap()).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
+            return SKBitmap.Decode(stream.ToArray());
+        }
+
+        [Fact]
+        public void TheScaleTestViewsDrawEveryScale_TheAbrsmOneSavesEachAsAnImageFile()
+        {
+            _app.Home();
+            Show(new ScaleRendererTestView());
+            var keys = _app.Shown<NewBarMusicView>();
+            Assert.Equal(2 * Enum.GetValues(typeof(NoteEnum)).Length, keys.Count);
+            Assert.Contains("A# Major -> Bb Major", _app.Shown<Label>().Select(l => l.Text));
+            Assert.All(keys, k => Assert.True(DarkPixels(_app.Run(() => Drawn(k))) > 1000, k.Key.ToString()));
+
+            try
+            {
+                Show(new AbrsmScaleTestView());
+                var scales = _app.Shown<NewBarMusicView>();
+                // Guitar grades 2 to 5 and violin grades 3 and 4, one row each.
+                Assert.Equal(9 + 9 + 10 + 10 + 15 + 18, scales.Count);
+                var files = Directory.GetFiles(AbrsmFolder);
+                Assert.Equal(scales.Select(s => s.SaveBmpPath).OrderBy(p => p), files.OrderBy(p => p));
+                Assert.Contains(AbrsmFolder + "Grade 2__Guitar_1__D Major_D major .jpg", files);
+                Assert.All(scales, s =>
+                {
+                    var image = SKBitmap.Decode(s.SaveBmpPath);
+                    Assert.Equal((s.BmpWidth(), s.BmpHeight()), (image.Width, image.Height));
+                    Assert.True(DarkPixels(image) > 1000, s.SaveBmpPath);
+                });
+            }
+            finally
+            {
+                if (Directory.Exists(AbrsmFolder))
+                    Directory.Delete(AbrsmFolder, true);
+            }
+        }
+
+        [Fact]
+        public void FilePermissionsRunTheActionOnce_AskedOrAlreadyHeld()
+        {
+            _app.Home();
+            var runs = 0;
+            var platform = DependencyService.Get<IPlatformService>();
+            _app.Run(() => platform.RunWhenHaveFilePermissions(() => runs++));
+            Assert.Equal(1, runs);
+            _app.Run(() => platform.RunWhenHaveFilePermissions(() => runs++));
+            Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void TheBarViewsAndChartsPaint_APanDragsAChart_APinchZoomsWhatIsBoundToIt_TheBottomBarsButtonsAreSent()
+        {
+            _app.Home();
+            var guitar = new List<SimpleNote> { new SimpleNote(NoteEnum.E, 2), new SimpleNote(NoteEnum.A, 2), new SimpleNote(NoteEnum.D, 3), new SimpleNote(NoteEnum.G, 3), new SimpleNote(NoteEnum.B, 3), new SimpleNote(NoteEnum.E, 4) };
+            var notes = Enumerable.Range(0, 30).Select(i => new SimpleNote(NoteEnum.G, 2).Inc(i)).Select(n => new ColoredNote(new MusicNote(n.NoteValue, n.Octave), Color.Black)).ToList();
+            var painted = new Dictionary<Xamarin.Forms.View, SKBitmap>();
+            SkiaBarView skiaBar = null, zoomed = null;
+            TabChart tab = null;
+            FingerboardChart fingerboard = null;
+            BarView bar = null;
+            PanContainer pan = null;
+            PinchZoomContainer pinch = null;
+            BottomBar bottom = null;
+            _app.Run(() =>
+            {
+                skiaBar = new SkiaBarView { BackgroundColor = Color.White, Key = new MusicKey(KeyType.Major, NoteEnum.G) };
+                tab = new TabChart { BackgroundColor = Color.White, MaxTabFret = 12, StringNotes = guitar, BindingContext = notes };
+                fingerboard = new FingerboardChart { BackgroundColor = Color.White, MaxTabFret = 12, StringNotes = guitar, BindingContext = notes };
+                pan = new PanContainer { Content = tab };
+                zoomed = new SkiaBarView { BackgroundColor = Color.White };
+                pinch = new PinchZoomContainer { Content = zoomed };
+                zoomed.SetBinding(BaseSkiaView.ViewScalingProperty, new Binding(nameof(PinchZoomContainer.CustomScale), source: pinch));
+                bar = new BarView { GraphicsDelegate = DependencyService.Get<IPlatformService>().NativeGraphics() };
+                bar.GraphicsDelegate.BackgroundColor = Color.White;
+                bar.GraphicsDelegate.SetSize(360, (int)bar.NativeHeight);
+                bottom = new BottomBar();
+                foreach (var view in new Xamarin.Forms.View[] { skiaBar, tab, fingerboard })
+                    ((SKGLView)((ContentView)view).Content).PaintSurface += (s, e) => painted[view] = SKBitmap.FromImage(e.Surface.Snapshot());
+                Show(new ContentPage { Content = new ScrollView { Content = new StackLayout { Children = { skiaBar, pan, fingerboard, bar, pinch, bottom } } } });
+            });
+
+            foreach (var view in new Xamarin.Forms.View[] { skiaBar, tab, fingerboard })
+                Assert.True(DarkPixels(painted[view]) > 5000, view.GetType().Name);
+            var barImage = new MemoryStream();
+            _app.Run(() => ((Android.Graphics.Bitmap)bar.GraphicsDelegate.GetBitmap()).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, barImage));
+            Assert.True(DarkPixels(SKBitmap.Decode(barImage.ToArray())) > 5000);
+
+            // A drag moves the chart's content, no further than its end, and the next drag goes on
+            // from where the last one stopped.
+            var dragged = painted[tab];
+            var end = _app.Run(() => tab.Width - tab.InfWidth);
+            Assert.True(end < 0);
+            var panning = (IPanGestureController)pan.GestureRecognizers.Single();
+            _app.Run(() => { panning.SendPanStarted(pan, 1); panning.SendPan(pan, -100, 0, 1); });
+            Assert.Equal(-100, tab.InfTranslationX);
+            Assert.NotEqual(dragged.Pixels, painted[tab].Pixels);
+            _app.Run(() => { panning.SendPan(pan, -10000, 0, 1); panning.SendPanCompleted(pan, 1); });
+            Assert.Equal(end, tab.InfTranslationX);
+            _app.Run(() => { panning.SendPanStarted(pan, 2); panning.SendPan(pan, 50, 0, 2); panning.SendPanCompleted(pan, 2); });
+            Assert.Equal(end + 50, tab.InfTranslationX);
+
+            // A pinch grows the zoom from where it stands; what is bound to it grows with it.
+            var height = _app.Run(() => zoomed.Height);
+            var pinching = (IPinchGestureController)pinch.GestureRecognizers.Single();
+            _app.Run(() => { pinching.SendPinchStarted(pinch, Point.Zero); pinching.SendPinch(pinch, 1.5, Point.Zero); });
+            Assert.True(pinch.IsScaling);
+            Assert.Equal(1.5, pinch.CustomScale, 3);
+            Assert.Equal(height * 1.5, _app.Run(() => zoomed.HeightRequest), 3);
+            _app.Run(() => { pinching.SendPinch(pinch, 1.2, Point.Zero); pinching.SendPinchEnded(pinch); });
+            Assert.False(pinch.IsScaling);
+            Assert.Equal(1.7, pinch.CustomScale, 3);
+
+            var sent = new List<string>();
+            foreach (var name in new[] { "Btn1", "Btn2", "Btn3", "Btn4" })
+                MessagingCenter.Subscribe<BottomBar>(this, name, b => sent.Add(name + (b == bottom ? "" : " from another bar")));
+            try
+            {
+                var buttons = _app.Run(() => StartedApp.Descendants(bottom).OfType<Button>().ToList());
+                _app.Run(() => { buttons[2].Command.Execute(null); buttons[0].Command.Execute(null); });
+                Assert.Equal(new[] { "Btn3", "Btn1" }, sent);
+            }
+            finally
+            {
+                foreach (var name in new[] { "Btn1", "Btn2", "Btn3", "Btn4" })
+                    MessagingCenter.Unsubscribe<BottomBar>(this, name);
+            }
+        }
+
+        [Fact]
+        public void ThePopupPickerShowsItsChoices_ATapChoosesOne_CancelClosesIt()
+        {
+            var home = (HomeViewModel)_app.Home().BindingContext;
+            _app.Run(() => home.SettingsCommand.Execute(null));
+            var vm = (QuickStartViewModel)_app.Page.BindingContext;
+            var noteButton = _app.Shown<Button>().Single(b => b.Text == vm.NoteString);
+            _app.Run(() => noteButton.Command.Execute(null));
+
+            var picker = _app.Shown<PopupPicker>().Single();
+            Assert.Contains(Strings.QuickStartNoteTitle, _app.Shown<Label>().Select(l => l.Text));
+            var choices = _app.Run(() => StartedApp.Descendants(picker).OfType<RadioButton>().ToList());
+            Assert.Equal(12, choices.Count);
+            Assert.Equal(new[] { vm.NoteString }, choices.Where(c => c.IsChecked).Select(c => (string)c.Content));
+            var d = choices.Single(c => (string)c.Content == "D");
+            _app.Run(() => d.IsChecked = true);
+            Assert.Equal(NoteEnum.D, vm.Note);
+            Assert.False(_app.Run(() => picker.IsVisible));
+            Assert.Equal("D", noteButton.Text);
+
+            _app.Run(() => noteButton.Command.Execute(null));
+            Assert.True(_app.Run(() => picker.IsVisible));
+            Assert.Equal(new[] { "D" }, _app.Run(() => StartedApp.Descendants(picker).OfType<RadioButton>().Where(c => c.IsChecked).Select(c => (string)c.Content).ToList()));
+            _app.Tap(CoreStrings.BtnCancel);
+            Assert.False(_app.Run(() => picker.IsVisible));
+            Assert.Equal(NoteEnum.D, vm.Note);
+        }
+    }
+}
