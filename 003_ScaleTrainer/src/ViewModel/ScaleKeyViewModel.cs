@@ -114,6 +114,7 @@ namespace ScaleTrainer.ViewModel
             var keyItem = KeyList[index];
             NoteEnum = keyItem.Note;
 
+            NewScale = new SyllabusScale();
             NewScale.Tonic = keyItem.Note;
             NewScale.Type = ScaleType;
             // No item is preselected, and cancelling does nothing.
@@ -122,10 +123,6 @@ namespace ScaleTrainer.ViewModel
 
         private List<string> list = new List<string>();
 
-        /// <summary>
-        /// NewScale is the same instance on every add, so each add sends the same object with its
-        /// fields changed.
-        /// </summary>
         private void OnOctaveLength(int obj)
         {
             OctaveType = (OctaveType)obj;
