@@ -25,20 +25,11 @@ namespace ScaleTrainer.Tests.Jobs
             _app = app;
         }
 
-        /// <summary>The phone's region is set to the country for the action (the consent rules follow it), then back.</summary>
-        void InRegion(string culture, Action action)
+        /// <summary>Sets the phone's region (the consent rules follow it); null sets it back.</summary>
+        static void Region(string culture)
         {
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture);
+            CultureInfo.DefaultThreadCurrentCulture = culture == null ? null : new CultureInfo(culture);
             CultureInfo.CurrentCulture.ClearCachedData();
-            try
-            {
-                action();
-            }
-            finally
-            {
-                CultureInfo.DefaultThreadCurrentCulture = null;
-                CultureInfo.CurrentCulture.ClearCachedData();
-            }
         }
 
         bool PrivacyPopupShown => _app.Shown<PrivacyPopup>().Any();
@@ -48,48 +39,48 @@ namespace ScaleTrainer.Tests.Jobs
         {
             var db = DatabaseService.Instance();
             var before = db.GetAdStyle();
-            InRegion("de-DE", () =>
+            Region("de-DE");
+            try
             {
-                try
+                _app.Home();
+                _app.Menu(CoreStrings.BtnAbout);
+                var about = (AboutViewModel)Assert.IsType<AboutPage>(_app.Page).BindingContext;
+                var labels = _app.Shown<Label>().Select(l => l.Text).Take(3);
+                Assert.Equal(new[] { Strings.AppName, Strings.AboutMessage, Strings.AboutCopyright }, labels);
+
+                var printed = _app.Printed(() => _app.Tap(CoreStrings.BtnContactUs));
+                Assert.Contains("[intent] android.intent.action.VIEW " + DependencyService.Get<IAboutSettings>().TwitterLink(), printed);
+
+                // Asked again, the person agrees, then chooses to buy ad removal instead (it ends unpaid):
+                // each choice is stored, and with it ads may show again.
+                foreach (var (answer, stored) in new[] { (CoreStrings.BtnConsent, AdStyle.Personalised), (CoreStrings.BtnRemoveAllAds, AdStyle.Premium) })
                 {
-                    _app.Home();
+                    _app.Tap(CoreStrings.BtnChangeConsent);
+                    Assert.Equal(AdStyle.Unknown, db.GetAdStyle());
+                    Assert.True(PrivacyPopupShown);
+                    Assert.False(about.ShowAds);
+                    var home = (HomeViewModel)_app.Home().BindingContext;
+                    Assert.True(PrivacyPopupShown);
+                    Assert.False(home.ShowAds);
+                    Assert.False(_app.Shown<AdControlView>().Any());
+
+                    _app.Tap(answer);
+                    Assert.Equal(stored, db.GetAdStyle());
+                    Assert.False(PrivacyPopupShown);
+                    Assert.True(home.ShowAds);
+                    Assert.True(_app.Shown<AdControlView>().Any());
                     _app.Menu(CoreStrings.BtnAbout);
-                    var about = (AboutViewModel)Assert.IsType<AboutPage>(_app.Page).BindingContext;
-                    var labels = _app.Shown<Label>().Select(l => l.Text).Take(3);
-                    Assert.Equal(new[] { Strings.AppName, Strings.AboutMessage, Strings.AboutCopyright }, labels);
-
-                    var printed = _app.Printed(() => _app.Tap(CoreStrings.BtnContactUs));
-                    Assert.Contains("[intent] android.intent.action.VIEW " + DependencyService.Get<IAboutSettings>().TwitterLink(), printed);
-
-                    // Asked again, the person agrees: personalised ads are stored and ads show.
-                    foreach (var (answer, stored) in new[] { (CoreStrings.BtnConsent, AdStyle.Personalised), (CoreStrings.BtnRemoveAllAds, AdStyle.Premium) })
-                    {
-                        _app.Tap(CoreStrings.BtnChangeConsent);
-                        Assert.Equal(AdStyle.Unknown, db.GetAdStyle());
-                        Assert.True(PrivacyPopupShown);
-                        Assert.False(about.ShowAds);
-                        var home = (HomeViewModel)_app.Home().BindingContext;
-                        Assert.True(PrivacyPopupShown);
-                        Assert.False(home.ShowAds);
-                        Assert.False(_app.Shown<AdControlView>().Any());
-
-                        _app.Tap(answer);
-                        Assert.Equal(stored, db.GetAdStyle());
-                        Assert.False(PrivacyPopupShown);
-                        Assert.True(home.ShowAds);
-                        Assert.True(_app.Shown<AdControlView>().Any());
-                        _app.Menu(CoreStrings.BtnAbout);
-                        about = (AboutViewModel)_app.Page.BindingContext;
-                    }
-                    // Buying ad removal ended unpaid: nothing is owned.
-                    Assert.False(db.GetPurchasedState(DependencyService.Get<IFeatures>().InAppAdsSku));
+                    about = (AboutViewModel)_app.Page.BindingContext;
                 }
-                finally
-                {
-                    db.SetAdStyle(before);
-                    _app.Home();
-                }
-            });
+                // Buying ad removal ended unpaid: nothing is owned.
+                Assert.False(db.GetPurchasedState(DependencyService.Get<IFeatures>().InAppAdsSku));
+            }
+            finally
+            {
+                db.SetAdStyle(before);
+                Region(null);
+                _app.HomeAgain();
+            }
         }
     }
 }

@@ -59,22 +59,32 @@ namespace ScaleTrainer.Tests.Jobs
             app.Run(() => choice.IsChecked = true);
         }
 
-        /// <summary>Opens the side menu and shows its items.</summary>
+        static ListView OpenMenu(StartedApp app)
+        {
+            var root = (MasterDetailPage)Application.Current.MainPage;
+            root.IsPresented = true;
+            return StartedApp.Descendants(root.Master).OfType<ListView>().Single();
+        }
+
+        /// <summary>Opens the side menu, reads its items and closes it.</summary>
         public static ralnoVel.Core.Model.MasterPageItem[] MenuItems(this StartedApp app)
         {
             return app.Run(() =>
             {
-                var root = (MasterDetailPage)Application.Current.MainPage;
-                root.IsPresented = true;
-                return StartedApp.Descendants(root.Master).OfType<ListView>().Single().ItemsSource.Cast<ralnoVel.Core.Model.MasterPageItem>().ToArray();
+                var items = OpenMenu(app).ItemsSource.Cast<ralnoVel.Core.Model.MasterPageItem>().ToArray();
+                ((MasterDetailPage)Application.Current.MainPage).IsPresented = false;
+                return items;
             });
         }
 
         /// <summary>Opens the side menu and chooses the item with the title.</summary>
         public static void Menu(this StartedApp app, string title)
         {
-            var item = app.MenuItems().Single(m => m.Title == title);
-            app.Run(() => StartedApp.Descendants(((MasterDetailPage)Application.Current.MainPage).Master).OfType<ListView>().Single().SelectedItem = item);
+            app.Run(() =>
+            {
+                var list = OpenMenu(app);
+                list.SelectedItem = list.ItemsSource.Cast<ralnoVel.Core.Model.MasterPageItem>().Single(m => m.Title == title);
+            });
         }
 
         /// <summary>What the program prints (what a person would see or Android is handed) while the action runs.</summary>
