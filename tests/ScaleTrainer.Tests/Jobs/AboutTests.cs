@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using ralnoVel.Core.Control;
 using ralnoVel.Core.Interfaces;
@@ -25,13 +24,6 @@ namespace ScaleTrainer.Tests.Jobs
             _app = app;
         }
 
-        /// <summary>Sets the phone's region (the consent rules follow it); null sets it back.</summary>
-        static void Region(string culture)
-        {
-            CultureInfo.DefaultThreadCurrentCulture = culture == null ? null : new CultureInfo(culture);
-            CultureInfo.CurrentCulture.ClearCachedData();
-        }
-
         bool PrivacyPopupShown => _app.Shown<PrivacyPopup>().Any();
 
         [Fact]
@@ -39,7 +31,7 @@ namespace ScaleTrainer.Tests.Jobs
         {
             var db = DatabaseService.Instance();
             var before = db.GetAdStyle();
-            Region("de-DE");
+            _app.Region("de-DE");
             try
             {
                 _app.Home();
@@ -78,7 +70,7 @@ namespace ScaleTrainer.Tests.Jobs
             finally
             {
                 db.SetAdStyle(before);
-                Region(null);
+                _app.Region(null);
                 _app.HomeAgain();
             }
         }

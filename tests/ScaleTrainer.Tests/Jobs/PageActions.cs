@@ -111,5 +111,12 @@ namespace ScaleTrainer.Tests.Jobs
             app.Menu(ralnoVel.Core.Resources.CoreStrings.BtnSettings);
             app.Home();
         }
+
+        /// <summary>Sets the phone's region, e.g. "de-DE" (the ad-consent rules follow it); null sets it back.</summary>
+        public static void Region(this StartedApp app, string culture)
+        {
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture == null ? null : new System.Globalization.CultureInfo(culture);
+            System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
+        }
     }
 }
