@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace ScaleTrainer.Tests.Jobs
 {
-    /// <summary>What a person does on the lists and toolbars of the current page.</summary>
+    /// <summary>What a person does on the current page (toolbar, list rows, picker) and in the side menu; what the program prints meanwhile.</summary>
     static class PageActions
     {
         /// <summary>Taps the toolbar item (by text or icon name).</summary>

@@ -33,7 +33,11 @@ namespace ScaleTrainer.Tests.Jobs
             {
                 _app.Select<ScaleKeyViewModel.KeyItem>(k => k.Note == tonic);
                 Assert.Equal(CoreStrings.OctavePrompt, vm.PopupPickerTitle);
-                _app.Choose(octaves);
+                if (octaves == null)
+                    _app.Tap(CoreStrings.BtnCancel);
+                else
+                    Assert.Contains("[toast] " + string.Format(Strings.ScaleAdded, new SyllabusScale { Tonic = tonic, Type = type }.Summary),
+                        _app.Printed(() => _app.Choose(octaves)));
                 Assert.False(vm.IsPopupPickerVisible);
             }
             _app.Run(() => _app.Page.Navigation.PopAsync(false));
@@ -41,7 +45,7 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         [Fact]
-        public void AddTwoScales_SwitchOctaveStart_DeleteOne_OpenLearn()
+        public void AddScalesThroughTheTypeAndKeyPages_SwitchOctaveStart_DeleteOne_OpenLearn()
         {
             var db = DatabaseService.Instance();
             var user = db.GetCurrentUser();
@@ -59,7 +63,8 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Empty(vm.ScaleList);
                 Assert.Contains(Translator.Instance["SyllabusScalesEmpty"], _app.Shown<Xamarin.Forms.Label>().Select(l => l.Text));
 
-                AddScales(ScaleType.MajorScale, (NoteEnum.D, string.Format(CoreStrings.MoreOctaves, "2")), (NoteEnum.A, CoreStrings.OneOctave));
+                // A key tapped by mistake is let go with Cancel: nothing is added for it.
+                AddScales(ScaleType.MajorScale, (NoteEnum.D, string.Format(CoreStrings.MoreOctaves, "2")), (NoteEnum.F, null), (NoteEnum.A, CoreStrings.OneOctave));
                 AddScales(ScaleType.MinorHarmonicScale, (NoteEnum.E, CoreStrings.OneOctave));
                 var listed = _app.Items<SyllabusScale>().Select(s => (s.Type, s.Tonic, s.NumOctaves)).ToList();
                 Assert.Equal(new[] { (ScaleType.MajorScale, NoteEnum.D, OctaveType.Octave2), (ScaleType.MajorScale, NoteEnum.A, OctaveType.Octave1),
@@ -81,7 +86,7 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Equal(kept, db.GetSyllabusById(user.CurrentSyllabusId).Scales.Select(s => s.Tonic));
 
                 _app.Select<SyllabusScale>(s => s.Id == major.Id);
-                Assert.IsType<LearnPage>(_app.Page);
+                Assert.Equal(major.Summary, Assert.IsType<LearnPage>(_app.Page).Title);
             }
             finally
             {
