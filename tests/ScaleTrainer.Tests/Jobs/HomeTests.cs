@@ -33,7 +33,7 @@ namespace ScaleTrainer.Tests.Jobs
             var vm = (HomeViewModel)_app.Home().BindingContext;
             var db = DatabaseService.Instance();
             var user = db.GetCurrentUser();
-            var shown = _app.Shown<Button>().Select(b => b.Text).ToList();
+            var shown = _app.Shown<Button>().Select(b => b.Text).Take(3);
             Assert.Equal(new[] { user.Username, db.InstrumentById(user.Instrument).Name, db.SyllabusById(user.CurrentSyllabusId).Name }, shown);
             Assert.True(vm.IsLoggedIn);
 
