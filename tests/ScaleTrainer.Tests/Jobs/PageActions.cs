@@ -115,8 +115,14 @@ namespace ScaleTrainer.Tests.Jobs
         /// <summary>Sets the phone's region, e.g. "de-DE" (the ad-consent rules follow it); null sets it back.</summary>
         public static void Region(this StartedApp app, string culture)
         {
-            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture == null ? null : new System.Globalization.CultureInfo(culture);
-            System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
+            app.Run(() =>
+            {
+                deviceCulture ??= System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = culture == null ? deviceCulture : new System.Globalization.CultureInfo(culture);
+                System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
+            });
         }
+
+        static System.Globalization.CultureInfo deviceCulture;
     }
 }

@@ -25,8 +25,8 @@ namespace ScaleTrainer.Tests.Jobs
         {
             _app.Home();
             var items = _app.MenuItems();
-            Assert.Equal(new[] { CoreStrings.BtnAbout, CoreStrings.BtnSettings, CoreStrings.BtnRemoveAds }, items.Select(i => i.Title));
-            Assert.Equal(CoreStrings.BtnRemoveAdsSub, items[2].SubTitle);
+            Assert.Equal(new[] { CoreStrings.BtnAbout, CoreStrings.BtnSettings, ScaleTrainer.Resources.Strings.TrainingPlanTitle, CoreStrings.BtnRemoveAds }, items.Select(i => i.Title));
+            Assert.Equal(CoreStrings.BtnRemoveAdsSub, items[3].SubTitle);
 
             _app.Menu(CoreStrings.BtnAbout);
             Assert.IsType<AboutPage>(_app.Page);
