@@ -14,7 +14,7 @@ namespace ScaleTrainer.Tests.Jobs
     /// The program, started once per test run through the host's own launch code, in a HOME of its
     /// own, as on a phone: the job tests act on it one after another.
     /// </summary>
-    public class StartedApp
+    public class StartedApp : IDisposable
     {
         public string HomeFolder { get; } = Path.Combine(Path.GetTempPath(), "scaletrainer-" + Guid.NewGuid());
         public FormsAppCompatActivity Activity { get; }
@@ -27,6 +27,11 @@ namespace ScaleTrainer.Tests.Jobs
             Environment.SetEnvironmentVariable("HOME", HomeFolder);
             Activity = (FormsAppCompatActivity)AndroidHost.Host.Launch();
             FirstPage = Activity.CurrentPage;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(HomeFolder, true);
         }
 
         /// <summary>The page a person sees now.</summary>
