@@ -43,8 +43,7 @@ namespace ScaleTrainer.Tests.Jobs
                 var png = Path.Combine(_app.HomeFolder, "learn-score.png");
                 _app.Run(() => { score.SaveBmpPath = png; score.SaveBmpOnNextDraw = true; });
 
-                var options = _app.Run(() => _app.Page.ToolbarItems.Single());
-                _app.Run(() => options.Command.Execute(null));
+                _app.Toolbar(Strings.BtnOptions);
                 foreach (var box in _app.Shown<CheckBox>().Where(b => ((PickerOption)b.BindingContext).Name != Strings.BtnNotes))
                     _app.Run(() => box.IsChecked = true);
                 _app.Tap(CoreStrings.BtnOk);
@@ -69,7 +68,7 @@ namespace ScaleTrainer.Tests.Jobs
                     Assert.True(dark > bitmap.Width * bitmap.Height / 100, "the saved score is blank");
                 }
 
-                var seen = Practice.Seen(() => _app.Run(() => vm.PreviewCommand.Execute(null)));
+                var seen = _app.Printed(() => _app.Run(() => vm.PreviewCommand.Execute(null)));
                 Assert.Equal(Strings.PreviewStop, vm.PreviewBtnText);
                 var midi = Regex.Match(seen, @"\[media\] playing (\S+\.mid) ").Groups[1].Value;
                 Assert.StartsWith(Path.Combine(_app.HomeFolder, "Documents"), midi);
@@ -85,7 +84,7 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         [Fact]
-        public void RecordWithTheMicrophoneRefused_SaysWhyAndHearsNothing_ThenAsksAgainWithTheReason()
+        public void RecordWithTheMicrophoneRefused_SaysWhyAndHearsNothing_ThenAsksAgainWithTheReason_AndHears()
         {
             _app.WithSyllabus(syllabus =>
             {
@@ -95,7 +94,7 @@ namespace ScaleTrainer.Tests.Jobs
                 Environment.SetEnvironmentVariable("ANDROID_DENY_PERMISSIONS", "RECORD_AUDIO");
                 try
                 {
-                    seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
+                    seen = _app.Printed(() => _app.Run(() => vm.RecordCommand.Execute(null)));
                 }
                 finally
                 {
@@ -107,11 +106,12 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Equal(Strings.RecordStart, vm.RecordText);
                 Assert.Empty(vm.Digests);
 
-                seen = Practice.Seen(() => _app.Run(() => vm.RecordCommand.Execute(null)));
+                seen = _app.Printed(() => _app.Run(() => vm.RecordCommand.Execute(null)));
                 Assert.Contains("[snackbar] " + CoreStrings.RecordingPermissionRationale + " [OK]", seen);
                 Assert.False(vm.IsRecording);
                 _app.Run(() => Snackbar.Shown.PerformAction());
                 Assert.True(vm.IsRecording);
+                Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnRight, 5));
                 _app.Run(() => vm.RecordCommand.Execute(null));
                 Assert.False(vm.IsRecording);
             }, new SyllabusScale { Tonic = NoteEnum.A, Type = ScaleType.MinorNaturalScale, NumOctaves = OctaveType.Octave1 });

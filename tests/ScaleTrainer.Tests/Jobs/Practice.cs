@@ -106,24 +106,6 @@ namespace ScaleTrainer.Tests.Jobs
             return true;
         }
 
-        /// <summary>What the host prints (what a person sees and hears) while the action runs.</summary>
-        public static string Seen(Action action)
-        {
-            var was = Console.Out;
-            var seen = new StringWriter();
-            Console.SetOut(seen);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(was);
-            }
-            was.Write(seen);
-            return seen.ToString();
-        }
-
         /// <summary>Taps the shown tile (a clickable stack, as on Home) with the label.</summary>
         public static void TapTile(this StartedApp app, string label)
         {
@@ -136,8 +118,7 @@ namespace ScaleTrainer.Tests.Jobs
         {
             app.Home();
             app.TapTile(Strings.SelectAScaleTitle);
-            var list = app.Shown<ListView>().Single();
-            app.Run(() => list.SelectedItem = list.ItemsSource.Cast<SyllabusScale>().First(s => s.ListSummary == scale));
+            app.Select<SyllabusScale>(s => s.ListSummary == scale);
             return (LearnViewModel)app.Page.BindingContext;
         }
 
@@ -164,10 +145,7 @@ namespace ScaleTrainer.Tests.Jobs
             {
                 user.CurrentSyllabusId = was;
                 db.UpdateUser(user);
-                // Home shows the syllabus again once it reappears.
-                app.Home();
-                app.TapTile(Strings.SelectAScaleTitle);
-                app.Home();
+                app.HomeAgain();
             }
         }
 

@@ -23,12 +23,6 @@ namespace ScaleTrainer.Tests.Jobs
             _app = app;
         }
 
-        void Pick(string choice)
-        {
-            var radio = _app.Shown<RadioButton>().Single(r => (string)r.Content == choice);
-            _app.Run(() => radio.IsChecked = true);
-        }
-
         [Fact]
         public void QuickStartChoosesAScale_LearnsIt_TestsIt_AndAddsItAndAnotherToTheSyllabus()
         {
@@ -37,15 +31,15 @@ namespace ScaleTrainer.Tests.Jobs
                 _app.TapTile(Strings.QuickStart);
                 var vm = Assert.IsType<QuickStartViewModel>(_app.Page.BindingContext);
                 _app.Tap(vm.NoteString);
-                Pick("E");
+                _app.Choose("E");
                 _app.Run(() => vm.ScaleCommand.Execute(null));
                 var offered = _app.Shown<RadioButton>().Select(r => (string)r.Content).ToList();
                 var settings = DatabaseService.Instance().GetSettings();
                 Assert.Equal((settings.UseMinorHarmonic, settings.UseMinorMelodic, settings.UseMinorNatural),
                     (offered.Contains(ScaleType.MinorHarmonicScale.DisplayableString()), offered.Contains(ScaleType.MinorMelodicScale.DisplayableString()), offered.Contains(ScaleType.MinorNaturalScale.DisplayableString())));
-                Pick(ScaleType.MinorHarmonicScale.DisplayableString());
+                _app.Choose(ScaleType.MinorHarmonicScale.DisplayableString());
                 _app.Run(() => vm.OctaveCommand.Execute(null));
-                Pick(_app.Shown<RadioButton>()[1].Content as string);
+                _app.Choose(_app.Shown<RadioButton>()[1].Content as string);
                 _app.Run(() => vm.OctaveStartCommand.Execute(null));
                 Assert.Equal((NoteEnum.E, ScaleType.MinorHarmonicScale, OctaveType.Octave2, OctaveStart.OneHigher), (vm.Note, vm.ScaleType, vm.OctaveType, vm.OctaveStart));
 
@@ -64,7 +58,7 @@ namespace ScaleTrainer.Tests.Jobs
                 _app.Tap(string.Format(Strings.QuickStartAddToSyllabus, syllabus.Name));
                 Assert.DoesNotContain(_app.Shown<Button>(), b => b.Text == vm.AddToSyllabusLabel);
                 _app.Run(() => vm.OctaveCommand.Execute(null));
-                Pick(_app.Shown<RadioButton>()[0].Content as string);
+                _app.Choose(_app.Shown<RadioButton>()[0].Content as string);
                 _app.Tap(string.Format(Strings.QuickStartAddToSyllabus, syllabus.Name));
                 var added = DatabaseService.Instance().GetSyllabusById(syllabus.Id).Scales.OrderBy(s => s.NumOctaves).ToList();
                 Assert.Equal(new[] { OctaveType.Octave1, OctaveType.Octave2 }, added.Select(s => s.NumOctaves));

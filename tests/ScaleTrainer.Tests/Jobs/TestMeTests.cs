@@ -87,7 +87,7 @@ namespace ScaleTrainer.Tests.Jobs
             {
                 _app.TapTile(Strings.HomeTestMe);
                 var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
-                Practice.Hears("test-me-other", played);
+                Practice.Hears("test-me-" + (heard == null ? "silence" : "other"), played);
                 _app.Run(() => vm.RecordCommand.Execute(null));
                 Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, played.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length), Practice.Seconds(7) + 5));
                 _app.Run(() => vm.RecordCommand.Execute(null));
