@@ -76,6 +76,8 @@ namespace ScaleTrainer.ViewModel
 						foreach (PendingNotification pr in prList)
 							DB.DeletePendingNotification(pr);
 						DB.DeletePlanRecord(r.Id);
+						// The one reminder slot goes to the next plan still due.
+						Services.NotificationHelper.QueueNextNotification();
 						Update();
 					},
 					CoreStrings.BtnNo,

@@ -8,17 +8,13 @@ namespace ralnoVel.Core.Model.Music
     /// An expected note of a test with what was heard for it: its state, colour and the ticks
     /// (digest readings) where it was played.
     /// </summary>
-    public class TimedNote : MusicNote
+    public class TimedNote : ColoredNote
     {
-        public TimedNote(MusicNote note, Color color) : base(note.NoteValue, note.Octave, note.Length)
+        public TimedNote(MusicNote note, Color color) : base(note, color)
         {
-            IsDotted = note.IsDotted;
-            NoteColor = color;
         }
 
         public NoteState State { get; set; }
-
-        public Color NoteColor { get; set; }
 
         public int StartTick { get; set; }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ralnoVel.Core.Extensions.Music;
 
 namespace ralnoVel.Core.Services.AudioPitchDetection
@@ -104,6 +105,56 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
                 case AudioPitchDetection.Length.DemiSemiQuaver: return 3;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Picks the string on which the note lands at the lowest fret, below the MaxTabFret fret,
+        /// skipping strings matched by ignoreStrings, and returns the string index or -1. The fret
+        /// goes to index. Example: a note at MIDI 45 on strings tuned 40 and 45 with minFret 0 picks
+        /// the second string, fret 0.
+        /// </summary>
+        public static int StringNumber(this SimpleNote sn, out int index, IList<SimpleNote> stringNotes, IList<SimpleNote> ignoreStrings, int minFret, int MaxTabFret, int octaveOffset=0)
+        {
+            index = -1;
+            int midi = sn.ToMidiNote() + (octaveOffset * 12);
+            int bestIndex = -1;
+            int distance = int.MaxValue;
+            for (int i = 0; i < stringNotes.Count; i++)
+            {
+                if (ignoreStrings != null)
+                {
+                    bool contains = false;
+                    foreach (var check in ignoreStrings)
+                    {
+                        if (check.IsMatch(stringNotes[i]))
+                        {
+                            contains = true;
+                            break;
+                        }
+                    }
+                    if (contains)
+                    {
+                        continue;
+                    }
+                }
+                var str = stringNotes[i];
+                var maxFretNote = str.Copy().Inc(MaxTabFret);
+                var max = maxFretNote.ToMidiNote();
+                var midiNote = str.ToMidiNote();
+                // The note must be at or above minFret on this string and strictly below the
+                // MaxTabFret note, so the top fret itself is never chosen. Ties keep the earlier
+                // string.
+                if (midiNote+minFret <= midi && distance > midi - midiNote && midi < max)
+                {
+                    bestIndex = i;
+                    distance = midi - midiNote;
+                }
+            }
+            if (bestIndex >= 0)
+            {
+                index = distance;
+            }
+            return bestIndex;
         }
     }
 }

@@ -116,45 +116,9 @@ namespace ralnoVel.Core.Control.Music.Base
             BlitRendering();
         }
 
-        /// <summary>
-        /// Picks the string on which the note lands at the lowest fret, from minFret up to below
-        /// MaxTabFret, skipping strings matched by ignoreStrings; returns the string index or -1,
-        /// and the fret in index. Ties keep the earlier string.
-        /// </summary>
         public int StringNumber(SimpleNote sn, out int index, IList<SimpleNote> stringNotes, IList<SimpleNote> ignoreStrings, int minFret, int octaveOffset = 0)
         {
-            index = -1;
-            int midi = sn.ToMidiNote() + (octaveOffset * 12);
-            int bestIndex = -1;
-            int distance = int.MaxValue;
-            for (int i = 0; i < stringNotes.Count; i++)
-            {
-                if (ignoreStrings != null)
-                {
-                    bool contains = false;
-                    foreach (var check in ignoreStrings)
-                    {
-                        if (check.IsMatch(stringNotes[i]))
-                        {
-                            contains = true;
-                            break;
-                        }
-                    }
-                    if (contains)
-                        continue;
-                }
-                var str = stringNotes[i];
-                var max = str.Copy().Inc(MaxTabFret).ToMidiNote();
-                var midiNote = str.ToMidiNote();
-                if (midiNote + minFret <= midi && distance > midi - midiNote && midi < max)
-                {
-                    bestIndex = i;
-                    distance = midi - midiNote;
-                }
-            }
-            if (bestIndex >= 0)
-                index = distance;
-            return bestIndex;
+            return sn.StringNumber(out index, stringNotes, ignoreStrings, minFret, MaxTabFret, octaveOffset);
         }
     }
 }

@@ -298,46 +298,7 @@ namespace ralnoVel.Core.Control.Music.View
         /// </summary>
         public int StringNumber(SimpleNote sn, out int index, IList<SimpleNote> stringNotes, IList<SimpleNote> ignoreStrings, int minFret, int octaveOffset=0)
         {
-            index = -1;
-            int midi = sn.ToMidiNote() + (octaveOffset * 12);
-            int bestIndex = -1;
-            int distance = int.MaxValue;
-            for (int i = 0; i < stringNotes.Count; i++)
-            {
-                if (ignoreStrings != null)
-                {
-                    bool contains = false;
-                    foreach (var check in ignoreStrings)
-                    {
-                        if (check.IsMatch(stringNotes[i]))
-                        {
-                            contains = true;
-                            break;
-                        }
-                    }
-                    if (contains)
-                    {
-                        continue;
-                    }
-                }
-                var str = stringNotes[i];
-                var maxFretNote = str.Copy().Inc(MaxTabFret);
-                var max = maxFretNote.ToMidiNote();
-                var midiNote = str.ToMidiNote();
-                // The note must be at or above minFret on this string and strictly below the
-                // MaxTabFret note, so the top fret itself is never chosen. Ties keep the earlier
-                // string.
-                if (midiNote+minFret <= midi && distance > midi - midiNote && midi < max)
-                {
-                    bestIndex = i;
-                    distance = midi - midiNote;
-                }
-            }
-            if (bestIndex >= 0)
-            {
-                index = distance;
-            }
-            return bestIndex;
+            return sn.StringNumber(out index, stringNotes, ignoreStrings, minFret, MaxTabFret, octaveOffset);
         }
 
 		protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
