@@ -9,27 +9,23 @@ namespace CarouselView.FormsPlugin.Abstractions
 {
     public class CarouselViewControl : ContentView
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
-            nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl), null,
-            propertyChanged: (bindable, oldValue, newValue) => ((CarouselViewControl)bindable).ShowPosition());
+        IEnumerable itemsSource;
 
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(
             nameof(Position), typeof(int), typeof(CarouselViewControl), 0, BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) => ((CarouselViewControl)bindable).ShowPosition());
-
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(
-            nameof(Orientation), typeof(CarouselViewOrientation), typeof(CarouselViewControl), CarouselViewOrientation.Horizontal);
-
-        public static readonly BindableProperty InterPageSpacingProperty = BindableProperty.Create(
-            nameof(InterPageSpacing), typeof(int), typeof(CarouselViewControl), 0);
 
         /// <summary>
         /// The pages, each a DataTemplate.
         /// </summary>
         public IEnumerable ItemsSource
         {
-            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
-            set { SetValue(ItemsSourceProperty, value); }
+            get { return itemsSource; }
+            set
+            {
+                itemsSource = value;
+                ShowPosition();
+            }
         }
 
         public int Position
@@ -41,20 +37,12 @@ namespace CarouselView.FormsPlugin.Abstractions
         /// <summary>
         /// The swipe direction; one page is shown at a time, so it changes nothing here.
         /// </summary>
-        public CarouselViewOrientation Orientation
-        {
-            get { return (CarouselViewOrientation)GetValue(OrientationProperty); }
-            set { SetValue(OrientationProperty, value); }
-        }
+        public CarouselViewOrientation Orientation { get; set; }
 
         /// <summary>
         /// The gap between pages while swiping; one page is shown at a time, so it changes nothing here.
         /// </summary>
-        public int InterPageSpacing
-        {
-            get { return (int)GetValue(InterPageSpacingProperty); }
-            set { SetValue(InterPageSpacingProperty, value); }
-        }
+        public int InterPageSpacing { get; set; }
 
         /// <summary>
         /// A Position outside the pages keeps the page shown.

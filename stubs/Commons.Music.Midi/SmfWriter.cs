@@ -1,6 +1,8 @@
 // Stand-in for managed-midi's SmfWriter: writes the music as a Standard MIDI File: an MThd chunk,
 // then one MTrk chunk per track holding each message as a variable-length delta time and its event
 // bytes, exactly as given.
+using System;
+using System.Buffers.Binary;
 using System.IO;
 
 namespace Commons.Music.Midi
@@ -16,10 +18,11 @@ namespace Commons.Music.Midi
 
         public void WriteMusic(MidiMusic music)
         {
-            WriteChunk("MThd", new[] {
-                (byte)0, music.Format,
-                (byte)(music.Tracks.Count >> 8), (byte)music.Tracks.Count,
-                (byte)(music.DeltaTimeSpec >> 8), (byte)music.DeltaTimeSpec });
+            var header = new byte[6];
+            BinaryPrimitives.WriteInt16BigEndian(header, music.Format);
+            BinaryPrimitives.WriteInt16BigEndian(header.AsSpan(2), (short)music.Tracks.Count);
+            BinaryPrimitives.WriteInt16BigEndian(header.AsSpan(4), music.DeltaTimeSpec);
+            WriteChunk("MThd", header);
             foreach (var track in music.Tracks)
             {
                 var body = new MemoryStream();
@@ -77,10 +80,9 @@ namespace Commons.Music.Midi
             {
                 _stream.WriteByte((byte)c);
             }
-            _stream.WriteByte((byte)(body.Length >> 24));
-            _stream.WriteByte((byte)(body.Length >> 16));
-            _stream.WriteByte((byte)(body.Length >> 8));
-            _stream.WriteByte((byte)body.Length);
+            var length = new byte[4];
+            BinaryPrimitives.WriteInt32BigEndian(length, body.Length);
+            _stream.Write(length, 0, length.Length);
             _stream.Write(body, 0, body.Length);
         }
     }

@@ -1,7 +1,5 @@
-// Stand-in for Mono.Android: its sibling stand-ins (the support library, Forms' Android platform,
-// ads) reach the stand-in device's parts (screen, content view, printing) through internals.
+// Stand-in for Mono.Android: its sibling stand-in for the support library builds the stand-in
+// device's notifications and bitmaps through internals.
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Xamarin.Android.Support")]
-[assembly: InternalsVisibleTo("Xamarin.Forms.Platform.Android")]
-[assembly: InternalsVisibleTo("Xamarin.GooglePlayServices.Ads")]

@@ -1,18 +1,18 @@
 // Stand-in for Xamarin.Forms.Platform.Android's device info: the size of the stand-in phone's
-// screen (Android.Views.Display), in pixels and in Forms units (dp).
+// screen (the context's display metrics), in pixels and in Forms units (dp).
+using Android.Content;
 using Android.Util;
-using Android.Views;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
     class AndroidDeviceInfo : DeviceInfo
     {
-        readonly DisplayMetrics metrics = new DisplayMetrics();
+        readonly DisplayMetrics metrics;
 
-        public AndroidDeviceInfo()
+        public AndroidDeviceInfo(Context context)
         {
-            Display.Default.GetMetrics(metrics);
+            metrics = context.Resources.DisplayMetrics;
             CurrentOrientation = metrics.HeightPixels >= metrics.WidthPixels ? DeviceOrientation.Portrait : DeviceOrientation.Landscape;
         }
 

@@ -4,8 +4,6 @@
 // since there is no screen to measure on.
 using System;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -34,11 +32,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public string GetHash(string input) => GetMD5Hash(input);
 
-        public string GetMD5Hash(string input)
-        {
-            using (var md5 = MD5.Create())
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
-        }
+        public string GetMD5Hash(string input) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(input)));
 
         public Color GetNamedColor(string name) => Color.Default;
 
@@ -63,19 +57,13 @@ namespace Xamarin.Forms.Platform.Android
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
             => NativeSize.Measure(view, widthConstraint, heightConstraint);
 
-        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-        {
-            using (var client = new HttpClient())
-            {
-                var response = await client.GetAsync(uri, cancellationToken);
-                return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
-            }
-        }
+        /// <summary>Only the image cache of a UriImageSource asks for these; the app shows no image from a link.</summary>
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
         /// <summary>Android starts the app that views the link; the stand-in prints the intent.</summary>
-        public void OpenUriAction(Uri uri) => Console.WriteLine("[intent] android.intent.action.VIEW " + uri);
+        public void OpenUriAction(Uri uri) => Console.WriteLine("[intent] " + global::Android.Content.Intent.ActionView + " " + uri);
 
         public void QuitApplication() => (Forms.Context as global::Android.App.Activity)?.Finish();
 
@@ -118,34 +106,6 @@ namespace Xamarin.Forms.Platform.Android
                     return;
                 SendSignals();
                 handler.PostDelayed(Beat, 16);
-            }
-        }
-
-        /// <summary>The app's private storage: a folder under the app's home.</summary>
-        sealed class AppStorage : IIsolatedStorageFile
-        {
-            static readonly string root = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".isolated");
-
-            static string Full(string path) => System.IO.Path.Combine(root, path);
-
-            public Task CreateDirectoryAsync(string path)
-            {
-                Directory.CreateDirectory(Full(path));
-                return Task.CompletedTask;
-            }
-
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
-            {
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Full(path)));
-                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
             }
         }
     }

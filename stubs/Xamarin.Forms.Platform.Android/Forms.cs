@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's Xamarin.Forms.Forms: starts Forms on the stand-in
 // Android. Init gives Forms its platform services (the main-thread looper, timers, text sizes),
-// the device info and idiom, the system styles, and registers the renderers named by
+// the device info and idiom, the (empty) system resources, and registers the renderers named by
 // [assembly: ExportRenderer] and the [assembly: Dependency] services of the loaded assemblies.
 using System;
 using Android.Content;
@@ -17,21 +17,16 @@ namespace Xamarin.Forms
         [Obsolete("Context is obsolete as of version 2.5. Please use a local context instead.")]
         public static Context Context { get; private set; }
 
-        /// <summary>
-        /// When no thread has been made the main thread yet (Looper.PrepareMainLooper), Init starts
-        /// one of its own (Looper.StartMainThread), so Forms always has a main thread.
-        /// </summary>
+        /// <summary>Called on the main thread (the activity's OnCreate), whose looper Forms then runs on.</summary>
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
             if (IsInitialized)
                 return;
-            if (Looper.MainLooper == null)
-                Looper.StartMainThread();
 
             Device.SetIdiom(TargetIdiom.Phone);
             Device.PlatformServices = new AndroidPlatformServices();
-            Device.Info = new AndroidDeviceInfo();
+            Device.Info = new AndroidDeviceInfo(activity);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new ResourcesProvider());
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;

@@ -18,20 +18,12 @@ namespace Xamarin.Forms.Platform.Android
             switch (view)
             {
                 case Label label:
-                    return Text(label.Text ?? label.FormattedText?.ToString(), label.FontSize, widthConstraint, label.LineBreakMode != LineBreakMode.NoWrap, 0, 0);
+                    return Text(label.Text, label.FontSize, widthConstraint, label.LineBreakMode != LineBreakMode.NoWrap, 0, 0);
                 case Button button:
                     var b = Text(button.Text, button.FontSize, widthConstraint - 32, false, 32, 28);
                     return new SizeRequest(new Size(Math.Max(b.Request.Width, 88), Math.Max(b.Request.Height, 48)));
                 case Entry entry:
                     return Field(entry.Text ?? entry.Placeholder, entry.FontSize, widthConstraint);
-                case Editor editor:
-                    return Field(editor.Text ?? editor.Placeholder, editor.FontSize, widthConstraint);
-                case SearchBar search:
-                    return Field(search.Text ?? search.Placeholder, search.FontSize, widthConstraint);
-                case Picker picker:
-                    return Field(picker.SelectedItem?.ToString() ?? picker.Title, picker.FontSize, widthConstraint);
-                case DatePicker date:
-                    return Field(date.Date.ToString(date.Format), date.FontSize, widthConstraint);
                 case TimePicker time:
                     return Field(DateTime.Today.Add(time.Time).ToString(time.Format), time.FontSize, widthConstraint);
                 case Switch _:
@@ -39,9 +31,6 @@ namespace Xamarin.Forms.Platform.Android
                 case CheckBox _:
                 case ActivityIndicator _:
                     return new SizeRequest(new Size(48, 48));
-                case Slider _:
-                case Stepper _:
-                    return new SizeRequest(new Size(Finite(widthConstraint, 100), 48));
                 case ProgressBar _:
                     return new SizeRequest(new Size(Finite(widthConstraint, 100), 16));
                 default:
@@ -52,12 +41,13 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The renderer's native view measured in pixels within the constraints, given back in dp.</summary>
         static SizeRequest Native(IVisualElementRenderer renderer, double widthConstraint, double heightConstraint)
         {
-            float density = renderer.View.Context.Resources.DisplayMetrics.Density;
+            var view = renderer.View;
+            float density = view.Context.Resources.DisplayMetrics.Density;
             int Spec(double dp) => double.IsInfinity(dp) || double.IsNaN(dp)
                 ? AView.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified)
                 : AView.MeasureSpec.MakeMeasureSpec((int)(dp * density), MeasureSpecMode.AtMost);
-            var size = renderer.GetDesiredSize(Spec(widthConstraint), Spec(heightConstraint));
-            return new SizeRequest(new Size(size.Request.Width / density, size.Request.Height / density));
+            view.Measure(Spec(widthConstraint), Spec(heightConstraint));
+            return new SizeRequest(new Size(view.MeasuredWidth / density, view.MeasuredHeight / density));
         }
 
         static double Finite(double value, double otherwise) => double.IsInfinity(value) || double.IsNaN(value) ? otherwise : value;

@@ -71,23 +71,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Back goes to the top page; false when it did not use it (the activity then finishes).</summary>
         internal bool SendBackButtonPressed() => Root?.SendBackButtonPressed() ?? false;
 
-        /// <summary>The Up (home) button: a NavigationPage in view goes back a page, else the flyout opens or closes.</summary>
-        internal bool SendHomePressed()
-        {
-            var shown = Shown(Root).ToList();
-            var navigation = shown.OfType<NavigationPage>().LastOrDefault(n => n.Navigation.NavigationStack.Count > 1);
-            if (navigation != null)
-            {
-                navigation.PopAsync();
-                return true;
-            }
-            var flyout = shown.OfType<MasterDetailPage>().LastOrDefault();
-            if (flyout == null)
-                return false;
-            flyout.IsPresented = !flyout.IsPresented;
-            return true;
-        }
-
         /// <summary>
         /// Readies the element (and, when deep, its children) as the renderers would: platform
         /// enabled, and given an exported renderer. Forms reports each element added below the

@@ -10,10 +10,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public interface IVisualElementRenderer : IRegisterable, IDisposable
     {
-        VisualElement Element { get; }
         AView View { get; }
-        event EventHandler<VisualElementChangedEventArgs> ElementChanged;
-        SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint);
         void SetElement(VisualElement element);
     }
 
@@ -38,42 +35,23 @@ namespace Xamarin.Forms.Platform.Android
 
     public abstract class VisualElementRenderer<TElement> : FrameLayout, IVisualElementRenderer where TElement : VisualElement
     {
-        event EventHandler<VisualElementChangedEventArgs> elementChanged;
-
         protected VisualElementRenderer(Context context) : base(context)
         {
         }
 
         public TElement Element { get; private set; }
 
-        VisualElement IVisualElementRenderer.Element => Element;
-
         public AView View => this;
 
-        public event EventHandler<ElementChangedEventArgs<TElement>> ElementChanged;
-
-        event EventHandler<VisualElementChangedEventArgs> IVisualElementRenderer.ElementChanged
-        {
-            add => elementChanged += value;
-            remove => elementChanged -= value;
-        }
-
-        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
-
-        public void SetElement(TElement element)
+        void IVisualElementRenderer.SetElement(VisualElement element)
         {
             var old = Element;
-            Element = element;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-            elementChanged?.Invoke(this, new VisualElementChangedEventArgs(old, element));
+            Element = (TElement)element;
+            OnElementChanged(new ElementChangedEventArgs<TElement>(old, Element));
         }
 
-        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) => ElementChanged?.Invoke(this, e);
-
-        public virtual SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint)
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
-            Measure(widthConstraint, heightConstraint);
-            return new SizeRequest(new Size(MeasuredWidth, MeasuredHeight));
         }
     }
 
@@ -87,19 +65,15 @@ namespace Xamarin.Forms.Platform.Android
 
         protected void SetNativeControl(TNativeView control)
         {
-            if (Control != null)
-                RemoveView(Control);
             Control = control;
-            if (control != null)
-                AddView(control);
+            AddView(control);
         }
 
-        public override SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint)
+        /// <summary>The renderer takes the size its control measures at.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            if (Control == null)
-                return base.GetDesiredSize(widthConstraint, heightConstraint);
-            Control.Measure(widthConstraint, heightConstraint);
-            return new SizeRequest(new Size(Control.MeasuredWidth, Control.MeasuredHeight));
+            Control.Measure(widthMeasureSpec, heightMeasureSpec);
+            SetMeasuredDimension(Control.MeasuredWidth, Control.MeasuredHeight);
         }
     }
 
@@ -114,8 +88,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public AView View => this;
 
-        public event EventHandler<VisualElementChangedEventArgs> ElementChanged;
-
         public void SetElement(VisualElement element)
         {
             var old = Element;
@@ -123,12 +95,8 @@ namespace Xamarin.Forms.Platform.Android
             OnElementChanged(new VisualElementChangedEventArgs(old, element));
         }
 
-        protected virtual void OnElementChanged(VisualElementChangedEventArgs e) => ElementChanged?.Invoke(this, e);
-
-        public virtual SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint)
+        protected virtual void OnElementChanged(VisualElementChangedEventArgs e)
         {
-            Measure(widthConstraint, heightConstraint);
-            return new SizeRequest(new Size(MeasuredWidth, MeasuredHeight));
         }
     }
 }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 
 namespace Android.Gms.Ads
@@ -32,8 +31,7 @@ namespace Android.Gms.Ads
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            var metrics = new DisplayMetrics();
-            Display.Default.GetMetrics(metrics);
+            var metrics = Context.Resources.DisplayMetrics;
             int height = (int)((AdSize?.Height ?? 0) * metrics.Density);
             SetMeasuredDimension(GetDefaultSize(metrics.WidthPixels, widthMeasureSpec), height);
         }
@@ -41,16 +39,13 @@ namespace Android.Gms.Ads
 
     public sealed class AdSize : Java.Lang.Object
     {
-        AdSize(int width, int height)
+        AdSize(int height)
         {
-            Width = width;
             Height = height;
         }
 
         /// <summary>The full width of the screen, 50 dp high on a phone.</summary>
-        public static AdSize SmartBanner { get; } = new AdSize(-1, 50);
-
-        public int Width { get; }
+        public static AdSize SmartBanner { get; } = new AdSize(50);
 
         public int Height { get; }
     }

@@ -21,7 +21,6 @@ namespace Android
         public sealed class Permission
         {
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
-            public const string RecordAudio = "android.permission.RECORD_AUDIO";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
     }

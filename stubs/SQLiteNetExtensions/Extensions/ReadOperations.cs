@@ -14,13 +14,13 @@ namespace SQLiteNetExtensions.Extensions
     public static class ReadOperations
     {
         /// <summary>
-        /// Throws as sqlite-net's Get does when no row has that key. The direct children are always
-        /// read; with recursive, their children too where the relationship cascades reads.
+        /// Throws as sqlite-net's Get does when no row has that key. The direct children are read
+        /// (the app reads no deeper, so recursive is not followed).
         /// </summary>
         public static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false) where T : new()
         {
             var element = conn.Get<T>(pk);
-            conn.GetChildren(element, recursive);
+            conn.GetChildren(element);
             return element;
         }
 
@@ -30,22 +30,18 @@ namespace SQLiteNetExtensions.Extensions
             var elements = (filter == null ? table : table.Where(filter)).ToList();
             foreach (var element in elements)
             {
-                conn.GetChildren(element, recursive);
+                conn.GetChildren(element);
             }
             return elements;
         }
 
-        static void GetChildren(this SQLiteConnection conn, object element, bool recursive)
+        static void GetChildren(this SQLiteConnection conn, object element)
         {
             foreach (var relation in Relations(conn, element.GetType()))
             {
                 var list = (IList)Activator.CreateInstance(relation.Property.PropertyType);
                 foreach (var child in relation.ReadRows(conn, element))
                 {
-                    if (recursive && relation.Cascades(CascadeOperation.CascadeRead))
-                    {
-                        conn.GetChildren(child, true);
-                    }
                     list.Add(child);
                 }
                 relation.Property.SetValue(element, list);
@@ -56,10 +52,9 @@ namespace SQLiteNetExtensions.Extensions
         {
             foreach (var property in type.GetProperties())
             {
-                var attribute = property.GetCustomAttribute<OneToManyAttribute>();
-                if (attribute != null)
+                if (property.GetCustomAttribute<OneToManyAttribute>() != null)
                 {
-                    yield return new Relation(conn, type, property, attribute);
+                    yield return new Relation(conn, type, property);
                 }
             }
         }
@@ -69,10 +64,9 @@ namespace SQLiteNetExtensions.Extensions
         /// </summary>
         internal class Relation
         {
-            public Relation(SQLiteConnection conn, Type parentType, PropertyInfo property, OneToManyAttribute attribute)
+            public Relation(SQLiteConnection conn, Type parentType, PropertyInfo property)
             {
                 Property = property;
-                Attribute = attribute;
                 ParentMap = conn.GetMapping(parentType);
                 ChildMap = conn.GetMapping(property.PropertyType.GetGenericArguments()[0]);
                 ForeignKey = ChildMap.Columns.First(c =>
@@ -80,15 +74,9 @@ namespace SQLiteNetExtensions.Extensions
             }
 
             public PropertyInfo Property { get; }
-            public OneToManyAttribute Attribute { get; }
             public TableMapping ParentMap { get; }
             public TableMapping ChildMap { get; }
             public TableMapping.Column ForeignKey { get; }
-
-            public bool Cascades(CascadeOperation operation)
-            {
-                return (Attribute.CascadeOperations & operation) == operation;
-            }
 
             public List<object> ReadRows(SQLiteConnection conn, object parent)
             {

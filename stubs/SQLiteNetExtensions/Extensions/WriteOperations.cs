@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SQLite;
-using SQLiteNetExtensions.Attributes;
 
 namespace SQLiteNetExtensions.Extensions
 {
@@ -30,9 +29,8 @@ namespace SQLiteNetExtensions.Extensions
         }
 
         /// <summary>
-        /// Where the relationship cascades inserts, new children (auto-increment key still 0) are
-        /// inserted and the others inserted or replaced, and with recursive their own children are
-        /// written too; otherwise only the children's rows are updated.
+        /// New children (auto-increment key still 0) are inserted and the others inserted or
+        /// replaced, and with recursive their own children are written too.
         /// </summary>
         static void WriteChildren(this SQLiteConnection conn, object element, bool recursive)
         {
@@ -44,24 +42,17 @@ namespace SQLiteNetExtensions.Extensions
                 foreach (var child in (IEnumerable)relation.Property.GetValue(element) ?? new object[0])
                 {
                     relation.ForeignKey.SetValue(child, pk);
-                    if (!relation.Cascades(CascadeOperation.CascadeInsert))
+                    if (childPk.IsAutoInc && Convert.ToInt64(childPk.GetValue(child)) == 0)
                     {
-                        conn.Update(child);
+                        conn.Insert(child);
                     }
                     else
                     {
-                        if (childPk.IsAutoInc && Convert.ToInt64(childPk.GetValue(child)) == 0)
-                        {
-                            conn.Insert(child);
-                        }
-                        else
-                        {
-                            conn.InsertOrReplace(child);
-                        }
-                        if (recursive)
-                        {
-                            conn.WriteChildren(child, true);
-                        }
+                        conn.InsertOrReplace(child);
+                    }
+                    if (recursive)
+                    {
+                        conn.WriteChildren(child, true);
                     }
                     kept.Add(childPk.GetValue(child));
                 }

@@ -1,8 +1,7 @@
 // Stand-in for Mono.Android's Android.App.AlarmManager: keeps each alarm (one per PendingIntent,
-// as Android does) and sends its PendingIntent when the device's clock reaches the trigger time:
-// the wall clock (SystemClock.CurrentTimeMillis) for Rtc alarms, the time since boot for the
-// others. A test that moves the wall clock (SystemClock.SetCurrentTimeMillis) sets off the alarms
-// that fall due in between at once.
+// as Android does) and sends its PendingIntent when the device's wall clock
+// (SystemClock.CurrentTimeMillis) reaches the trigger time. A test that moves the wall clock
+// (SystemClock.SetCurrentTimeMillis) sets off the alarms that fall due in between at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +12,7 @@ namespace Android.App
 {
     public class AlarmManager : Java.Lang.Object
     {
-        readonly Dictionary<PendingIntent, (AlarmType Type, long At)> alarms = new Dictionary<PendingIntent, (AlarmType, long)>();
+        readonly Dictionary<PendingIntent, long> alarms = new Dictionary<PendingIntent, long>();
         readonly Timer timer;
 
         internal AlarmManager()
@@ -25,7 +24,7 @@ namespace Android.App
         public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
             lock (alarms)
-                alarms[operation] = (type, triggerAtMillis);
+                alarms[operation] = triggerAtMillis;
             Check();
         }
 
@@ -36,8 +35,6 @@ namespace Android.App
             Check();
         }
 
-        static long Now(AlarmType type) => type == AlarmType.Rtc || type == AlarmType.RtcWakeup ? SystemClock.CurrentTimeMillis() : SystemClock.ElapsedRealtime();
-
         /// <summary>Sends what is due and sets the timer for the next one.</summary>
         void Check()
         {
@@ -45,11 +42,12 @@ namespace Android.App
             long next = Timeout.Infinite;
             lock (alarms)
             {
-                due = alarms.Where(a => a.Value.At <= Now(a.Value.Type)).Select(a => a.Key).ToList();
+                long now = SystemClock.CurrentTimeMillis();
+                due = alarms.Where(a => a.Value <= now).Select(a => a.Key).ToList();
                 foreach (var pi in due)
                     alarms.Remove(pi);
                 if (alarms.Count > 0)
-                    next = Math.Max(0, alarms.Values.Min(a => a.At - Now(a.Type)));
+                    next = Math.Max(0, alarms.Values.Min() - now);
                 timer.Change(Math.Min(next, int.MaxValue - 1), Timeout.Infinite);
             }
             foreach (var pi in due)
@@ -60,8 +58,5 @@ namespace Android.App
     public enum AlarmType
     {
         RtcWakeup = 0,
-        Rtc = 1,
-        ElapsedRealtimeWakeup = 2,
-        ElapsedRealtime = 3,
     }
 }

@@ -10,7 +10,6 @@ namespace Android.App
     public sealed class ApplicationAttribute : Attribute
     {
         public string Icon { get; set; }
-        public string Label { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

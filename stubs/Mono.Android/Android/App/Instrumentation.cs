@@ -10,22 +10,15 @@ namespace Android.App
 {
     public class Instrumentation : Java.Lang.Object
     {
-        /// <summary>Makes the app's Application class as Android does, through its (IntPtr, JniHandleOwnership) constructor when it has one.</summary>
+        /// <summary>Makes the app's Application class as Android does, through its (IntPtr, JniHandleOwnership) constructor.</summary>
         public static Application NewApplication(Java.Lang.Class clazz, Context context)
-        {
-            var type = clazz.Type;
-            var native = type.GetConstructor(new[] { typeof(IntPtr), typeof(JniHandleOwnership) });
-            return (Application)(native != null
-                ? native.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer })
-                : Activator.CreateInstance(type));
-        }
+            => (Application)Activator.CreateInstance(clazz.Type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
 
         /// <summary>Stand-in form: makes the activity of the class for the application, started by the intent.</summary>
         public Activity NewActivity(Java.Lang.Class clazz, Application application, Intent intent)
         {
             var activity = (Activity)Activator.CreateInstance(clazz.Type);
             activity.Application = application;
-            activity.Intent = intent;
             Activity.Launched = activity;
             return activity;
         }
@@ -36,8 +29,6 @@ namespace Android.App
 
         public void CallActivityOnStart(Activity activity) => activity.Start();
 
-        public void CallActivityOnRestart(Activity activity) => activity.Restart();
-
         public void CallActivityOnResume(Activity activity) => activity.Resume();
 
         public void CallActivityOnPause(Activity activity) => activity.Pause();
@@ -45,8 +36,5 @@ namespace Android.App
         public void CallActivityOnStop(Activity activity) => activity.Stop();
 
         public void CallActivityOnDestroy(Activity activity) => activity.Destroy();
-
-        /// <summary>Stand-in form: hands an activity the result of an activity it started.</summary>
-        public void CallActivityOnActivityResult(Activity activity, int requestCode, Result resultCode, Intent data) => activity.ActivityResult(requestCode, resultCode, data);
     }
 }

@@ -9,16 +9,13 @@ namespace Android.App
 {
     public class Notification : Java.Lang.Object, IParcelable
     {
-        internal Notification(string title, string text, int smallIcon, Android.Graphics.Bitmap largeIcon, PendingIntent contentIntent, string channelId)
+        internal Notification(string title, string text, string channelId)
         {
-            Title = title; Text = text; SmallIcon = smallIcon; LargeIcon = largeIcon; ContentIntent = contentIntent; ChannelId = channelId;
+            Title = title; Text = text; ChannelId = channelId;
         }
 
         public string Title { get; }
         public string Text { get; }
-        public int SmallIcon { get; }
-        public Android.Graphics.Bitmap LargeIcon { get; }
-        public PendingIntent ContentIntent { get; }
         public string ChannelId { get; }
     }
 
@@ -26,12 +23,10 @@ namespace Android.App
     {
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
-            Id = id; Name = name; Importance = importance;
+            Id = id;
         }
 
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
     }
 
     public enum NotificationImportance

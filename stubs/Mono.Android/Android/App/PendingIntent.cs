@@ -1,8 +1,7 @@
 // Stand-in for Mono.Android's Android.App.PendingIntent: a token for an intent to be sent later.
 // As on Android, asking again for the same kind, request code and intent (extras do not count)
 // gives the same token, with its extras replaced under UpdateCurrent. Sending a broadcast makes the
-// receiver class the intent names and calls its OnReceive on the main thread; sending an activity
-// intent starts it (prints it).
+// receiver class the intent names and calls its OnReceive on the main thread.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -48,11 +47,6 @@ namespace Android.App
 
         public void Send()
         {
-            if (!broadcast)
-            {
-                Application.Context.StartActivity(Intent);
-                return;
-            }
             new Handler(Looper.MainLooper).Post(() =>
             {
                 var receiver = (BroadcastReceiver)Activator.CreateInstance(Intent.Component);
@@ -64,9 +58,6 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000,
-        NoCreate = 0x20000000,
-        CancelCurrent = 0x10000000,
         UpdateCurrent = 0x08000000,
     }
 }

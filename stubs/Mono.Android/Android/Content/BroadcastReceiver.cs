@@ -17,6 +17,5 @@ namespace Android.Content
     {
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
-        public string Name { get; set; }
     }
 }

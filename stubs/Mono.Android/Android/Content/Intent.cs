@@ -11,7 +11,6 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";

@@ -22,12 +22,7 @@ namespace Android.Graphics
             try
             {
                 using (var stream = mgr.Open(path))
-                {
-                    var mem = new MemoryStream();
-                    stream.CopyTo(mem);
-                    mem.Position = 0;
-                    return new Typeface(SKTypeface.FromStream(mem));
-                }
+                    return new Typeface(SKTypeface.FromStream(stream));
             }
             catch (FileNotFoundException)
             {

@@ -12,8 +12,6 @@ namespace Android.Media
 {
     public class AudioRecord : Java.Lang.Object
     {
-        public const int ErrorInvalidOperation = -3;
-
         static int lastSessionId;
 
         readonly int bytesPerSecond;
@@ -21,7 +19,6 @@ namespace Android.Media
         long samplesLeft;
         long bytesRead;
         Stopwatch clock;
-        bool recording;
 
         public AudioRecord(AudioSource audioSource, int sampleRateInHz, ChannelIn channelConfig, Encoding audioFormat, int bufferSizeInBytes)
         {
@@ -41,7 +38,6 @@ namespace Android.Media
             }
             bytesRead = 0;
             clock = Stopwatch.StartNew();
-            recording = true;
         }
 
         /// <summary>
@@ -50,8 +46,6 @@ namespace Android.Media
         /// </summary>
         public async Task<int> ReadAsync(byte[] audioData, int offsetInBytes, int sizeInBytes)
         {
-            if (!recording)
-                return ErrorInvalidOperation;
             var filled = 0;
             while (filled < sizeInBytes && samplesLeft > 0)
             {
@@ -71,12 +65,10 @@ namespace Android.Media
 
         public void Stop()
         {
-            recording = false;
         }
 
         public void Release()
         {
-            recording = false;
             samples?.Dispose();
             samples = null;
         }

@@ -2,9 +2,8 @@
 // MediaPlayer and AudioRecord read the headers of WAV and Standard MIDI files themselves to learn a
 // file's format and length.
 using System;
-using System.Collections.Generic;
+using System.Buffers.Binary;
 using System.IO;
-using System.Linq;
 
 namespace Android.Media
 {
@@ -86,89 +85,49 @@ namespace Android.Media
             }
         }
 
+        /// <summary>
+        /// The app writes one track at the default tempo (120 bpm, half a second a quarter note), so
+        /// the length is the tick at which the first track ends.
+        /// </summary>
         static double MidiSeconds(BinaryReader reader)
         {
             var stream = reader.BaseStream;
             WavFile.Tag(reader);
-            var headerLength = BigEndian(reader, 4);
-            BigEndian(reader, 2);
-            var tracks = BigEndian(reader, 2);
-            var division = BigEndian(reader, 2);
+            var headerLength = BinaryPrimitives.ReverseEndianness(reader.ReadInt32());
+            reader.ReadInt32();
+            var division = BinaryPrimitives.ReverseEndianness(reader.ReadUInt16());
             if (division == 0)
                 throw new InvalidDataException("the MIDI header gives no time division");
             stream.Seek(headerLength - 6, SeekOrigin.Current);
 
-            // Tempo changes (tick, microseconds per quarter note) from every track, and the tick
-            // at which the last track ends.
-            var tempos = new List<KeyValuePair<long, int>>();
-            long endTick = 0;
-            for (var t = 0; t < tracks; t++)
+            WavFile.Tag(reader);
+            var trackEnd = BinaryPrimitives.ReverseEndianness(reader.ReadInt32()) + stream.Position;
+            long tick = 0;
+            var status = 0;
+            while (stream.Position < trackEnd)
             {
-                var id = WavFile.Tag(reader);
-                var length = BigEndian(reader, 4);
-                var trackEnd = stream.Position + length;
-                if (id != "MTrk")
+                tick += VarLength(reader);
+                int b = reader.ReadByte();
+                if (b == 0xFF)
                 {
-                    stream.Seek(length, SeekOrigin.Current);
-                    t--;
-                    continue;
+                    var type = reader.ReadByte();
+                    reader.ReadBytes(VarLength(reader));
+                    if (type == 0x2F)
+                        break;
                 }
-                long tick = 0;
-                var status = 0;
-                while (stream.Position < trackEnd)
+                else
                 {
-                    tick += VarLength(reader);
-                    int b = reader.ReadByte();
-                    if (b == 0xFF)
+                    // A byte below 0x80 is the first data byte under the running status.
+                    if (b >= 0x80)
                     {
-                        var type = reader.ReadByte();
-                        var data = reader.ReadBytes(VarLength(reader));
-                        if (type == 0x51 && data.Length == 3)
-                            tempos.Add(new KeyValuePair<long, int>(tick, data[0] << 16 | data[1] << 8 | data[2]));
-                        if (type == 0x2F)
-                            break;
+                        status = b;
+                        reader.ReadByte();
                     }
-                    else if (b == 0xF0 || b == 0xF7)
-                    {
-                        stream.Seek(VarLength(reader), SeekOrigin.Current);
-                    }
-                    else
-                    {
-                        // A byte below 0x80 is the first data byte under the running status.
-                        if (b >= 0x80)
-                        {
-                            status = b;
-                            reader.ReadByte();
-                        }
-                        if ((status & 0xF0) != 0xC0 && (status & 0xF0) != 0xD0)
-                            reader.ReadByte();
-                    }
+                    if ((status & 0xF0) != 0xC0 && (status & 0xF0) != 0xD0)
+                        reader.ReadByte();
                 }
-                stream.Position = trackEnd;
-                endTick = Math.Max(endTick, tick);
             }
-
-            if ((division & 0x8000) != 0)
-                return endTick / (double)(-(sbyte)(division >> 8) * (division & 0xFF));
-
-            double seconds = 0;
-            long lastTick = 0;
-            var tempo = 500000;
-            foreach (var change in tempos.Where(c => c.Key < endTick).OrderBy(c => c.Key))
-            {
-                seconds += (change.Key - lastTick) * (double)tempo / division / 1e6;
-                lastTick = change.Key;
-                tempo = change.Value;
-            }
-            return seconds + (endTick - lastTick) * (double)tempo / division / 1e6;
-        }
-
-        static int BigEndian(BinaryReader reader, int bytes)
-        {
-            var value = 0;
-            for (var i = 0; i < bytes; i++)
-                value = value << 8 | reader.ReadByte();
-            return value;
+            return tick * 0.5 / division;
         }
 
         static int VarLength(BinaryReader reader)

@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 
@@ -54,7 +53,7 @@ namespace Android.Media
 
         /// <summary>
         /// The events come later, as Android's do, on the starting thread's looper, else on the
-        /// main looper (on a pool thread when there is no looper at all).
+        /// main looper.
         /// </summary>
         public void Start()
         {
@@ -62,27 +61,21 @@ namespace Android.Media
             playing = new CancellationTokenSource();
             var token = playing.Token;
             var looper = Looper.MyLooper() ?? Looper.MainLooper;
-            TimeSpan delay;
+            long delay;
             Action raise;
             if (problem != null)
             {
                 Console.WriteLine($"[media] cannot play {path}: {problem}");
-                delay = TimeSpan.Zero;
+                delay = 0;
                 raise = () => Error?.Invoke(this, new ErrorEventArgs());
             }
             else
             {
                 Console.WriteLine($"[media] playing {path} ({seconds:0.0} s)");
-                delay = TimeSpan.FromSeconds(seconds);
+                delay = (long)(seconds * 1000);
                 raise = () => Completion?.Invoke(this, EventArgs.Empty);
             }
-            Task.Delay(delay, token).ContinueWith(t =>
-            {
-                if (looper != null)
-                    new Handler(looper).Post(() => { if (!token.IsCancellationRequested) raise(); });
-                else
-                    raise();
-            }, token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Default);
+            new Handler(looper).PostDelayed(() => { if (!token.IsCancellationRequested) raise(); }, delay);
         }
 
         public void Stop()

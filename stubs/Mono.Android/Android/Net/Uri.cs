@@ -1,28 +1,19 @@
-// Stand-in for Mono.Android's Android.Net.Uri: keeps the text it was parsed from; a file path (with
-// or without the file:// scheme) gives its Path.
+// Stand-in for Mono.Android's Android.Net.Uri: a file path (with or without the file:// scheme)
+// gives its Path.
 namespace Android.Net
 {
-    public abstract class Uri : Java.Lang.Object
+    public sealed class Uri : Java.Lang.Object
     {
+        Uri(string path)
+        {
+            Path = path;
+        }
+
         public static Uri Parse(string uriString)
         {
-            return new StringUri(uriString);
+            return new Uri(uriString.StartsWith("file://") ? uriString.Substring("file://".Length) : uriString);
         }
 
-        public abstract string Path { get; }
-
-        class StringUri : Uri
-        {
-            readonly string text;
-
-            public StringUri(string text)
-            {
-                this.text = text;
-            }
-
-            public override string Path => text.StartsWith("file://") ? text.Substring("file://".Length) : text;
-
-            public override string ToString() => text;
-        }
+        public string Path { get; }
     }
 }

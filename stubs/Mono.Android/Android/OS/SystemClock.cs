@@ -1,7 +1,6 @@
-// Stand-in for Mono.Android's Android.OS.SystemClock: the device's clocks. The time since boot
-// runs from the start of the process; the wall clock is the machine's time plus an offset that only
-// SetCurrentTimeMillis changes, so a test may move the device's time forward and see alarms
-// (AlarmManager) that fall due in between go off.
+// Stand-in for Mono.Android's Android.OS.SystemClock: the device's wall clock, the machine's time
+// plus an offset that only SetCurrentTimeMillis changes, so a test may move the device's time
+// forward and see alarms (AlarmManager) that fall due in between go off.
 using System;
 
 namespace Android.OS
@@ -11,8 +10,6 @@ namespace Android.OS
         static long offsetMillis;
 
         internal static event Action WallTimeChanged;
-
-        public static long ElapsedRealtime() => Looper.Now;
 
         /// <summary>Stand-in only: the device's wall time in milliseconds since 1970 (UTC), as Java's System.currentTimeMillis().</summary>
         public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + System.Threading.Interlocked.Read(ref offsetMillis);

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.Views.View: a rectangle on the stand-in phone's screen with
-// no pixels. It keeps what Android's layout gives it (measured size, position), the animation it
-// was told to run and its listeners; Post runs work on the main thread; touch events go to
-// OnTouchEvent. Layout passes come from the window (Activity) after a RequestLayout.
+// no pixels. It keeps what Android's layout gives it (measured size, position) and its listeners;
+// Post runs work on the main thread; touch events go to OnTouchEvent. The layout pass comes from
+// the window (Activity).
 using System;
 using Android.Content;
 using Android.OS;
@@ -12,7 +12,6 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         ViewTreeObserver observer;
-        ViewGroup.LayoutParams layoutParameters;
 
         public View(Context context)
         {
@@ -36,23 +35,11 @@ namespace Android.Views
         public int MeasuredHeight { get; private set; }
 
         public bool IsInLayout { get; private set; }
-        public bool IsLayoutRequested { get; private set; } = true;
 
-        public ViewGroup.LayoutParams LayoutParameters
-        {
-            get => layoutParameters;
-            set
-            {
-                layoutParameters = value;
-                RequestLayout();
-            }
-        }
+        public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
         /// <summary>The observer of the window the view is in (its own while it is in none).</summary>
-        public virtual ViewTreeObserver ViewTreeObserver => ParentGroup?.ViewTreeObserver ?? (observer ??= new ViewTreeObserver());
-
-        /// <summary>The animation last started on the view; nothing is drawn, so it stays as set.</summary>
-        public Animation Animation { get; private set; }
+        public ViewTreeObserver ViewTreeObserver => ParentGroup?.ViewTreeObserver ?? (observer ??= new ViewTreeObserver());
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 
@@ -85,7 +72,6 @@ namespace Android.Views
             finally
             {
                 IsInLayout = false;
-                IsLayoutRequested = false;
             }
         }
 
@@ -93,21 +79,17 @@ namespace Android.Views
         {
         }
 
-        /// <summary>Marks the view to be laid out again in the next layout pass.</summary>
-        public void ForceLayout() => IsLayoutRequested = true;
-
-        /// <summary>Asks the window for a layout pass.</summary>
-        public virtual void RequestLayout()
+        /// <summary>There is only the one layout pass, so nothing is marked.</summary>
+        public void ForceLayout()
         {
-            IsLayoutRequested = true;
-            ParentGroup?.RequestLayout();
         }
 
         public bool Post(Action action) => new Handler(Looper.MainLooper).Post(action);
 
-        public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
-
-        public void StartAnimation(Animation animation) => Animation = animation;
+        /// <summary>Nothing is drawn, so there is nothing to animate.</summary>
+        public void StartAnimation(Animation animation)
+        {
+        }
 
         public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
 

@@ -1,6 +1,5 @@
 // Stand-in for Mono.Android's Android.Views.ViewGroup: a view holding child views. Unless a
-// subclass lays them out itself, each child is measured and placed over the whole group, as in a
-// FrameLayout.
+// subclass lays them out itself, each child is placed over the whole group, as in a FrameLayout.
 using System.Collections.Generic;
 using Android.Content;
 
@@ -14,22 +13,10 @@ namespace Android.Views
         {
         }
 
-        public int ChildCount => children.Count;
-
-        public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-
         public void AddView(View child)
         {
             children.Add(child);
             child.ParentGroup = this;
-            RequestLayout();
-        }
-
-        public void RemoveView(View child)
-        {
-            if (children.Remove(child))
-                child.ParentGroup = null;
-            RequestLayout();
         }
 
         /// <summary>Finds the view with the id here or among the descendants.</summary>
@@ -46,13 +33,6 @@ namespace Android.Views
             return null;
         }
 
-        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
-            foreach (var child in children)
-                child.Measure(MeasureSpec.MakeMeasureSpec(MeasuredWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(MeasuredHeight, MeasureSpecMode.Exactly));
-        }
-
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
             foreach (var child in children.ToArray())
@@ -61,7 +41,6 @@ namespace Android.Views
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)

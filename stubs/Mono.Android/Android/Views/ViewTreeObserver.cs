@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Views.ViewTreeObserver: the window's listeners, told after
-// each layout pass of the window (see Activity).
+// the window's layout pass (see Activity).
 using System.Collections.Generic;
 using Android.Runtime;
 

@@ -17,7 +17,5 @@ namespace Java.Lang
         public string Name => Type.FullName;
 
         public static Class FromType(Type type) => new Class(type);
-
-        public override string ToString() => "class " + Name;
     }
 }

@@ -10,7 +10,6 @@ namespace Android.Support.Design.Widget
     {
         public const int LengthIndefinite = -2;
         public const int LengthShort = -1;
-        public const int LengthLong = 0;
 
         readonly string text;
         string actionText;
@@ -25,8 +24,6 @@ namespace Android.Support.Design.Widget
 
         /// <summary>Stand-in only: the last snackbar shown with an action, until its action is performed.</summary>
         public static Snackbar Shown { get; private set; }
-
-        public string Text => text;
 
         public static Snackbar Make(Android.Views.View view, string text, int duration) => new Snackbar(view, text);
 

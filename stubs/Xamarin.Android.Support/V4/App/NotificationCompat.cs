@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Android.Support.v4's NotificationCompat: builds the stand-in Notification
-// from what it is given (title, text, icons, channel, tap intent).
+// from the title, text and channel it is given (there is no status bar to show icons or take taps).
 using Android.App;
 using Android.Content;
 
@@ -10,13 +10,6 @@ namespace Android.Support.V4.App
         public class Builder : Java.Lang.Object
         {
             string title, text, channelId;
-            int smallIcon;
-            PendingIntent contentIntent;
-            Android.Graphics.Bitmap largeIcon;
-
-            public Builder(Context context)
-            {
-            }
 
             public Builder(Context context, string channelId)
             {
@@ -35,25 +28,13 @@ namespace Android.Support.V4.App
                 return this;
             }
 
-            public Builder SetSmallIcon(int icon)
-            {
-                smallIcon = icon;
-                return this;
-            }
+            public Builder SetSmallIcon(int icon) => this;
 
-            public Builder SetLargeIcon(Android.Graphics.Bitmap icon)
-            {
-                largeIcon = icon;
-                return this;
-            }
+            public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;
 
-            public Builder SetContentIntent(PendingIntent intent)
-            {
-                contentIntent = intent;
-                return this;
-            }
+            public Builder SetContentIntent(PendingIntent intent) => this;
 
-            public Notification Build() => new Notification(title, text, smallIcon, largeIcon, contentIntent, channelId);
+            public Notification Build() => new Notification(title, text, channelId);
         }
     }
 }

@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
@@ -19,13 +18,9 @@ namespace Android.Support.V4.Content
 
         public static Drawable GetDrawable(Context context, int id)
         {
-            var name = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource"))
-                .SelectMany(t => t.GetNestedTypes().Where(n => n.Name == "Drawable"))
-                .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
-                .FirstOrDefault(f => f.FieldType == typeof(int) && (int)f.GetValue(null) == id)?.Name;
+            var name = context.Resources.GetResourceEntryName(id);
             var folder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "drawable");
-            var file = name == null || !Directory.Exists(folder) ? null
+            var file = !Directory.Exists(folder) ? null
                 : Directory.EnumerateFiles(folder).FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
             if (file == null)
                 throw new System.Collections.Generic.KeyNotFoundException("Resource ID #0x" + id.ToString("x"));

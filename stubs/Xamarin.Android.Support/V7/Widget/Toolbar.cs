@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android.Support.v7.AppCompat's Toolbar: the app bar view, with a title.
+// Stand-in for Xamarin.Android.Support.v7.AppCompat's Toolbar: the app bar view.
 using Android.Content;
 using Android.Views;
 
@@ -9,7 +9,5 @@ namespace Android.Support.V7.Widget
         public Toolbar(Context context) : base(context)
         {
         }
-
-        public string Title { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Content.Res.Resources: gives the app's assets and the stand-in
-// screen's metrics, finds a resource id by its name in the app's generated Resource class instead of
-// Android's resource table, and gives the text of the framework strings the app uses.
+// screen's metrics, finds a resource id by its name (and a name by its id) in the app's generated
+// Resource class instead of Android's resource table, and gives the text of the framework strings
+// the app uses.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,13 +39,26 @@ namespace Android.Content.Res
         /// </summary>
         public int GetIdentifier(string name, string defType, string defPackage)
         {
-            var field = AppDomain.CurrentDomain.GetAssemblies()
+            var field = ResourceFields(defType).FirstOrDefault(f => f.Name == name);
+            return field == null ? 0 : (int)field.GetValue(null);
+        }
+
+        /// <summary>The name of the resource with the id (e.g. "icon"); throws when there is none.</summary>
+        public string GetResourceEntryName(int resid)
+        {
+            return ResourceFields(null).FirstOrDefault(f => (int)f.GetValue(null) == resid)?.Name
+                ?? throw new KeyNotFoundException("Resource ID #0x" + resid.ToString("x"));
+        }
+
+        /// <summary>The ids of the Resource classes' nested type of that name (e.g. "drawable"), or of all of them when null.</summary>
+        static IEnumerable<FieldInfo> ResourceFields(string type)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource"))
                 .SelectMany(t => t.GetNestedTypes())
-                .Where(t => string.Equals(t.Name, defType, StringComparison.OrdinalIgnoreCase))
-                .Select(t => t.GetField(name, BindingFlags.Public | BindingFlags.Static))
-                .FirstOrDefault(f => f != null && f.FieldType == typeof(int));
-            return field == null ? 0 : (int)field.GetValue(null);
+                .Where(t => type == null || string.Equals(t.Name, type, StringComparison.OrdinalIgnoreCase))
+                .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+                .Where(f => f.FieldType == typeof(int));
         }
     }
 }
