@@ -2,6 +2,7 @@ using System;
 using Android.Graphics;
 using ralnoVel.Core.Interfaces;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using Point = Xamarin.Forms.Point;
 using Rect = Android.Graphics.Rect;
@@ -25,11 +26,6 @@ namespace ralnoVel.Droid.Renderers
 		Canvas canvas;
 		Action redraw;
 		Point? maxCanvasDims;
-
-		static Android.Graphics.Color ToAndroid(Color c)
-		{
-			return new Android.Graphics.Color((byte)(c.R * 255), (byte)(c.G * 255), (byte)(c.B * 255), (byte)(c.A * 255));
-		}
 
 		public AndroidGraphics(float screenMultiplier)
 		{
@@ -110,7 +106,7 @@ namespace ralnoVel.Droid.Renderers
 
 		public void ClearAndRefresh()
 		{
-			canvas?.DrawColor(ToAndroid(BackgroundColor), PorterDuff.Mode.Src);
+			canvas?.DrawColor(BackgroundColor.ToAndroid(), PorterDuff.Mode.Src);
 			redraw?.Invoke();
 		}
 
@@ -146,7 +142,7 @@ namespace ralnoVel.Droid.Renderers
 
 		public void Clear(Color c)
 		{
-			canvas?.DrawColor(ToAndroid(c), PorterDuff.Mode.Src);
+			canvas?.DrawColor(c.ToAndroid(), PorterDuff.Mode.Src);
 		}
 
 		public void Translate(int x, int y)
@@ -161,7 +157,7 @@ namespace ralnoVel.Droid.Renderers
 
 		public void SetColor(Color c)
 		{
-			paint.Color = ToAndroid(c);
+			paint.Color = c.ToAndroid();
 		}
 
 		/// <summary>
@@ -241,7 +237,7 @@ namespace ralnoVel.Droid.Renderers
 				path.LineTo((float)points[i].X * screenMultiplier, (float)points[i].Y * screenMultiplier);
 			}
 			path.Close();
-			var fill = new Paint { AntiAlias = true, Color = ToAndroid(color) };
+			var fill = new Paint { AntiAlias = true, Color = color.ToAndroid() };
 			fill.SetStyle(Paint.Style.Fill);
 			canvas.DrawPath(path, fill);
 		}
