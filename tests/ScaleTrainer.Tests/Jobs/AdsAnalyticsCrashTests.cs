@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Android.Gms.Ads;
 using HockeyApp.Android;
@@ -55,20 +52,7 @@ namespace ScaleTrainer.Tests.Jobs
 
             // Crash reporting registers at each start with the configured id, uploading on its own.
             Assert.True(CrashManager.Listener.ShouldAutoUploadCrashes());
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            start.Environment["HOME"] = Path.Combine(_app.HomeFolder, "crash");
-            Directory.CreateDirectory(start.Environment["HOME"]);
-            using var process = Process.Start(start);
-            var lines = new System.Collections.Generic.List<string>();
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("[page]"))
-                lines.Add(line);
-            process.StandardInput.Close();
-            Assert.True(process.WaitForExit(30000));
+            var lines = _app.SecondStart();
             var id = new HockeyAppConfig().Id();
             Assert.Contains("[hockeyapp] crash reporting registered for " + id, lines);
             Assert.Contains("[hockeyapp] metrics registered for " + id, lines);

@@ -23,17 +23,6 @@ namespace ScaleTrainer.Tests.Jobs
             _app = app;
         }
 
-        static byte[] Wav(short[] samples, int rate)
-        {
-            var data = samples.SelectMany(BitConverter.GetBytes).ToArray();
-            var header = new MemoryStream();
-            var w = new BinaryWriter(header);
-            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data.Length); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data.Length); w.Write(data);
-            return header.ToArray();
-        }
-
         /// <summary>Reads a PCM WAV by its chunks: (channels, rate, bits, samples).</summary>
         static (int, int, int, short[]) ReadWav(byte[] file)
         {
@@ -74,7 +63,7 @@ namespace ScaleTrainer.Tests.Jobs
             var samples = Enumerable.Range(0, 5000).Select(i => (short)(Math.Sin(i / 10.0) * 20000)).ToArray();
             var input = Path.Combine(_app.HomeFolder, "scale.wav");
             var output = Path.Combine(_app.HomeFolder, "recorded.wav");
-            File.WriteAllBytes(input, Wav(samples, 22050));
+            Practice.Wav(input, samples);
 
             var source = DependencyService.Get<IAudioFileSource>();
             Assert.True(source.OpenFile(input));
@@ -90,21 +79,18 @@ namespace ScaleTrainer.Tests.Jobs
             await source.Start();
 
             byte[] written = null;
-            for (var waited = 0; written == null && waited < 10000; waited += 50)
+            Assert.True(_app.WaitFor(() =>
             {
-                await Task.Delay(50);
                 try
                 {
-                    var bytes = File.ReadAllBytes(output);
-                    if (bytes.Length >= 4 && Encoding.ASCII.GetString(bytes, 0, 4) == "RIFF")
-                        written = bytes;
+                    written = File.ReadAllBytes(output);
                 }
                 catch (IOException)
                 {
                     // Still being written.
                 }
-            }
-            Assert.NotNull(written);
+                return written?.Length >= 4 && Encoding.ASCII.GetString(written, 0, 4) == "RIFF";
+            }, 10));
             var (channels, rate, bits, read) = ReadWav(written);
             Assert.Equal((1, 22050, 16), (channels, rate, bits));
             Assert.Equal(samples, read);

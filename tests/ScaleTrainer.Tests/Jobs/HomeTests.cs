@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ralnoVel.Core.Control;
+using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
 using ScaleTrainer.View;
 using ScaleTrainer.ViewModel;
@@ -19,14 +19,6 @@ namespace ScaleTrainer.Tests.Jobs
             _app = app;
         }
 
-        /// <summary>Taps the shown tile (icon and label) whose label has the translated text.</summary>
-        void TapTile(string key)
-        {
-            var text = Translator.Instance[key];
-            var tile = _app.Shown<ClickableStackLayout>().Single(t => t.Children.OfType<Label>().Any(l => l.Text == text));
-            _app.Run(() => tile.ClickCommand.Execute(null));
-        }
-
         [Fact]
         public void HomeShowsTheCurrentUserInstrumentAndSyllabus_EachButtonOpensItsPage()
         {
@@ -42,10 +34,10 @@ namespace ScaleTrainer.Tests.Jobs
                 (() => _app.Tap(vm.User), typeof(UserPage)),
                 (() => _app.Tap(vm.Instrument), typeof(InstrumentListPage)),
                 (() => _app.Tap(vm.Syllabus), typeof(SyllabusPage)),
-                (() => TapTile("QuickStart"), typeof(QuickStartPage)),
-                (() => TapTile("SelectAScaleTitle"), typeof(ScaleListPage)),
-                (() => TapTile("HistoryButton"), typeof(HistoryPage)),
-                (() => TapTile("HomeTestMe"), typeof(TestMePage)),
+                (() => _app.TapTile(Strings.QuickStart), typeof(QuickStartPage)),
+                (() => _app.TapTile(Strings.SelectAScaleTitle), typeof(ScaleListPage)),
+                (() => _app.TapTile(Strings.HistoryButton), typeof(HistoryPage)),
+                (() => _app.TapTile(Strings.HomeTestMe), typeof(TestMePage)),
             };
             foreach (var (open, page) in opens)
             {

@@ -50,22 +50,20 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Single(_app.Shown<NewTabChart>());
                 Assert.Single(_app.Shown<NewFingerboardChart>());
 
-                var fret = _app.Shown<TintedImage>();
-                _app.Run(() => fret[0].Command.Execute(null));
+                _app.TapImage("add");
                 Assert.Equal(string.Format(Strings.TabMinFret, 1), vm.MinFretString);
                 var db = DatabaseService.Instance();
                 var user = db.GetCurrentUser();
                 var scale = syllabus.Scales.Single();
                 Assert.Equal(1, db.GetScaleUpdate(user.Id, scale.Id, user.Instrument).MinFret);
                 Assert.True(db.GetUserInstrumentPrefs(user.Id, user.Instrument, scale.Id).ShowTab);
-                _app.Run(() => fret[1].Command.Execute(null));
+                _app.TapImage("remove");
                 Assert.Equal(Strings.TabMinFretAll, vm.MinFretString);
 
                 using (var bitmap = SKBitmap.Decode(png))
                 {
                     Assert.Equal(score.BmpWidth(), bitmap.Width);
-                    var dark = bitmap.Pixels.Count(p => p.Red < 100 && p.Green < 100 && p.Blue < 100);
-                    Assert.True(dark > bitmap.Width * bitmap.Height / 100, "the saved score is blank");
+                    Assert.True(LibraryViewTests.DarkPixels(bitmap) > bitmap.Width * bitmap.Height / 100, "the saved score is blank");
                 }
 
                 var seen = _app.Printed(() => _app.Run(() => vm.PreviewCommand.Execute(null)));

@@ -42,7 +42,7 @@ namespace ScaleTrainer.Tests.Jobs
 
         void Show(Page page) => _app.Run(() => DependencyService.Get<IIoCGateway>().Resolve<NavigationService>().PushAsync(page));
 
-        static int DarkPixels(SKBitmap b)
+        internal static int DarkPixels(SKBitmap b)
         {
             var n = 0;
             foreach (var c in b.Pixels)
@@ -51,10 +51,10 @@ namespace ScaleTrainer.Tests.Jobs
             return n;
         }
 
-        static SKBitmap Drawn(NewBarMusicView view)
+        static SKBitmap Drawn(IGraphics graphics)
         {
             var stream = new MemoryStream();
-            ((Android.Graphics.Bitmap)view.GraphicsDelegate.GetBitmap()).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
+            ((Android.Graphics.Bitmap)graphics.GetBitmap()).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
             return SKBitmap.Decode(stream.ToArray());
         }
 
@@ -66,7 +66,7 @@ namespace ScaleTrainer.Tests.Jobs
             var keys = _app.Shown<NewBarMusicView>();
             Assert.Equal(2 * Enum.GetValues(typeof(NoteEnum)).Length, keys.Count);
             Assert.Contains("A# Major -> Bb Major", _app.Shown<Label>().Select(l => l.Text));
-            Assert.All(keys, k => Assert.True(DarkPixels(_app.Run(() => Drawn(k))) > 1000, k.Key.ToString()));
+            Assert.All(keys, k => Assert.True(DarkPixels(_app.Run(() => Drawn(k.GraphicsDelegate))) > 1000, k.Key.ToString()));
 
             try
             {
@@ -137,9 +137,7 @@ namespace ScaleTrainer.Tests.Jobs
 
             foreach (var view in new Xamarin.Forms.View[] { skiaBar, tab, fingerboard })
                 Assert.True(DarkPixels(painted[view]) > 5000, view.GetType().Name);
-            var barImage = new MemoryStream();
-            _app.Run(() => ((Android.Graphics.Bitmap)bar.GraphicsDelegate.GetBitmap()).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, barImage));
-            Assert.True(DarkPixels(SKBitmap.Decode(barImage.ToArray())) > 5000);
+            Assert.True(DarkPixels(_app.Run(() => Drawn(bar.GraphicsDelegate))) > 5000);
 
             // A drag moves the chart's content, no further than its end, and the next drag goes on
             // from where the last one stopped.
@@ -189,7 +187,7 @@ namespace ScaleTrainer.Tests.Jobs
             _app.Run(() => home.SettingsCommand.Execute(null));
             var vm = (QuickStartViewModel)_app.Page.BindingContext;
             var noteButton = _app.Shown<Button>().Single(b => b.Text == vm.NoteString);
-            _app.Run(() => noteButton.Command.Execute(null));
+            _app.Tap(vm.NoteString);
 
             var picker = _app.Shown<PopupPicker>().Single();
             Assert.Contains(Strings.QuickStartNoteTitle, _app.Shown<Label>().Select(l => l.Text));
@@ -202,7 +200,7 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.False(_app.Run(() => picker.IsVisible));
             Assert.Equal("D", noteButton.Text);
 
-            _app.Run(() => noteButton.Command.Execute(null));
+            _app.Tap("D");
             Assert.True(_app.Run(() => picker.IsVisible));
             Assert.Equal(new[] { "D" }, _app.Run(() => StartedApp.Descendants(picker).OfType<RadioButton>().Where(c => c.IsChecked).Select(c => (string)c.Content).ToList()));
             _app.Tap(CoreStrings.BtnCancel);

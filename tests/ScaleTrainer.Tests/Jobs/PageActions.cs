@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ralnoVel.Core.Control;
 using Xamarin.Forms;
 
 namespace ScaleTrainer.Tests.Jobs
@@ -52,6 +53,20 @@ namespace ScaleTrainer.Tests.Jobs
             return app.Run(() => StartedApp.Descendants(row.View).OfType<Image>().Single().IsVisible);
         }
 
+        /// <summary>Taps the shown tile (a clickable stack, as on Home) with the label.</summary>
+        public static void TapTile(this StartedApp app, string label)
+        {
+            var tile = app.Shown<ClickableStackLayout>().Last(t => t.Children.OfType<Label>().Any(l => l.Text == label));
+            app.Run(() => tile.ClickCommand.Execute(null));
+        }
+
+        /// <summary>Taps the shown image button (tinted image) with the file name, e.g. "add".</summary>
+        public static void TapImage(this StartedApp app, string file)
+        {
+            var image = app.Shown<TintedImage>().Single(i => ((FileImageSource)i.Source).File == file);
+            app.Run(() => image.Command.Execute(null));
+        }
+
         /// <summary>Taps the shown choice (radio button) with the text, as in a picker popup.</summary>
         public static void Choose(this StartedApp app, string text)
         {
@@ -90,18 +105,9 @@ namespace ScaleTrainer.Tests.Jobs
         /// <summary>What the program prints (what a person would see or Android is handed) while the action runs.</summary>
         public static string Printed(this StartedApp app, Action action)
         {
-            var before = Console.Out;
-            var printed = new System.IO.StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(before);
-            }
-            return printed.ToString();
+            using var printed = new Printed();
+            action();
+            return string.Join(Environment.NewLine, printed.Lines);
         }
 
         /// <summary>Back to Home by way of another page, so Home reads the database again as it appears.</summary>

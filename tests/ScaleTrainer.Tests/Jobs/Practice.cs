@@ -62,6 +62,16 @@ namespace ScaleTrainer.Tests.Jobs
                     samples.Add((short)(12000 * Math.Sin(2 * Math.PI * hz * i / Rate)));
             }
             samples.AddRange(new short[Rate / 5]);
+            Wav(path, samples);
+            Environment.SetEnvironmentVariable("ANDROID_MIC_WAV", path);
+            // A recording stopped just before ends with its last read (a tenth of a second); a
+            // person takes longer than that to start the next.
+            Thread.Sleep(200);
+        }
+
+        /// <summary>Writes the samples as a WAV file as the app records.</summary>
+        public static void Wav(string path, ICollection<short> samples)
+        {
             using (var w = new BinaryWriter(File.Create(path)))
             {
                 w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Count * 2); w.Write("WAVE".ToCharArray());
@@ -71,10 +81,6 @@ namespace ScaleTrainer.Tests.Jobs
                 foreach (var s in samples)
                     w.Write(s);
             }
-            Environment.SetEnvironmentVariable("ANDROID_MIC_WAV", path);
-            // A recording stopped just before ends with its last read (a tenth of a second); a
-            // person takes longer than that to start the next.
-            Thread.Sleep(200);
         }
 
         /// <summary>Seconds the microphone needs for that many notes, with some to spare.</summary>
@@ -104,13 +110,6 @@ namespace ScaleTrainer.Tests.Jobs
                 Thread.Sleep(50);
             }
             return true;
-        }
-
-        /// <summary>Taps the shown tile (a clickable stack, as on Home) with the label.</summary>
-        public static void TapTile(this StartedApp app, string label)
-        {
-            var tile = app.Shown<ClickableStackLayout>().Last(t => t.Children.OfType<Label>().Any(l => l.Text == label));
-            app.Run(() => tile.ClickCommand.Execute(null));
         }
 
         /// <summary>From Home, opens Learn on the current syllabus's scale, as the scale list offers it.</summary>

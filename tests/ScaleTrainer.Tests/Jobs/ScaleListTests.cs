@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Resources;
@@ -48,15 +47,8 @@ namespace ScaleTrainer.Tests.Jobs
         public void AddScalesThroughTheTypeAndKeyPages_SwitchOctaveStart_DeleteOne_OpenLearn()
         {
             var db = DatabaseService.Instance();
-            var user = db.GetCurrentUser();
-            var before = user.CurrentSyllabusId;
-            try
+            _app.WithSyllabus(syllabus =>
             {
-                var syllabus = new Syllabus { Name = "Scales " + Guid.NewGuid() };
-                user.CurrentSyllabusId = db.AddNewSyllabus(syllabus);
-                db.UpdateUser(user);
-
-                _app.Home();
                 _app.Run(() => ((HomeViewModel)_app.Page.BindingContext).SelectScaleCommand.Execute(null));
                 var vm = (ScaleListViewModel)Assert.IsType<ScaleListPage>(_app.Page).BindingContext;
                 Assert.Equal(syllabus.Name, vm.Title);
@@ -69,7 +61,7 @@ namespace ScaleTrainer.Tests.Jobs
                 var listed = _app.Items<SyllabusScale>().Select(s => (s.Type, s.Tonic, s.NumOctaves)).ToList();
                 Assert.Equal(new[] { (ScaleType.MajorScale, NoteEnum.D, OctaveType.Octave2), (ScaleType.MajorScale, NoteEnum.A, OctaveType.Octave1),
                     (ScaleType.MinorHarmonicScale, NoteEnum.E, OctaveType.Octave1) }, listed);
-                Assert.Equal(listed, db.GetSyllabusById(user.CurrentSyllabusId).Scales.Select(s => (s.Type, s.Tonic, s.NumOctaves)));
+                Assert.Equal(listed, db.GetSyllabusById(syllabus.Id).Scales.Select(s => (s.Type, s.Tonic, s.NumOctaves)));
 
                 _app.Toolbar(Translator.Instance["ScaleListEdit"]);
                 Assert.True(vm.IsEdit);
@@ -83,17 +75,11 @@ namespace ScaleTrainer.Tests.Jobs
                 _app.ContextAction<SyllabusScale>(s => s.Type == ScaleType.MinorHarmonicScale, Strings.BtnDelete);
                 var kept = new[] { NoteEnum.D, NoteEnum.A };
                 Assert.Equal(kept, _app.Items<SyllabusScale>().Select(s => s.Tonic));
-                Assert.Equal(kept, db.GetSyllabusById(user.CurrentSyllabusId).Scales.Select(s => s.Tonic));
+                Assert.Equal(kept, db.GetSyllabusById(syllabus.Id).Scales.Select(s => s.Tonic));
 
                 _app.Select<SyllabusScale>(s => s.Id == major.Id);
                 Assert.Equal(major.Summary, Assert.IsType<LearnPage>(_app.Page).Title);
-            }
-            finally
-            {
-                user.CurrentSyllabusId = before;
-                db.UpdateUser(user);
-                _app.HomeAgain();
-            }
+            });
         }
     }
 }

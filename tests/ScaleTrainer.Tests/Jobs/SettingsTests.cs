@@ -1,5 +1,4 @@
 using System.Linq;
-using ralnoVel.Core.Control;
 using ralnoVel.Core.Resources;
 using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
@@ -27,13 +26,6 @@ namespace ScaleTrainer.Tests.Jobs
             return (SettingsViewModel)Assert.IsType<SettingsPage>(_app.Page).BindingContext;
         }
 
-        /// <summary>Taps the shown + (add) or - (remove) image beside the number of test scales.</summary>
-        void Step(string image)
-        {
-            var button = _app.Shown<TintedImage>().Single(i => ((FileImageSource)i.Source).File == image);
-            _app.Run(() => button.Command.Execute(null));
-        }
-
         [Fact]
         public void TestScalesUpAndDownWithinBounds_MinorFormsAndLongTonicSwitches_SavedAndReadBack()
         {
@@ -43,18 +35,18 @@ namespace ScaleTrainer.Tests.Jobs
             {
                 var vm = OpenSettings();
                 var count = db.GetSettings().NumTestScales;
-                Step("add");
-                Step("add");
-                Step("remove");
+                _app.TapImage("add");
+                _app.TapImage("add");
+                _app.TapImage("remove");
                 Assert.Equal(count + 5, db.GetSettings().NumTestScales);
                 Assert.Contains(string.Format(Strings.SettingsTestCount, count + 5), _app.Shown<Label>().Select(l => l.Text));
 
                 // Past the bounds the count stays at 5 and at 100.
                 for (int i = 0; i < 25; i++)
-                    Step("remove");
+                    _app.TapImage("remove");
                 Assert.Equal(5, db.GetSettings().NumTestScales);
                 for (int i = 0; i < 25; i++)
-                    Step("add");
+                    _app.TapImage("add");
                 Assert.Equal(100, db.GetSettings().NumTestScales);
 
                 var switches = _app.Shown<Switch>();

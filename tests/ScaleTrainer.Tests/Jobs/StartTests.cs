@@ -1,6 +1,4 @@
-using System;
-using System.Diagnostics;
-using System.IO;
+using System.Linq;
 using ralnoVel.Core.ViewModels;
 using ralnoVel.Core.Views;
 using ScaleTrainer.Resources;
@@ -35,21 +33,7 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.Equal(Strings.InstrumentGuitar, vm.Instrument);
             Assert.Equal(Strings.SyllabusExample, vm.Syllabus);
 
-            var second = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            second.Environment["HOME"] = _app.HomeFolder;
-            using var process = Process.Start(second);
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("[page]"))
-            {
-            }
-            process.StandardInput.Close();
-            Assert.True(process.WaitForExit(30000));
-            Assert.Equal(0, process.ExitCode);
-            Assert.StartsWith("[page] HomePage", line);
+            Assert.StartsWith("[page] HomePage", _app.SecondStart().Last());
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ralnoVel.Core.Views;
@@ -98,7 +99,7 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         /// <summary>Taps through the intro if it is still shown.</summary>
-        public void FinishIntro()
+        void FinishIntro()
         {
             while (Page is IntroPage)
             {
@@ -123,6 +124,30 @@ namespace ScaleTrainer.Tests.Jobs
                 ((NavigationPage)root.Detail).PopToRootAsync(false);
             });
             return (HomePage)Page;
+        }
+
+        /// <summary>Starts the program again in a process of its own, in the same HOME; what it prints up to its first page.</summary>
+        public List<string> SecondStart()
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["HOME"] = HomeFolder;
+            using var process = Process.Start(start);
+            var lines = new List<string>();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null)
+            {
+                lines.Add(line);
+                if (line.StartsWith("[page]"))
+                    break;
+            }
+            process.StandardInput.Close();
+            Assert.True(process.WaitForExit(30000));
+            Assert.Equal(0, process.ExitCode);
+            return lines;
         }
     }
 

@@ -25,9 +25,8 @@ namespace ScaleTrainer.Tests.Jobs
         public void AddTwice_Open_ChooseCurrent_DeleteAfterTheConfirmPopup()
         {
             var db = DatabaseService.Instance();
-            var before = db.GetCurrentUser().CurrentSyllabusId;
             var name = "Grade " + Guid.NewGuid();
-            try
+            _app.WithSyllabus(_ =>
             {
                 _app.Tap(((HomeViewModel)_app.Home().BindingContext).Syllabus);
                 var vm = (SyllabusViewModel)Assert.IsType<SyllabusPage>(_app.Page).BindingContext;
@@ -64,14 +63,7 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.DoesNotContain(name + "(1)", _app.Items<Syllabus>().Select(s => s.Name));
 
                 Assert.Equal(name, ((HomeViewModel)_app.Home().BindingContext).Syllabus);
-            }
-            finally
-            {
-                var user = db.GetCurrentUser();
-                user.CurrentSyllabusId = before;
-                db.UpdateUser(user);
-                _app.HomeAgain();
-            }
+            });
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Android.OS;
-using ralnoVel.Core.Model;
 using ralnoVel.Core.Resources;
 using ScaleTrainer.Database;
 using ScaleTrainer.Database.Extensions;
@@ -30,10 +29,7 @@ namespace ScaleTrainer.Tests.Jobs
         public void APlanAddedEditedAndDeletedThroughTheDatePicker_RemindsAtItsTimeUntilDeleted()
         {
             _app.Home();
-            var root = _app.Run(() => (RootPage)Application.Current.MainPage);
-            _app.Run(() => root.IsPresented = true);
-            var menu = _app.Shown<ListView>().Single();
-            _app.Run(() => menu.SelectedItem = menu.ItemsSource.Cast<MasterPageItem>().Single(i => i.Title == Strings.TrainingPlanTitle));
+            _app.Menu(Strings.TrainingPlanTitle);
             Assert.IsType<TrainingPlanPage>(_app.Page);
 
             // A session two days ahead, so it is the next one whatever the time now.
@@ -51,11 +47,10 @@ namespace ScaleTrainer.Tests.Jobs
             var plan = Assert.Single(DatabaseService.Instance().GetTestingPlanRecords());
             Assert.True(plan.IsDaySet(day.DayOfWeek));
             Assert.Equal((10, 0), (plan.Hour, plan.Min));
-            var list = _app.Shown<ListView>().Single();
-            Assert.Equal(plan.Summary, _app.Run(() => list.ItemsSource.Cast<TrainingPlanRecord>().Single().Summary));
+            Assert.Equal(plan.Summary, _app.Items<TrainingPlanRecord>().Single().Summary);
 
             // Edited to 11:00: the reminder moves with it.
-            _app.Run(() => list.SelectedItem = list.ItemsSource.Cast<TrainingPlanRecord>().Single());
+            _app.Select<TrainingPlanRecord>(_ => true);
             Assert.IsType<DatePickerPage>(_app.Page);
             _app.Run(() => _app.Shown<TimePicker>().Single().Time = new TimeSpan(11, 0, 0));
             _app.Tap(CoreStrings.BtnEdit);
@@ -70,19 +65,13 @@ namespace ScaleTrainer.Tests.Jobs
                 SetClock(DateTime.UtcNow);
 
                 // Saved again it is queued again; deleted after the confirm popup, it is cancelled.
-                list = _app.Shown<ListView>().Single();
-                _app.Run(() => list.SelectedItem = list.ItemsSource.Cast<TrainingPlanRecord>().Single());
+                _app.Select<TrainingPlanRecord>(_ => true);
                 _app.Tap(CoreStrings.BtnEdit);
-                list = _app.Shown<ListView>().Single();
-                _app.Run(() =>
-                {
-                    var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0];
-                    ((IMenuItemController)cell.ContextActions.Single()).Activate();
-                });
+                _app.ContextAction<TrainingPlanRecord>(_ => true, Strings.BtnDelete);
                 Assert.NotNull(DatabaseService.Instance().GetTestingPlanRecords().SingleOrDefault());
                 _app.Tap(CoreStrings.BtnYes);
                 Assert.Empty(DatabaseService.Instance().GetTestingPlanRecords());
-                Assert.Empty(_app.Run(() => list.ItemsSource.Cast<TrainingPlanRecord>().ToList()));
+                Assert.Empty(_app.Items<TrainingPlanRecord>());
                 Assert.Empty(PrintedAt(day.AddHours(11).AddSeconds(30)));
             }
             finally

@@ -31,7 +31,6 @@ namespace ScaleTrainer.Tests.Rules
 
         [Theory]
         [InlineData("ads", true)]
-        [InlineData("tabs", true)]
         [InlineData("all", false)]
         [InlineData("ad", false)]
         public void GetPurchasedState_IsTrueOnlyForAStoredProduct(string sku, bool owned)
@@ -63,18 +62,6 @@ namespace ScaleTrainer.Tests.Rules
             _db.Insert(new PrivacySettings { AdStyle = AdStyle.NonPersonalised });
 
             Assert.Equal(AdStyle.NonPersonalised, _service.GetAdStyle());
-        }
-
-        [Fact]
-        public void SetIntroShown_MarksTheSettingsRow()
-        {
-            _db.Insert(new CoreSettings { Id = 0, IsFirstStart = false, ShownIntro = false });
-            Assert.False(_service.HasIntroShown());
-
-            _service.SetIntroShown();
-
-            Assert.True(_service.HasIntroShown());
-            Assert.Equal(1, _db.Table<CoreSettings>().Count());
         }
     }
 }

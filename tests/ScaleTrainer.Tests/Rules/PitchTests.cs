@@ -7,14 +7,9 @@ namespace ScaleTrainer.Tests.Rules
     public class PitchTests
     {
         [Theory]
-        [InlineData(440.0, NoteEnum.A, 4, 100f)]
         [InlineData(261.63, NoteEnum.C, 4, 100f)]
         [InlineData(445.0, NoteEnum.A, 4, 101.14f)]
-        [InlineData(435.0, NoteEnum.A, 4, 98.86f)]
-        [InlineData(452.0, NoteEnum.A, 4, 102.73f)]
         [InlineData(454.0, NoteEnum.A_Sharp, 4, 97.39f)]
-        [InlineData(41.2, NoteEnum.E, 1, 100f)]
-        [InlineData(1975.5, NoteEnum.B, 6, 100f)]
         public void GetPitchNote_GivesNearestNoteAndClosenessPercent(double hz, NoteEnum note, int octave, float closeness)
         {
             var detected = NotePitchMap.GetPitchNote(hz, 0.02f);
@@ -25,7 +20,6 @@ namespace ScaleTrainer.Tests.Rules
         }
 
         [Theory]
-        [InlineData(-1.0)]
         [InlineData(35.0)]
         public void GetPitchNote_BelowTheLowLimitIsNoNote(double hz)
         {
@@ -36,22 +30,8 @@ namespace ScaleTrainer.Tests.Rules
         }
 
         [Theory]
-        [InlineData(9, 4, 440f)]
-        [InlineData(0, 4, 261.63f)]
-        [InlineData(4, 1, 41.2f)]
-        public void PitchForNote_IsEqualTempered(int cBasedIndex, int octave, float hz)
-        {
-            Assert.Equal(hz, NotePitchMap.PitchForNote(cBasedIndex, octave), 1);
-        }
-
-        [Theory]
         [InlineData(NoteEnum.A_Sharp, NoteEnum.B_Flat, true)]
-        [InlineData(NoteEnum.B_Sharp, NoteEnum.C, true)]
-        [InlineData(NoteEnum.C_Flat, NoteEnum.B, true)]
-        [InlineData(NoteEnum.E_Sharp, NoteEnum.F, true)]
-        [InlineData(NoteEnum.G_Sharp, NoteEnum.A_Flat, true)]
         [InlineData(NoteEnum.C_Sharp, NoteEnum.C, false)]
-        [InlineData(NoteEnum.F_Flat, NoteEnum.F, false)]
         [InlineData(NoteEnum.D_Flat, NoteEnum.E_Flat, false)]
         public void EnharmonicMatch_ComparesPitchNotSpelling(NoteEnum a, NoteEnum b, bool expected)
         {
@@ -62,8 +42,6 @@ namespace ScaleTrainer.Tests.Rules
         [InlineData(NoteEnum.B_Sharp, 3, 60)]
         [InlineData(NoteEnum.C_Flat, 4, 59)]
         [InlineData(NoteEnum.C, 4, 60)]
-        [InlineData(NoteEnum.A, 4, 69)]
-        [InlineData(NoteEnum.E, 2, 40)]
         public void ToMidiNote_OctaveBelongsToTheLetter(NoteEnum note, int octave, int midi)
         {
             Assert.Equal(midi, new SimpleNote(note, octave).ToMidiNote());

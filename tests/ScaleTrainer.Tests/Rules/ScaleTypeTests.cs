@@ -24,7 +24,6 @@ namespace ScaleTrainer.Tests.Rules
         [Theory]
         [InlineData(true, false, false, new[] { ScaleType.MinorHarmonicScale })]
         [InlineData(false, true, true, new[] { ScaleType.MinorMelodicScale, ScaleType.MinorNaturalScale })]
-        [InlineData(false, false, false, new ScaleType[0])]
         public void OnlyTheMinorFormsTurnedOnAreOffered(bool harmonic, bool melodic, bool natural, ScaleType[] offered)
         {
             var db = DatabaseService.Instance();

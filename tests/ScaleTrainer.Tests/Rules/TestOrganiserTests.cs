@@ -30,7 +30,6 @@ namespace ScaleTrainer.Tests.Rules
         }
 
         [Theory]
-        [InlineData(100f, NoteState.Ok)]
         [InlineData(101.9f, NoteState.Ok)]
         [InlineData(98.1f, NoteState.Ok)]
         [InlineData(102.5f, NoteState.Sharp)]

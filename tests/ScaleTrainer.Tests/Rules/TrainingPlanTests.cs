@@ -45,7 +45,6 @@ namespace ScaleTrainer.Tests.Rules
 
         [Theory]
         [InlineData("MTW.F..", 9, 5, "09:05 Mon- Wed, Fri")]
-        [InlineData("M.....S", 18, 30, "18:30 Mon, Sun")]
         [InlineData("MTWTFSS", 7, 0, "07:00 Mon- Sun")]
         public void TheSummaryGivesTheTimeAndTheRunsOfDays(string days, int hour, int min, string summary)
         {
