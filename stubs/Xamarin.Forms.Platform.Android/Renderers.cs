@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android's renderer bases: a renderer is an Android view that
-// is given a Forms element (SetElement) and hears of it in OnElementChanged; a ViewRenderer also
-// holds the native control it shows (SetNativeControl) and is measured through it.
+// is given a Forms element (SetElement) and hears of it in OnElementChanged; a VisualElementRenderer
+// is laid out at its element's bounds (in pixels) whenever the element's size changes; a
+// ViewRenderer also holds the native control it shows (SetNativeControl) and is measured through it.
 using System;
 using Android.Content;
 using Android.Widget;
@@ -47,6 +48,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             var old = Element;
             Element = (TElement)element;
+            Element.SizeChanged += (s, e) =>
+            {
+                float density = Context.Resources.DisplayMetrics.Density;
+                int x = (int)(Element.X * density), y = (int)(Element.Y * density);
+                Layout(x, y, x + (int)(Element.Width * density), y + (int)(Element.Height * density));
+            };
             OnElementChanged(new ElementChangedEventArgs<TElement>(old, Element));
         }
 

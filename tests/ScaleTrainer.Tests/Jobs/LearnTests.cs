@@ -4,12 +4,14 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Support.Design.Widget;
+using Android.Views;
 using ralnoVel.Core.Control;
 using ralnoVel.Core.Control.Music;
 using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Control.PopupMultiPicker;
 using ralnoVel.Core.Resources;
 using ralnoVel.Core.Services.AudioPitchDetection;
+using ralnoVel.Droid.Renderers;
 using ScaleTrainer.Database;
 using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
@@ -17,6 +19,7 @@ using ScaleTrainer.View;
 using ScaleTrainer.ViewModel;
 using SkiaSharp;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScaleTrainer.Tests.Jobs
@@ -40,6 +43,16 @@ namespace ScaleTrainer.Tests.Jobs
                 var vm = _app.OpenLearn("D major arpeggio, 1 oct.");
                 Assert.Equal(DMajorArpeggio, Practice.Spelled(vm.Notes));
                 var score = _app.Shown<NewBarMusicView>().Single();
+                // The score on the screen, then a two-finger pinch on the page's zoomable view.
+                var screen = Assert.IsType<NewBaseViewRenderer>(_app.Run(() => Platform.GetRenderer(score))).Control;
+                Assert.True(_app.WaitFor(() => screen.Drawn != null && LibraryViewTests.DarkPixels(Shown(screen)) > score.BmpWidth() * score.BmpHeight() / 100, 5), "the score's screen is blank");
+                var zoom = _app.Shown<CustomScrollView>().Single(v => v.AllowPinchZoom);
+                var zoomed = Math.Min(4, 2 * _app.Run(() => zoom.CustomScale));
+                Pinch(zoom, 200, 300);
+                Assert.Equal(zoomed, _app.Run(() => zoom.CustomScale));
+                Assert.Equal(zoomed, _app.Run(() => vm.CustomScale), 3);
+                Assert.True(_app.WaitFor(() => Math.Abs(score.Width - score.BmpWidth() * zoomed / ralnoVel.Core.BaseApp.ScreenMultiplier) < 1
+                    && Math.Abs(screen.Drawn.Width - score.BmpWidth() * zoomed) < 3, 5), "the score did not grow");
                 var png = Path.Combine(_app.HomeFolder, "learn-score.png");
                 _app.Run(() => { score.SaveBmpPath = png; score.SaveBmpOnNextDraw = true; });
 
@@ -76,9 +89,33 @@ namespace ScaleTrainer.Tests.Jobs
 
                 Practice.Hears("learn-d-major-arpeggio", Practice.Spelled(vm.Notes));
                 _app.Run(() => vm.RecordCommand.Execute(null));
+                // While the microphone listens, the screen marks the note awaited.
+                Assert.True(_app.WaitFor(() => Shown(screen).Pixels.Contains(SKColors.Gold), 2), "no note marked on the screen");
                 Assert.True(_app.WaitFor(() => vm.NoteComment == Strings.LearnComplete, Practice.Seconds(7) + 5), vm.NoteComment);
                 Assert.False(vm.IsRecording);
             }, new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 });
+        }
+
+        /// <summary>What the screen shows of the view.</summary>
+        static SKBitmap Shown(Android.Views.View view)
+        {
+            var stream = new MemoryStream();
+            view.Drawn.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
+            return SKBitmap.Decode(stream.ToArray());
+        }
+
+        /// <summary>Two fingers on the view move from one spread to another (in pixels), as a person pinches.</summary>
+        void Pinch(Xamarin.Forms.View view, float from, float to)
+        {
+            var touched = _app.Run(() => Platform.GetRenderer(view).View);
+            _app.Run(() =>
+            {
+                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, (500 - from / 2, 300)));
+                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerDown, (500 - from / 2, 300), (500 + from / 2, 300)));
+                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Move, (500 - to / 2, 300), (500 + to / 2, 300)));
+                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerUp, (500 - to / 2, 300), (500 + to / 2, 300)));
+                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Up, (500 - to / 2, 300)));
+            });
         }
 
         [Fact]

@@ -63,6 +63,11 @@ namespace Android.Graphics
             native.Translate(dx, dy);
         }
 
+        public void Scale(float sx, float sy)
+        {
+            native.Scale(sx, sy);
+        }
+
         public void Rotate(float degrees, float px, float py)
         {
             native.RotateDegrees(degrees, px, py);

@@ -1,9 +1,10 @@
-// Stand-in for Mono.Android's Android.Views.View: a rectangle on the stand-in phone's screen with
-// no pixels. It keeps what Android's layout gives it (measured size, position) and its listeners;
-// Post runs work on the main thread; touch events go to OnTouchEvent. The layout pass comes from
-// the window (Activity).
+// Stand-in for Mono.Android's Android.Views.View: a rectangle on the stand-in phone's screen. It
+// keeps what Android's layout gives it (measured size, position) and its listeners; Post runs work
+// on the main thread; touch events go to OnTouchEvent. The layout pass comes from the window
+// (Activity). Its pixels are those its OnDraw paints when it is invalidated or resized.
 using System;
 using Android.Content;
+using Android.Graphics;
 using Android.OS;
 using Android.Views.Animations;
 
@@ -63,6 +64,8 @@ namespace Android.Views
         public void Layout(int l, int t, int r, int b)
         {
             bool changed = l != Left || t != Top || r != Right || b != Bottom;
+            if (r - l != Width || b - t != Height)
+                Invalidate();
             Left = l; Top = t; Right = r; Bottom = b;
             IsInLayout = true;
             try
@@ -84,9 +87,29 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Stand-in only: what the screen shows of the view, as its last draw left it.</summary>
+        public Bitmap Drawn { get; private set; }
+
+        /// <summary>
+        /// As a screen would, on the main thread: OnDraw paints a canvas over a bitmap of the view's
+        /// size, which the screen then shows. A view group has no pixels of its own.
+        /// </summary>
+        public void Invalidate() => Post(() =>
+        {
+            if (this is ViewGroup || Width <= 0 || Height <= 0)
+                return;
+            var frame = Bitmap.CreateBitmap(Width, Height, Bitmap.Config.Argb8888);
+            OnDraw(new Canvas(frame));
+            Drawn = frame;
+        });
+
+        protected virtual void OnDraw(Canvas canvas)
+        {
+        }
+
         public bool Post(Action action) => new Handler(Looper.MainLooper).Post(action);
 
-        /// <summary>Nothing is drawn, so there is nothing to animate.</summary>
+        /// <summary>Animations are not played: the screen shows what OnDraw paints.</summary>
         public void StartAnimation(Animation animation)
         {
         }

@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android's Android.Views.Animations.Animation and ScaleAnimation: there is
-// nothing to draw, so an animation only keeps its settings.
+// Stand-in for Mono.Android's Android.Views.Animations.Animation and ScaleAnimation: animations
+// are not played (a view shows what its OnDraw paints), so an animation only keeps its settings.
 namespace Android.Views.Animations
 {
     public abstract class Animation : Java.Lang.Object
