@@ -488,7 +488,7 @@ namespace ScaleTrainer.Services
 				}
 				intonationStatus += noteRating;
 			}
-			rec.ScoreIntonation = NormaliseScore((int)intonationStatus);
+			rec.ScoreIntonation = NormaliseScore((int)Math.Round(intonationStatus));
 			intonationStatus = 0;
 			foreach (TimedNote n in notes)
 			{
@@ -500,7 +500,7 @@ namespace ScaleTrainer.Services
 				}
 				intonationStatus += noteRating;
 			}
-			rec.ScoreCorrectNotes = NormaliseScore((int)intonationStatus);
+			rec.ScoreCorrectNotes = NormaliseScore((int)Math.Round(intonationStatus));
 			rec.ScoreRhythm = NormaliseScore(PopulateRhythm(digList, ref notes));
 		}
 		private int NormaliseScore(int s)

@@ -150,6 +150,8 @@ namespace ScaleTrainer.ViewModel
         private IDatabaseService DB { get => DatabaseService.Instance(); }
 
         public Command OnAddCommand { get; set; }
+        public Command OnClearAllCommand { get; set; }
+        public Command OnSetAllCommand { get; set; }
 
         /// <summary>
         /// Time raises no change notification on its own; it is announced only when PlanRecord is
@@ -160,10 +162,22 @@ namespace ScaleTrainer.ViewModel
         public DatePickerViewModel(bool designMode) : base(designMode)
         {
             OnAddCommand = new Command(OnAdd, CanExecute);
+            OnClearAllCommand = new Command(() => SetAllDays(false));
+            OnSetAllCommand = new Command(() => SetAllDays(true));
             // The command must exist before PlanRecord is set, since the weekday getters and
             // setters use the record.
             PlanRecord = new TrainingPlanRecord();
             Editstring = CoreStrings.BtnAdd;
+        }
+
+        /// <summary>
+        /// Turns every day on or off; each day setter re-evaluates the add command, and the empty
+        /// name makes the bindings read every day again.
+        /// </summary>
+        private void SetAllDays(bool on)
+        {
+            Mon = Tue = Wed = Thu = Fri = Sat = Sun = on;
+            RaisePropertyChanged(string.Empty);
         }
 
         private bool CanExecute()

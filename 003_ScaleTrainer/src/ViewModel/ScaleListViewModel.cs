@@ -47,6 +47,7 @@ namespace ScaleTrainer.ViewModel
             {
                 _isEdit = value;
                 RaisePropertyChanged("IsEdit");
+                RaisePropertyChanged("ScaleListPrompt");
             }
         }
 

@@ -443,7 +443,7 @@ namespace ScaleTrainer.ViewModel
 					instrument = DB.InstrumentById(user.Instrument);
 				}
 				// Expected starting octave is the lowest octave of the tonic the instrument can
-				// play, raised by one when the scale starts on octave One. Example: lowest tonic
+				// play, raised by one when the scale starts one octave higher. Example: lowest tonic
 				// octave 3 with OctaveStart.OneHigher gives 4.
 				int oct = instrument.LowestNote.Lowest(_ss.Tonic).Octave;
 				if (_ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.OneHigher)
@@ -480,6 +480,7 @@ namespace ScaleTrainer.ViewModel
 				}
 				else if (ms == null || result)
 				{
+					ScaleName = _ss.DetailString();
 					IsRecording = !IsRecording;
 
 					// Only scales with non-negative ids and syllabus ids get a score and a stored

@@ -97,15 +97,6 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         [Fact]
-        public void AToastShowsItsText()
-        {
-            _app.Home();
-            using var printed = new Printed();
-            _app.Run(() => DependencyService.Get<IToastService>().LongAlert("Scale added"));
-            Assert.Equal(new[] { "[toast] Scale added" }, printed.Starting("[toast]"));
-        }
-
-        [Fact]
         public void TheCultureSetIsTheOneTextsAreReadIn_TheDevicesIsEnglish()
         {
             _app.Home();

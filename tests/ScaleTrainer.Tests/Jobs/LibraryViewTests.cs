@@ -179,33 +179,5 @@ namespace ScaleTrainer.Tests.Jobs
                     MessagingCenter.Unsubscribe<BottomBar>(this, name);
             }
         }
-
-        [Fact]
-        public void ThePopupPickerShowsItsChoices_ATapChoosesOne_CancelClosesIt()
-        {
-            var home = (HomeViewModel)_app.Home().BindingContext;
-            _app.Run(() => home.SettingsCommand.Execute(null));
-            var vm = (QuickStartViewModel)_app.Page.BindingContext;
-            var noteButton = _app.Shown<Button>().Single(b => b.Text == vm.NoteString);
-            _app.Tap(vm.NoteString);
-
-            var picker = _app.Shown<PopupPicker>().Single();
-            Assert.Contains(Strings.QuickStartNoteTitle, _app.Shown<Label>().Select(l => l.Text));
-            var choices = _app.Run(() => StartedApp.Descendants(picker).OfType<RadioButton>().ToList());
-            Assert.Equal(12, choices.Count);
-            Assert.Equal(new[] { vm.NoteString }, choices.Where(c => c.IsChecked).Select(c => (string)c.Content));
-            var d = choices.Single(c => (string)c.Content == "D");
-            _app.Run(() => d.IsChecked = true);
-            Assert.Equal(NoteEnum.D, vm.Note);
-            Assert.False(_app.Run(() => picker.IsVisible));
-            Assert.Equal("D", noteButton.Text);
-
-            _app.Tap("D");
-            Assert.True(_app.Run(() => picker.IsVisible));
-            Assert.Equal(new[] { "D" }, _app.Run(() => StartedApp.Descendants(picker).OfType<RadioButton>().Where(c => c.IsChecked).Select(c => (string)c.Content).ToList()));
-            _app.Tap(CoreStrings.BtnCancel);
-            Assert.False(_app.Run(() => picker.IsVisible));
-            Assert.Equal(NoteEnum.D, vm.Note);
-        }
     }
 }

@@ -31,7 +31,12 @@ namespace ScaleTrainer.Tests.Jobs
                 _app.TapTile(Strings.QuickStart);
                 var vm = Assert.IsType<QuickStartViewModel>(_app.Page.BindingContext);
                 _app.Tap(vm.NoteString);
+                // The note picker shows its title and the twelve notes; a tap chooses one and closes it.
+                Assert.Contains(Strings.QuickStartNoteTitle, _app.Shown<Label>().Select(l => l.Text));
+                Assert.Equal(12, _app.Shown<RadioButton>().Count);
                 _app.Choose("E");
+                Assert.Empty(_app.Shown<RadioButton>());
+                Assert.Contains(_app.Shown<Button>(), b => b.Text == "E");
                 _app.Run(() => vm.ScaleCommand.Execute(null));
                 var offered = _app.Shown<RadioButton>().Select(r => (string)r.Content).ToList();
                 var settings = DatabaseService.Instance().GetSettings();

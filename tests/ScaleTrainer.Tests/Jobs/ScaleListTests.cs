@@ -65,6 +65,7 @@ namespace ScaleTrainer.Tests.Jobs
 
                 _app.Toolbar(Translator.Instance["ScaleListEdit"]);
                 Assert.True(vm.IsEdit);
+                Assert.Contains(Strings.ScaleListEditPrompt + " " + Strings.ScaleListEditPromptAndroid, _app.Shown<Xamarin.Forms.Label>().Select(l => l.Text));
                 var major = _app.Items<SyllabusScale>().First(s => s.Tonic == NoteEnum.D);
                 var row = (Xamarin.Forms.ViewCell)_app.Row<SyllabusScale>(s => s == major);
                 var toggle = _app.Run(() => StartedApp.Descendants(row.View).OfType<Xamarin.Forms.Button>().Single(StartedApp.IsShown));
@@ -77,6 +78,8 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Equal(kept, _app.Items<SyllabusScale>().Select(s => s.Tonic));
                 Assert.Equal(kept, db.GetSyllabusById(syllabus.Id).Scales.Select(s => s.Tonic));
 
+                _app.Toolbar(Translator.Instance["ScaleListBack"]);
+                Assert.Contains(Strings.ScaleListPractice, _app.Shown<Xamarin.Forms.Label>().Select(l => l.Text));
                 _app.Select<SyllabusScale>(s => s.Id == major.Id);
                 Assert.Equal(major.Summary, Assert.IsType<LearnPage>(_app.Page).Title);
             });

@@ -1,7 +1,9 @@
 using System.Linq;
+using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.ViewModels;
 using ralnoVel.Core.Views;
 using ScaleTrainer.Resources;
+using ScaleTrainer.Services;
 using ScaleTrainer.View;
 using ScaleTrainer.ViewModel;
 using Xamarin.Forms;
@@ -32,8 +34,17 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.Equal(Strings.UserDefault, vm.User);
             Assert.Equal(Strings.InstrumentGuitar, vm.Instrument);
             Assert.Equal(Strings.SyllabusExample, vm.Syllabus);
+            var db = DatabaseService.Instance();
+            Assert.Equal(new[] { ScaleType.MajorScale, ScaleType.MajorArpeggio, ScaleType.MajorArpeggio, ScaleType.MajorScale,
+                                 ScaleType.MinorNaturalScale, ScaleType.MinorArpeggio, ScaleType.MinorArpeggio,
+                                 ScaleType.DominantSeventh, ScaleType.DominantSeventh },
+                         db.GetCurrentSyllabus().Scales.OrderBy(s => s.Id).Select(s => s.Type));
+            var settings = db.GetSettings();
+            Assert.Equal((5, true, false, false), (settings.NumTestScales, settings.UseMinorHarmonic, settings.UseMinorMelodic, settings.UseMinorNatural));
 
             Assert.StartsWith("[page] HomePage", _app.SecondStart().Last());
+            // The second start seeds nothing again.
+            Assert.Single(db.GetAllSyllabus(), s => s.Name.StartsWith(Strings.SyllabusExample));
         }
     }
 }

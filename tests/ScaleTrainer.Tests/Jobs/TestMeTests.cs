@@ -45,6 +45,7 @@ namespace ScaleTrainer.Tests.Jobs
                     Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, vm.Notes.Count), Practice.Seconds(vm.Notes.Count) + 5));
                     _app.Run(() => vm.RecordCommand.Execute(null));
                     Assert.True(_app.WaitFor(() => vm.ResultsPopupVisible, 5), vm.ScaleName);
+                    Assert.Equal(scale.DetailString(), vm.ScaleName);
                     var marks = vm.Notes.Select(n => n.State).ToList();
                     var result = vm.TestRecord;
                     // A person reads the results before going on; meanwhile the microphone's last
@@ -58,8 +59,8 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.Equal(100, played[0].result.ScoreCorrectNotes);
                 Assert.Equal(100, played[0].result.ScoreIntonation);
                 Assert.Equal(new[] { NoteState.Ok, NoteState.Undefined, NoteState.Ok, NoteState.Ok, NoteState.Ok, NoteState.Ok, NoteState.Ok }, played[1].marks);
-                Assert.Equal(85, played[1].result.ScoreCorrectNotes);
-                Assert.Equal(85, played[1].result.ScoreIntonation);
+                Assert.Equal(86, played[1].result.ScoreCorrectNotes);
+                Assert.Equal(86, played[1].result.ScoreIntonation);
                 Assert.NotEqual(played[0].scale.Id, played[1].scale.Id);
                 var stored = db.GetTestRecords();
                 Assert.Equal(2, stored.Count);

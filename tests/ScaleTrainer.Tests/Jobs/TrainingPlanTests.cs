@@ -38,6 +38,13 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.IsType<DatePickerPage>(_app.Page);
             var save = _app.Shown<Button>().Single(b => b.Text == CoreStrings.BtnAdd);
             Assert.False(save.IsEnabled);
+            // Set all turns every day on, Clear all every day off; the save button follows.
+            _app.Tap(Strings.BtnSetAll);
+            Assert.All(_app.Shown<Switch>(), s => Assert.True(s.IsToggled));
+            Assert.True(save.IsEnabled);
+            _app.Tap(Strings.BtnClearAll);
+            Assert.All(_app.Shown<Switch>(), s => Assert.False(s.IsToggled));
+            Assert.False(save.IsEnabled);
             var dayIndex = ((int)day.DayOfWeek + 6) % 7;
             _app.Run(() => _app.Shown<Switch>()[dayIndex].IsToggled = true);
             _app.Run(() => _app.Shown<TimePicker>().Single().Time = new TimeSpan(10, 0, 0));

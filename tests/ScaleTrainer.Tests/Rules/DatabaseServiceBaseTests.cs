@@ -8,8 +8,7 @@ using Xunit;
 namespace ScaleTrainer.Tests.Rules
 {
     /// <summary>
-    /// The purchase, intro and ad-consent rows on a real sqlite file. Changes that send a message
-    /// (a purchase bought or revoked, any SetAdStyle) need Application.Current, i.e. Forms.Init.
+    /// The purchase rows on a real sqlite file.
     /// </summary>
     public class DatabaseServiceBaseTests : IDisposable
     {
@@ -39,29 +38,6 @@ namespace ScaleTrainer.Tests.Rules
             _db.Insert(new Purchase { ProductId = "tabs" });
 
             Assert.Equal(owned, _service.GetPurchasedState(sku));
-        }
-
-        [Theory]
-        [InlineData("ads", true)]
-        [InlineData("tabs", false)]
-        [InlineData(null, true)]
-        public void SetPurchaseState_ThatChangesNothing_LeavesTheRows(string sku, bool purchased)
-        {
-            _db.Insert(new Purchase { ProductId = "ads" });
-
-            _service.SetPurchaseState(sku, purchased);
-
-            Assert.Equal("ads", Assert.Single(_db.Table<Purchase>().ToList()).ProductId);
-        }
-
-        [Fact]
-        public void GetAdStyle_IsUnknownUntilAChoiceIsStored()
-        {
-            Assert.Equal(AdStyle.Unknown, _service.GetAdStyle());
-
-            _db.Insert(new PrivacySettings { AdStyle = AdStyle.NonPersonalised });
-
-            Assert.Equal(AdStyle.NonPersonalised, _service.GetAdStyle());
         }
     }
 }

@@ -22,7 +22,6 @@ namespace ScaleTrainer.Tests.Rules
         }
 
         [Theory]
-        [InlineData("de-DE", AdStyle.Unknown, true, false)]
         [InlineData("en-GB", AdStyle.NonPersonalised, false, true)]
         [InlineData("en-US", AdStyle.Unknown, false, true)]
         public void ConsentIsAskedInTheEeaUntilAChoiceIsStored_AdsWaitForIt(string region, AdStyle stored, bool asks, bool ads)

@@ -4,6 +4,7 @@ using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Model;
 using ralnoVel.Core.Model.Music;
 using ralnoVel.Core.Services.AudioPitchDetection;
+using ScaleTrainer.Database;
 using ScaleTrainer.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -65,6 +66,19 @@ namespace ScaleTrainer.Tests.Rules
             Assert.Equal(1, record.NotesOutOfKey);
             Assert.Equal(75, record.ScoreCorrectNotes);
             Assert.Equal(50, record.ScoreIntonation);
+        }
+
+        [Fact]
+        public void PopulateScores_GivesAFifteenNoteScaleAllInTuneAHundred()
+        {
+            var notes = Expected(Enumerable.Repeat(NoteEnum.C, 15).ToArray());
+            foreach (var n in notes)
+                n.State = NoteState.Ok;
+            var record = new TestMeRecord();
+
+            new TestOrganiser().PopulateScores(record, new List<Digest>(), ref notes);
+
+            Assert.Equal((100, 100), (record.ScoreCorrectNotes, record.ScoreIntonation));
         }
     }
 }
