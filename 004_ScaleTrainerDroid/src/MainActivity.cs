@@ -50,9 +50,15 @@ namespace ScaleTrainer.Droid
             LoadApplication(new App(new Bootstrap()));
 
             // Unsubscribing first keeps the handler from being attached twice to the static event
-            // when OnCreate runs again.
+            // when OnCreate runs again; OnDestroy removes it when this activity goes.
             ralnoVel.Core.Views.BasePage.OnPageBecomeActive -= OnPageActive;
             ralnoVel.Core.Views.BasePage.OnPageBecomeActive += OnPageActive;
+        }
+
+        protected override void OnDestroy()
+        {
+            ralnoVel.Core.Views.BasePage.OnPageBecomeActive -= OnPageActive;
+            base.OnDestroy();
         }
 
         private void OnPageActive(object sender, EventArgs eventArgs)

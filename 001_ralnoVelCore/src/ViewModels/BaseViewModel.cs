@@ -23,19 +23,22 @@ namespace ralnoVel.Core.ViewModels {
 		bool isVisible = false;
 		public BaseViewModel(bool designMode) {
 			DesignMode = designMode;
-			// Each button runs its action first and then clears the popup, so an action that opens
-			// a new popup has it closed right after.
+			// Each button clears the popup and then runs its action, so an action that opens a new
+			// popup has it shown.
 			PopupBtn1Command = new Command(() => {
-				PopupBtn1Action?.Invoke();
+				var action = PopupBtn1Action;
 				HidePopup();
+				action?.Invoke();
 			});
 			PopupBtn2Command = new Command(() => {
-				PopupBtn2Action?.Invoke();
+				var action = PopupBtn2Action;
 				HidePopup();
+				action?.Invoke();
 			});
 			PopupBtn3Command = new Command(() => {
-				PopupBtn3Action?.Invoke();
+				var action = PopupBtn3Action;
 				HidePopup();
+				action?.Invoke();
 			});
 			// Design mode skips services, which are not available to the designer.
 			if (!designMode) {
@@ -66,13 +69,12 @@ namespace ralnoVel.Core.ViewModels {
 				RaisePropertyChanged(nameof(IsProgressPopupVisible));
 				RaisePropertyChanged(nameof(IsPopupMultiPickerVisible));
 			} else {
-				// Subscriptions are keyed on Application.Current, so every visible view model
-				// receives these broadcasts; only the visible one shows a popup because ShowPopup
-				// checks isVisible.
-				MessagingCenter.Subscribe<Application, String>(Application.Current, CoreConstants.ShowPopup, (a, message) => {
+				// Subscribed with this as the subscriber and removed again in OnDisappearing, so
+				// these broadcasts reach only screens on display.
+				MessagingCenter.Subscribe<Application, String>(this, CoreConstants.ShowPopup, (a, message) => {
 					ShowPopup("", message, CoreStrings.BtnOk, () => { });
 				});
-				MessagingCenter.Subscribe<Application>(Application.Current, CoreConstants.HidePopup, (a) => {
+				MessagingCenter.Subscribe<Application>(this, CoreConstants.HidePopup, (a) => {
 					if (IsPopupVisible) {
 						HidePopup();
 					}
@@ -95,9 +97,7 @@ namespace ralnoVel.Core.ViewModels {
 					DependencyService.Get<IAnalytics>()?.LogPageView(PageName());
 				}
 
-				// Subscribed on Application.Current, so OnDisappearing of any one screen removes
-				// this subscription for every screen.
-				MessagingCenter.Subscribe<Application, AdStyle>(Application.Current, "GdprStateChanged", (a, p) => {
+				MessagingCenter.Subscribe<Application, AdStyle>(this, "GdprStateChanged", (a, p) => {
 					AdStateChanged();
 				});
 				// Runs once right away so the ad state matches purchases and consent as soon as
@@ -128,7 +128,9 @@ namespace ralnoVel.Core.ViewModels {
 		public virtual void OnDisappearing() {
 			isVisible = false;
 			MessagingCenter.Unsubscribe<Application, DatabaseServiceBase.PurchaseStateEvent>(this, "PurchaseStateChanged");
-			MessagingCenter.Unsubscribe<Application, AdStyle>(Application.Current, "GdprStateChanged");
+			MessagingCenter.Unsubscribe<Application, AdStyle>(this, "GdprStateChanged");
+			MessagingCenter.Unsubscribe<Application, String>(this, CoreConstants.ShowPopup);
+			MessagingCenter.Unsubscribe<Application>(this, CoreConstants.HidePopup);
 		}
 
 		bool _showAds;

@@ -356,7 +356,7 @@ namespace ralnoVel.Core.Views
 
         /// <summary>
         /// The overlay fills the whole layout: proportional bounds (0,0,1,1) with all flags set.
-        /// The view model passes to it directly because the overlay is added after the page's
+        /// Its context is bound to the page's because the overlay is added after the page's
         /// context is set.
         /// </summary>
         private void CreatePopup()
@@ -371,9 +371,9 @@ namespace ralnoVel.Core.Views
                                                                       new Rectangle(0, 0, 1, 1),
                                                                       AbsoluteLayoutFlags.All);
 
-                // The context is set once at creation, so an overlay keeps the earlier view model
-                // if the page's BindingContext changes later.
-                _popupView.BindingContext = BindingContext;
+                // The context is bound to the page's, so an overlay follows the view model if the
+                // page's BindingContext changes later.
+                _popupView.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
 
@@ -390,7 +390,7 @@ namespace ralnoVel.Core.Views
                                                                       new Rectangle(0, 0, 1, 1),
                                                                       AbsoluteLayoutFlags.All);
 
-                _popupPicker.BindingContext = BindingContext;
+                _popupPicker.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
 
@@ -408,7 +408,7 @@ namespace ralnoVel.Core.Views
                       new Rectangle(0, 0, 1, 1),
                       AbsoluteLayoutFlags.All);
 
-                _popupMultiPicker.BindingContext = BindingContext;
+                _popupMultiPicker.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
 
@@ -425,7 +425,7 @@ namespace ralnoVel.Core.Views
                                                                       new Rectangle(0, 0, 1, 1),
                                                                       AbsoluteLayoutFlags.All);
 
-                _popupProgressView.BindingContext = BindingContext;
+                _popupProgressView.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
 
@@ -442,7 +442,7 @@ namespace ralnoVel.Core.Views
                                                                       new Rectangle(0, 0, 1, 1),
                                                                       AbsoluteLayoutFlags.All);
 
-                _popupSpinner.BindingContext = BindingContext;
+                _popupSpinner.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
 
@@ -459,7 +459,7 @@ namespace ralnoVel.Core.Views
                                                                       new Rectangle(0, 0, 1, 1),
                                                                       AbsoluteLayoutFlags.All);
 
-                _privacyPopup.BindingContext = BindingContext;
+                _privacyPopup.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
             }
         }
     }
