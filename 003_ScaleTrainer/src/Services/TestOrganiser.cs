@@ -49,7 +49,7 @@ namespace ScaleTrainer.Services
 
 		public List<SyllabusScale> SelectionWeakestFirst()
 		{
-			var weakest = DB.GetTestRecords().OrderByDescending(t => t.ScoreIntonation);
+			var weakest = DB.GetTestRecords().OrderBy(t => t.ScoreIntonation);
 			var list = new List<SyllabusScale>();
 			foreach (var w in weakest)
 			{
@@ -60,7 +60,7 @@ namespace ScaleTrainer.Services
 
 		public List<SyllabusScale> LeastPlayedFirst()
 		{
-			var LeastPlayed = DB.GetTestRecords().OrderBy(t => t.ScoreIntonation);
+			var LeastPlayed = DB.GetTestRecords().GroupBy(t => t.ScaleId).OrderBy(g => g.Count()).Select(g => g.First());
 			var list = new List<SyllabusScale>();
 			foreach (var l in LeastPlayed)
 			{
@@ -72,8 +72,9 @@ namespace ScaleTrainer.Services
 		#region live analysis
 
 		/// <summary>
-		/// Digests are consumed from the front of digList. Returns true only once every note is
-		/// green; NoteComment holds a hint from the last digest, or null.
+		/// Digests are consumed from the front of digList, against the first note not yet green.
+		/// Returns true only once every note is green; NoteComment holds a hint from the last
+		/// digest, or null.
 		/// </summary>
 		public bool AnalyseLive(List<Digest> digList, List<ColoredNote> Notes, double TUNING_PC, out string NoteComment)
 		{
@@ -82,6 +83,8 @@ namespace ScaleTrainer.Services
 			for (int x = 0; x < Notes.Count; x++)
 			{
 				ColoredNote nextNote = Notes[x];
+				if (nextNote.NoteColor == Color.LimeGreen)
+					continue;
 				while (digList.Count > 0)
 				{
 					// Hints come only from the last remaining digest, so the comment reflects the
@@ -213,12 +216,12 @@ namespace ScaleTrainer.Services
 		}
 		public void CheckPitch(IList<Digest> digList, TimedNote expectedNote, double TUNING_PC)
 		{
-			// The first matching digest decides the state; if none matches, the state is left
-			// unchanged.
+			// The matching digest the note was timed from decides the state; if none matches, the
+			// state is left unchanged.
 			for (int i = 0; i < digList.Count; i++)
 			{
 				Digest currentDigest = digList[i];
-				if (currentDigest.MatchesNote(expectedNote))
+				if (currentDigest.Index == expectedNote.StartTick && currentDigest.MatchesNote(expectedNote))
 				{
 
 					double avgCloseness = currentDigest.AvgCloseness;
@@ -277,12 +280,16 @@ namespace ScaleTrainer.Services
 			}
 			PopulateScores(testRec, digList, ref notes);
 
-			// Tempo from the span between first and last note middles. With 16 beats over 8 s: 16
-			// / 4 = 4, 60 / 8 = 7.5, 4 × 7.5 = 30 BPM.
-			float totalSecs = (float)(notes[notes.Count - 1].MiddleTick - notes[0].MiddleTick) / ticksPerSec;
+			// Tempo from the span between the middles of the first and last notes played, over
+			// the notes from one to the other. With 16 beats over 8 s: 16 / 4 = 4, 60 / 8 = 7.5,
+			// 4 × 7.5 = 30 BPM.
+			TimedNote firstPlayed = notes.FirstOrDefault(n => n.MiddleTick > 0) ?? notes[0];
+			TimedNote lastPlayed = notes.LastOrDefault(n => n.MiddleTick > 0) ?? notes[0];
+			float totalSecs = (float)(lastPlayed.MiddleTick - firstPlayed.MiddleTick) / ticksPerSec;
 			float totalBeats = 0;
-			foreach (TimedNote n in notes)
+			for (int i = notes.IndexOf(firstPlayed); i <= notes.IndexOf(lastPlayed); i++)
 			{
+				TimedNote n = notes[i];
 				float len = (int)n.Length.Value;
 				if (n.IsDotted)
 				{
@@ -444,7 +451,7 @@ namespace ScaleTrainer.Services
 						}
 						else
 						{
-							totalLength += (int)previousDigest.Length.Value;
+							totalLength += (int)notes[i].Length.Value;
 						}
 					}
 				}

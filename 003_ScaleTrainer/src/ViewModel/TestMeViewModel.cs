@@ -444,9 +444,10 @@ namespace ScaleTrainer.ViewModel
 				}
 				// Expected starting octave is the lowest octave of the tonic the instrument can
 				// play, raised by one when the scale starts one octave higher. Example: lowest tonic
-				// octave 3 with OctaveStart.OneHigher gives 4.
-				int oct = instrument.LowestNote.Lowest(_ss.Tonic).Octave;
-				if (_ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.OneHigher)
+				// octave 3 with OctaveStart.OneHigher gives 4. With no user or instrument it is the
+				// scale's own StartOctave, which SetScale leaves unchanged then.
+				int oct = instrument != null ? instrument.LowestNote.Lowest(_ss.Tonic).Octave : _ss.StartOctave;
+				if (instrument != null && _ss.OctaveStart == ralnoVel.Core.Enums.Music.OctaveStart.OneHigher)
 					oct++;
 
 				ScaleName = Resources.Strings.Processing;
@@ -730,7 +731,7 @@ namespace ScaleTrainer.ViewModel
 
 			Key = ss.GetKey();
 
-			ScaleUpdate su = DB.GetScaleUpdate(DB.GetCurrentUserId(), _ss.Id, DB.GetCurrentUser().Instrument);
+			ScaleUpdate su = DB.GetScaleUpdate(DB.GetCurrentUserId(), _ss.Id, DB.GetCurrentUser()?.Instrument ?? -1);
 
 
             UserPrefs user = DB.GetCurrentUser();

@@ -80,12 +80,20 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         [Theory]
-        [InlineData("", null)]
-        [InlineData("E3 G#3 B3 E4 B3 G#3 E3", "E major arpeggio , 1 octave")]
-        public void TestMeHearingNoScaleOrAnother_SaysSo_OffersToTryAgain_AndStoresNothing(string played, string heard)
+        [InlineData("", null, false)]
+        [InlineData("E3 G#3 B3 E4 B3 G#3 E3", "E major arpeggio , 1 octave", false)]
+        [InlineData("", null, true)]
+        public void TestMeHearingNoScaleOrAnother_SaysSo_OffersToTryAgain_AndStoresNothing(string played, string heard, bool noInstrument)
         {
             _app.WithSyllabus(syllabus =>
             {
+                if (noInstrument)
+                {
+                    // As a new user starts, with no instrument chosen yet; WithSyllabus puts the user back.
+                    var user = DatabaseService.Instance().GetCurrentUser();
+                    user.Instrument = -1;
+                    DatabaseService.Instance().UpdateUser(user);
+                }
                 _app.TapTile(Strings.HomeTestMe);
                 var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
                 Practice.Hears("test-me-" + (heard == null ? "silence" : "other"), played);

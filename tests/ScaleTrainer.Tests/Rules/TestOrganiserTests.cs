@@ -5,7 +5,9 @@ using ralnoVel.Core.Model;
 using ralnoVel.Core.Model.Music;
 using ralnoVel.Core.Services.AudioPitchDetection;
 using ScaleTrainer.Database;
+using ScaleTrainer.Resources;
 using ScaleTrainer.Services;
+using ScaleTrainer.Tests.Jobs;
 using Xamarin.Forms;
 using Xunit;
 
@@ -13,10 +15,19 @@ namespace ScaleTrainer.Tests.Rules
 {
     /// <summary>
     /// How a test marks each expected note from the digests played, with the 2% tuning window
-    /// TestMeViewModel passes.
+    /// TestMeViewModel passes; and which scales a selection puts first, from the started
+    /// program's database.
     /// </summary>
+    [Collection("App")]
     public class TestOrganiserTests
     {
+        readonly StartedApp _app;
+
+        public TestOrganiserTests(StartedApp app)
+        {
+            _app = app;
+        }
+
         static ObservableCollectionFast<TimedNote> Expected(params NoteEnum[] notes)
         {
             return new ObservableCollectionFast<TimedNote>(
@@ -37,14 +48,64 @@ namespace ScaleTrainer.Tests.Rules
         [InlineData(97.5f, NoteState.Flat)]
         public void AnalyseTest_MarksAPlayedNoteByItsTuning(float closeness, NoteState state)
         {
-            var notes = Expected(NoteEnum.C, NoteEnum.D);
-            var digests = new List<Digest> { Played(NoteEnum.C, 4, closeness), Played(NoteEnum.D, 14, 100) };
+            // C is played twice; the second, in tune, is marked by its own tuning.
+            var notes = Expected(NoteEnum.C, NoteEnum.D, NoteEnum.C);
+            var digests = new List<Digest> { Played(NoteEnum.C, 4, closeness), Played(NoteEnum.D, 14, 100), Played(NoteEnum.C, 24, 100) };
 
             new TestOrganiser().AnalyseTest(digests, ref notes, 2, 40);
 
             Assert.Equal(state, notes[0].State);
             Assert.Equal(state == NoteState.Ok ? Color.LimeGreen : Color.Gold, notes[0].NoteColor);
-            Assert.Equal(NoteState.Ok, notes[1].State);
+            Assert.Equal(new[] { NoteState.Ok, NoteState.Ok }, notes.Skip(1).Select(n => n.State));
+        }
+
+        [Theory]
+        [InlineData(NoteEnum.C)]
+        [InlineData(NoteEnum.F)]
+        public void AnalyseTest_TakesTheTempoFromTheNotesPlayed_WhenTheFirstOrLastIsMissed(NoteEnum missed)
+        {
+            var scale = new[] { NoteEnum.C, NoteEnum.D, NoteEnum.E, NoteEnum.F };
+            var played = scale.Where(n => n != missed).ToArray();
+            var notes = Expected(scale);
+            var alone = Expected(played);
+
+            var record = new TestOrganiser().AnalyseTest(played.Select((n, i) => Played(n, 4 + 10 * i, 100)).ToList(), ref notes, 2, 40);
+            var aloneRecord = new TestOrganiser().AnalyseTest(played.Select((n, i) => Played(n, 4 + 10 * i, 100)).ToList(), ref alone, 2, 40);
+
+            // The same as for the three notes played, taken as a scale of their own.
+            Assert.Equal(aloneRecord.BeatsPerMin, record.BeatsPerMin);
+            Assert.True(record.BeatsPerMin > 0);
+        }
+
+        [Fact]
+        public void AnalyseLive_GoesOnFromTheNotesAlreadyGreen()
+        {
+            var notes = Expected(NoteEnum.C, NoteEnum.D).Cast<ColoredNote>().ToList();
+            var organiser = new TestOrganiser();
+
+            Assert.False(organiser.AnalyseLive(new List<Digest> { Played(NoteEnum.C, 4, 100) }, notes, 2, out _));
+            Assert.True(organiser.AnalyseLive(new List<Digest> { Played(NoteEnum.D, 14, 100) }, notes, 2, out var comment));
+            Assert.Equal(Strings.LearnRight, comment);
+        }
+
+        [Fact]
+        public void Selections_PutTheLowestIntonationOrTheFewestTestsFirst()
+        {
+            _app.WithSyllabus(syllabus =>
+            {
+                var db = DatabaseService.Instance();
+                var (once, thrice, twice) = (syllabus.Scales[0], syllabus.Scales[1], syllabus.Scales[2]);
+                foreach (var (scale, times, score) in new[] { (once, 1, 90), (thrice, 3, 40), (twice, 2, 70) })
+                    for (var i = 0; i < times; i++)
+                        db.AddTestRecord(new TestMeRecord { UserId = db.GetCurrentUserId(), SyllabusId = syllabus.Id, ScaleId = scale.Id, ScoreIntonation = score });
+                var organiser = new TestOrganiser();
+
+                Assert.Equal(thrice.Id, organiser.SelectionWeakestFirst()[0].Id);
+                Assert.Equal(new[] { once.Id, twice.Id, thrice.Id }, organiser.LeastPlayedFirst().Select(s => s.Id));
+            },
+                new SyllabusScale { Tonic = NoteEnum.C, Type = ScaleType.MajorScale, NumOctaves = OctaveType.Octave1 },
+                new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorScale, NumOctaves = OctaveType.Octave1 },
+                new SyllabusScale { Tonic = NoteEnum.E, Type = ScaleType.MajorScale, NumOctaves = OctaveType.Octave1 });
         }
 
         [Fact]
