@@ -21,6 +21,7 @@ namespace ScaleTrainer.Control
         float _maxNoteExpectedTicks = 0;
         float _maxNoteActualTicks = 0;
         int _initialOffset = 0;
+        ObservableCollectionFast<TimedNote> _boundNotes;
 
         protected int TOP_BAR_HEIGHT = 75;
         protected int BOTTOM_BAR_HEIGHT = 75;
@@ -37,11 +38,13 @@ namespace ScaleTrainer.Control
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            // The handler leaves the collection bound before, so it is never attached twice and
+            // an old collection neither holds this view nor reaches it with its changes.
+            if (_boundNotes != null)
+                _boundNotes.CollectionChanged -= TnOnCollectionChanged;
+            _boundNotes = BindingContext as ObservableCollectionFast<TimedNote>;
             if (BindingContext is ObservableCollectionFast<TimedNote> tn)
             {
-                // Unsubscribing first keeps the handler from being attached twice when the same
-                // collection is bound again.
-                tn.CollectionChanged -= TnOnCollectionChanged;
                 tn.CollectionChanged += TnOnCollectionChanged;
             }
         }

@@ -64,8 +64,9 @@ namespace ScaleTrainer.Database
                     return Strings.TrainingPlanDisabled;
                 }
 
-                // Uses UTC for the time, and "g" formats it in the current culture.
-                var now = DateTime.UtcNow;
+                // The plan's hour and minute are local time, so the day and time are taken locally;
+                // "g" formats the result in the current culture.
+                var now = DateTime.Now;
                 var due = TrainingPlanRecordExtensions.GetTestingPlanRecords(this, now);
 
                 return string.Format(Strings.TrainingPlanNext, due.ToString("g"));

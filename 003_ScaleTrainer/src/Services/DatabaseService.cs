@@ -706,7 +706,8 @@ namespace ScaleTrainer.Services
                 var cu = GetCurrentUser();
                 if (cu.CurrentSyllabusId >= 0)
                 {
-                    return GetSyllabusById(cu.CurrentSyllabusId).Scales;
+                    // A deleted syllabus is not found and has no scales.
+                    return GetSyllabusById(cu.CurrentSyllabusId)?.Scales ?? new List<SyllabusScale>();
                 }
                 return new List<SyllabusScale>();
             }

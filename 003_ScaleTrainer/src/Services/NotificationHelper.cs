@@ -24,9 +24,9 @@ namespace ScaleTrainer.Services
 		{
 			INotificationService notificationService = DependencyService.Get<INotificationService>();
 			var testingPlans = DB.GetTestingPlanRecords();
-			// Only plans due from one minute ahead are considered; nextPlan is the time handed to
-			// the scheduler below.
-			var nextPlan = testingPlans.GetTestingPlanRecords(DateTime.UtcNow.AddMinutes(1), out var plan);
+			// Only plans due from one minute ahead are considered; nextPlan is the local time (the
+			// plans' hours are local) handed to the scheduler below.
+			var nextPlan = testingPlans.GetTestingPlanRecords(DateTime.Now.AddMinutes(1), out var plan);
 
 			// With no upcoming plan nothing is stored or scheduled.
 			if (plan != null)

@@ -319,8 +319,7 @@ namespace ScaleTrainer.ViewModel
         {
             AddToSyllabusLabel = string.Format(Strings.QuickStartAddToSyllabus, DB.GetCurrentSyllabus().Name);
 
-            // Only Note, ScaleType and OctaveType are restored from the saved record; OctaveStart
-            // keeps its default.
+            // Note, ScaleType, OctaveType and OctaveStart are restored from the saved record.
             var quickStart = DB.GetQuickStartRecord();
             if (quickStart != null)
             {
@@ -329,6 +328,7 @@ namespace ScaleTrainer.ViewModel
                 Note = quickStart.Note;
                 ScaleType = quickStart.ScaleType;
                 OctaveType = quickStart.OctaveType;
+                OctaveStart = quickStart.OctaveStart;
             }
             else
             {

@@ -58,10 +58,12 @@ namespace ScaleTrainer.ViewModel
             set
             {
                 _syllabus = value;
-                // Scales are appended without clearing, so setting Syllabus again adds the new
-                // scales after the old ones.
+                // The list is cleared first, so it holds only this syllabus's scales.
                 if (value != null)
+                {
+                    ScaleList.Clear();
                     ScaleList.AddRange(value.Scales);
+                }
 
                 // Setting a syllabus switches to edit mode; setting null leaves it.
                 IsEdit = value != null;
@@ -156,10 +158,12 @@ namespace ScaleTrainer.ViewModel
         private void OnDeleteItem(SyllabusScale s)
         {
             DB.RemoveScale(s.SyllabusId, s);
-            // The syllabus is reloaded from the database so RefreshContents shows the list without
-            // the removed scale. The field is set directly to avoid the setter, which would append
-            // the scales again.
-            _syllabus = DB.GetSyllabusById(s.SyllabusId);
+            // A held syllabus is reloaded from the database so RefreshContents shows the list
+            // without the removed scale; with none held, RefreshContents reads the current
+            // syllabus's scales again. The field is set directly to avoid the setter, which would
+            // switch to edit mode.
+            if (_syllabus != null)
+                _syllabus = DB.GetSyllabusById(s.SyllabusId);
             RefreshContents();
         }
 

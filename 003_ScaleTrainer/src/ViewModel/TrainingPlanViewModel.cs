@@ -36,7 +36,11 @@ namespace ScaleTrainer.ViewModel
 			// The collection exists before any binding or Update call touches it, since Update
 			// clears it without a null check.
 			PlanRecord = new ObservableCollectionFast<TrainingPlanRecord>();
-			PlanRecord.AddRange(DB.GetTestingPlanRecords());
+			// Design mode skips the database, which is not available to the designer.
+			if (!designMode)
+			{
+				PlanRecord.AddRange(DB.GetTestingPlanRecords());
+			}
 			RaisePropertyChanged("PlanRecord");
 
 			AddSessionCommand = new Command(OnAddSession);

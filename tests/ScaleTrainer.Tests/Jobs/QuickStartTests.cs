@@ -68,6 +68,12 @@ namespace ScaleTrainer.Tests.Jobs
                 var added = DatabaseService.Instance().GetSyllabusById(syllabus.Id).Scales.OrderBy(s => s.NumOctaves).ToList();
                 Assert.Equal(new[] { OctaveType.Octave1, OctaveType.Octave2 }, added.Select(s => s.NumOctaves));
                 Assert.All(added, s => Assert.Equal((NoteEnum.E, ScaleType.MinorHarmonicScale, OctaveStart.OneHigher), (s.Tonic, s.Type, s.OctaveStart)));
+
+                // Opened again, the page shows the choice as it was left, octave start too, and keeps it stored.
+                _app.Home();
+                _app.TapTile(Strings.QuickStart);
+                Assert.Contains(_app.Shown<Button>(), b => b.Text == Strings.ScaleOctaveHighter);
+                Assert.Equal(OctaveStart.OneHigher, DatabaseService.Instance().GetQuickStartRecord().OctaveStart);
             });
         }
     }

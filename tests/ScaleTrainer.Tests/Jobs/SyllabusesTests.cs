@@ -62,7 +62,17 @@ namespace ScaleTrainer.Tests.Jobs
                 }
                 Assert.DoesNotContain(name + "(1)", _app.Items<Syllabus>().Select(s => s.Name));
 
-                Assert.Equal(name, ((HomeViewModel)_app.Home().BindingContext).Syllabus);
+                var home = (HomeViewModel)_app.Home().BindingContext;
+                Assert.Equal(name, home.Syllabus);
+
+                // The current syllabus deleted: Home shows none, and the scale list opens empty.
+                _app.Tap(home.Syllabus);
+                _app.ContextAction<Syllabus>(s => s.Name == name, Strings.BtnDelete);
+                _app.Tap(CoreStrings.BtnYes);
+                _app.Home();
+                Assert.Equal(Strings.SyllabusNone, home.Syllabus);
+                _app.Run(() => home.SelectScaleCommand.Execute(null));
+                Assert.Empty(((ScaleListViewModel)Assert.IsType<ScaleListPage>(_app.Page).BindingContext).ScaleList);
             });
         }
     }

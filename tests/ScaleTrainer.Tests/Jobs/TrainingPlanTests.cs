@@ -33,7 +33,7 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.IsType<TrainingPlanPage>(_app.Page);
 
             // A session two days ahead, so it is the next one whatever the time now.
-            var day = DateTime.UtcNow.Date.AddDays(2);
+            var day = DateTime.Today.AddDays(2);
             _app.Tap(CoreStrings.BtnAdd);
             Assert.IsType<DatePickerPage>(_app.Page);
             var save = _app.Shown<Button>().Single(b => b.Text == CoreStrings.BtnAdd);
@@ -87,15 +87,15 @@ namespace ScaleTrainer.Tests.Jobs
             }
         }
 
-        /// <summary>The notifications shown when the device's clock is moved to the time.</summary>
-        string[] PrintedAt(DateTime utc)
+        /// <summary>The notifications shown when the device's clock is moved to the time (local unless given as UTC).</summary>
+        string[] PrintedAt(DateTime time)
         {
             using var printed = new Printed();
-            SetClock(utc);
+            SetClock(time);
             _app.Run(() => { });
             return printed.Starting("[notification]");
         }
 
-        static void SetClock(DateTime utc) => SystemClock.SetCurrentTimeMillis(new DateTimeOffset(utc, TimeSpan.Zero).ToUnixTimeMilliseconds());
+        static void SetClock(DateTime time) => SystemClock.SetCurrentTimeMillis(new DateTimeOffset(time).ToUnixTimeMilliseconds());
     }
 }

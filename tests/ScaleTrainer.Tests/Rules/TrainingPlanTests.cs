@@ -43,6 +43,13 @@ namespace ScaleTrainer.Tests.Rules
             Assert.Null(next);
         }
 
+        [Fact]
+        public void APlanWithNoDaySetIsNeverDue()
+        {
+            var plans = new List<TrainingPlanRecord> { Plan(".......", 9, 0), Plan(".T.....", 7, 0) };
+            Assert.Equal(At("2026-12-15 07:00"), plans.GetTestingPlanRecords(At("2026-12-14 10:00"), out _));
+        }
+
         [Theory]
         [InlineData("MTW.F..", 9, 5, "09:05 Mon- Wed, Fri")]
         [InlineData("MTWTFSS", 7, 0, "07:00 Mon- Sun")]

@@ -9,7 +9,8 @@ namespace ScaleTrainer.Database.Extensions
     {
         /// <summary>
         /// Returns the seconds from nowDateTime to the plan's next time, counting only hour and
-        /// minute, so seconds within the current minute are ignored.
+        /// minute, so seconds within the current minute are ignored. A plan with no weekday set is
+        /// never due and gives long.MaxValue.
         /// </summary>
         public static long SecondsUntil(this TrainingPlanRecord ss, DateTime nowDateTime)
         {
@@ -31,7 +32,9 @@ namespace ScaleTrainer.Database.Extensions
                 val += (24 * 60 * 60) - distFromMidnight;
 
                 now = now.AddDays(1);
-                // If no weekday is set, this loop never ends.
+                // With no weekday set the loop below would never find a day.
+                if (!ss.IsValid)
+                    return long.MaxValue;
                 while(!ss.IsDaySet(now.DayOfWeek))
                 {
                     val += 24 * 60 * 60;
