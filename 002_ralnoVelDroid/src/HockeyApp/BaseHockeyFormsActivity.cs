@@ -34,8 +34,8 @@ namespace ralnoVel.Droid.HockeyApp
     public class BaseHockeyFormsActivity : FormsAppCompatActivity
     {
         /// <summary>
-        /// Set in OnCreate and cleared in OnDestroy; RequestPermission silently does nothing while
-        /// it is null.
+        /// Set in OnCreate and cleared in OnDestroy unless a newer activity has set it since;
+        /// RequestPermission silently does nothing while it is null.
         /// </summary>
         public static BaseHockeyFormsActivity ActivityContext = null;
 
@@ -130,8 +130,10 @@ namespace ralnoVel.Droid.HockeyApp
         {
             AddActEvent(ActEvent.OnDestroy);
             base.OnDestroy();
-            // Cleared only after the base teardown has run.
-            ActivityContext = null;
+            // Cleared only after the base teardown has run, and only if no newer activity has
+            // taken its place.
+            if (ActivityContext == this)
+                ActivityContext = null;
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -262,8 +264,9 @@ namespace ralnoVel.Droid.HockeyApp
                 return;
             }
 
-            // Queued until its result arrives; results are matched by RequestId, so the earliest
-            // request with a given id is taken first.
+            // Queued until its result arrives; results are matched by RequestId, and a request
+            // replaces one with the same id still waiting (e.g. its rationale was dismissed).
+            _pendingPermissions.RemoveAll(r => r.RequestId == req.RequestId);
             _pendingPermissions.Add(req);
             var showRationale = false;
             foreach (var p in pending)

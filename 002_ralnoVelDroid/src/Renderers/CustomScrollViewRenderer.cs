@@ -59,7 +59,10 @@ namespace ralnoVel.Droid.Renderers
 				// it raises sees an equal value and does not apply again.
 				if (lastSetScale != scale)
 				{
+					// mScale is absolute here, so the bounds a pinch rebased go back to 1x to 4x.
 					mScale = 1 / scale;
+					MIN = 1 / MAX_MULTIPLIER;
+					MAX = 1;
 
 					ApplyScale(scale, 0, 0);
 				}
@@ -84,6 +87,8 @@ namespace ralnoVel.Droid.Renderers
 					if (scale >= 1 && scale <= 4.0)
 						{
 						mScale = 1 / scale;
+						MIN = 1 / MAX_MULTIPLIER;
+						MAX = 1;
 
 						ApplyScale(scale, 0, 0);
 					}

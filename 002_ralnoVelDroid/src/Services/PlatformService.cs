@@ -23,6 +23,8 @@ namespace ralnoVel.Droid.Services
 			email.PutExtra(Android.Content.Intent.ExtraText, message);
 			// The rfc822 type limits the chooser to e-mail apps.
 			email.SetType("message/rfc822");
+			// Started from the application context, not an activity, so it needs a task of its own.
+			email.SetFlags(ActivityFlags.NewTask);
 			try
 			{
 				Android.App.Application.Context.StartActivity(email);

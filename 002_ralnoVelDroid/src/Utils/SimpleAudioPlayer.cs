@@ -35,10 +35,21 @@ namespace ralnoVel.Droid.Utils
 			_onPrepared = onPrepared;
 
 			var uri = Android.Net.Uri.Parse(localPath);
-			mediaPlayer.SetDataSource(Application.Context, uri);
-			// Prepare is synchronous, so the Prepared handler attached below does not see this
-			// preparation.
-			mediaPlayer.Prepare();
+			try
+			{
+				mediaPlayer.SetDataSource(Application.Context, uri);
+				// Prepare is synchronous, so the Prepared handler attached below does not see this
+				// preparation.
+				mediaPlayer.Prepare();
+			}
+			catch (Exception)
+			{
+				// A file that cannot be read releases the player, so a later Start is not ignored.
+				mediaPlayer.Release();
+				mediaPlayer = null;
+				onError?.Invoke();
+				return;
+			}
 			mediaPlayer.Start();
 
 			mediaPlayer.Completion += MediaPlayer_Completion;

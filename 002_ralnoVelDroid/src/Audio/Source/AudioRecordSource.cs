@@ -158,12 +158,17 @@ namespace ralnoVel.Droid.Audio.Source
         }
 
         /// <summary>
-        /// Recording stops when IsRecording is cleared by Stop, or when a read throws.
+        /// Recording stops when IsRecording is cleared by Stop, or when a read throws. The returned
+        /// task ends with the recording, and fails when the recorder cannot be made or started.
         /// </summary>
         public override async Task Start()
         {
+            // Set before the first await, so a Stop that comes before the recorder is made still
+            // ends the loop.
+            IsRecording = true;
             if (await TryStart() == false)
             {
+                IsRecording = false;
                 return;
             }
             await base.Start();
@@ -180,14 +185,14 @@ namespace ralnoVel.Droid.Audio.Source
 
                     // The enhancer is bound to this recorder's audio session, so it must be
                     // created after the AudioRecord.
+                    LoudnessEnhancer le = null;
                     if (_gain >= 0)
                     {
-                        LoudnessEnhancer le = new LoudnessEnhancer(ar.AudioSessionId);
+                        le = new LoudnessEnhancer(ar.AudioSessionId);
                         le.SetTargetGain(_gain);
                         le.SetEnabled(true);
                     }
                     ar.StartRecording();
-                    IsRecording = true;
                     var data = new byte[bufferSizeBytes];
                     short[] shorts = null;
                     // Sized in samples across all channels. Each sample takes two bytes in the
@@ -236,12 +241,15 @@ namespace ralnoVel.Droid.Audio.Source
                     ar.Stop();
                     ar.Release();
                     ar.Dispose();
-                });
+                    le?.Release();
+                }).Unwrap();
 
             }
             catch (System.Exception ex)
             {
-
+                // E.g. the recorder could not be made or started: nothing is recording.
+                IsRecording = false;
+                throw;
             }
 
         }

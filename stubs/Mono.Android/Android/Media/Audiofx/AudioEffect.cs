@@ -10,6 +10,10 @@ namespace Android.Media.Audiofx
         {
             return Success;
         }
+
+        public void Release()
+        {
+        }
     }
 
     public class LoudnessEnhancer : AudioEffect
