@@ -43,6 +43,7 @@ namespace ralnoVel.Core.Control.Music
         protected NoteEnum[] _notes = new NoteEnum[7];
         protected NoteEnum[] _barNotes = new NoteEnum[7];
         private bool hasExactDims;
+        private INotifyCollectionChanged _boundNotes;
         protected int top;
         protected int bottom;
 
@@ -186,6 +187,10 @@ namespace ralnoVel.Core.Control.Music
         {
             base.OnBindingContextChanged();
             CheckInitialScale();
+
+            if (_boundNotes != null)
+                _boundNotes.CollectionChanged -= DigestsOnCollectionChanged;
+            _boundNotes = BindingContext as INotifyCollectionChanged;
 
             var notes = BindingContext as ObservableCollectionFast<MusicNote>;
 
@@ -578,7 +583,7 @@ namespace ralnoVel.Core.Control.Music
                     }
                 }
 
-                groupedStems.Clear();
+                RenderGroup();
 
                 CumulativeBarCount = 0;
                 CumulativeBeatCount = 0;

@@ -74,7 +74,7 @@ namespace ralnoVel.Core.Control.Music.Base
         {
             get
             {
-                return TopStaffLineY + TrebLowerLedgerY + BassUpperLedgerHeight;
+                return TrebLowerLedgerY + 5 * INTER_LINE_DISTANCE + BassUpperLedgerHeight;
             }
         }
 
@@ -200,9 +200,7 @@ namespace ralnoVel.Core.Control.Music.Base
             for (var line = 0; line < 5; line++)
             {
                 y += INTER_LINE_DISTANCE;
-                // The treble lines run across the whole int range and ignore width and transX.
-                // Only the bass lines of a grand staff use them.
-                GraphicsDelegate?.DrawLine(-2147483648, (int) y, int.MaxValue, (int) y);
+                GraphicsDelegate?.DrawLine((int)transValue, (int)y, (int)(transValue + actualWidth), (int)y);
             }
 
             y += INTER_LINE_DISTANCE * BOT_TREB_LEDGER;
@@ -260,12 +258,12 @@ namespace ralnoVel.Core.Control.Music.Base
 
             if (t == ClefType.Treble)
             {
-                // Sharps start the upward search one step higher than flats. The accidental is
-                // then placed on the first matching note at or above this start, which keeps each
+                // Sharps start the upward search at A and flats at F. The accidental is then
+                // placed on the first matching note at or above this start, which keeps each
                 // signature inside its own band of the staff.
                 var topLineStartNote = sharp
                     ? new SimpleNote(NoteEnum.A, 4)
-                    : new SimpleNote(NoteEnum.G, 4);
+                    : new SimpleNote(NoteEnum.F, 4);
 
                 while (!topLineStartNote.NoteValue.Value.EnharmonicMatch(n))
                 {
@@ -296,7 +294,7 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 var topLineStartNote = sharp
                     ? new SimpleNote(NoteEnum.A, 3)
-                    : new SimpleNote(NoteEnum.G, 3);
+                    : new SimpleNote(NoteEnum.F, 3);
 
                 while (!topLineStartNote.NoteValue.Value.EnharmonicMatch(n))
                 {
@@ -320,9 +318,7 @@ namespace ralnoVel.Core.Control.Music.Base
 
             else if (t == ClefType.Tenor)
             {
-                var topLineStartNote = sharp
-                    ? new SimpleNote(NoteEnum.F, 3)
-                    : new SimpleNote(NoteEnum.G, 3);
+                var topLineStartNote = new SimpleNote(NoteEnum.F, 3);
 
                 while (!topLineStartNote.NoteValue.Value.EnharmonicMatch(n))
                 {
@@ -364,8 +360,8 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 if (n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 4 ||
                     n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 4 ||
-                    n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
-                    n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3)
+                    n.NoteValue.Value.FullNoteFromNote() == FullNote.E && n.Octave == 2 ||
+                    n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 2)
                 {
                     return true;
                 } 
@@ -375,7 +371,7 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 if (n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 5 ||
                     n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 5 ||
-                    n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
+                    n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2 ||
                     n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3)
                 {
                     return true;
@@ -386,8 +382,8 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 if (n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 4 ||
                     n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 4 ||
-                    n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
-                    n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 3)
+                    n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2 ||
+                    n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 2)
                 {
                     return true;
                 }
@@ -571,9 +567,9 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 // top line
                 ePos = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
-                // On a grand staff, notes below octave 4 are moved down into the bass staff by (4
-                // + 4 - 1) * 12 = 84.
-                if (n.Octave < 4)
+                // On a grand staff, notes shown below octave 4 are moved down into the bass staff
+                // by (4 + 4 - 1) * 12 = 84.
+                if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
                 {
                     bottOffset = (int) ((BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) * INTER_LINE_DISTANCE);
                 }

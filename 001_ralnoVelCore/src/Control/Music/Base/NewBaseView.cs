@@ -158,7 +158,7 @@ namespace ralnoVel.Core.Control.Music.Base
 		public static readonly BindableProperty RenderAllProperty = BindableProperty.Create(nameof(RenderAll), typeof(bool),
             typeof(NewBaseView), true, BindingMode.TwoWay, null, (bindable, value, newValue) =>
             {
-                NewBarView b = (NewBarView)bindable;
+                NewBaseView b = (NewBaseView)bindable;
                 b.HasChanged = true;
                 b.RenderAll = (bool)newValue;
             });
@@ -324,7 +324,7 @@ namespace ralnoVel.Core.Control.Music.Base
         {
             get
             {
-                return TopStaffLineY + TrebLowerLedgerY + BassUpperLedgerHeight;
+                return TrebLowerLedgerY + 5 * INTER_LINE_DISTANCE + BassUpperLedgerHeight;
             }
         }
 
@@ -376,7 +376,7 @@ namespace ralnoVel.Core.Control.Music.Base
             for (int j = 0; j < 5; j++)
             {
                 y += INTER_LINE_DISTANCE;
-                GraphicsDelegate?.DrawLine(transXAmount, (int)y, (int)w, (int)y);
+                GraphicsDelegate?.DrawLine(transXAmount, (int)y, (int)(transXAmount + w), (int)y);
             }
             if (BarType == ClefType.Grand)
             {
@@ -416,7 +416,7 @@ namespace ralnoVel.Core.Control.Music.Base
                 case ClefType.Treble:
                     // Sharps and flats use different start notes, so each accidental lands on its
                     // usual line or space for this clef.
-                    var starting = sharp ? new SimpleNote(NoteEnum.A, 4) : (SimpleNote)new MusicNote(NoteEnum.G, 4);
+                    var starting = sharp ? new SimpleNote(NoteEnum.A, 4) : (SimpleNote)new MusicNote(NoteEnum.F, 4);
                     while (!starting.NoteValue.Value.EnharmonicMatch(n))
                         starting = starting.Inc();
                     var test = starting.Copy();
@@ -432,7 +432,7 @@ namespace ralnoVel.Core.Control.Music.Base
 
                     return HeightForNote(testBass);
                 case ClefType.Alto:
-                    var startingAlto = sharp ? new SimpleNote(NoteEnum.A, 3) : (SimpleNote)new MusicNote(NoteEnum.G, 3);
+                    var startingAlto = sharp ? new SimpleNote(NoteEnum.A, 3) : (SimpleNote)new MusicNote(NoteEnum.F, 3);
                     while (!startingAlto.NoteValue.Value.EnharmonicMatch(n))
                         startingAlto = startingAlto.Inc();
                     var testAlto = startingAlto.Copy();
@@ -440,7 +440,7 @@ namespace ralnoVel.Core.Control.Music.Base
 
                     return HeightForNote(testAlto);
                 case ClefType.Tenor:
-                    var startingTenor = sharp ? new SimpleNote(NoteEnum.F, 3) : (SimpleNote)new MusicNote(NoteEnum.G, 3);
+                    var startingTenor = new SimpleNote(NoteEnum.F, 3);
                     while (!startingTenor.NoteValue.Value.EnharmonicMatch(n))
                         startingTenor = startingTenor.Inc();
                     var testTenor = startingTenor.Copy();
@@ -468,18 +468,18 @@ namespace ralnoVel.Core.Control.Music.Base
                 return (true);
 
             if ((BarType == ClefType.Bass || BarType == ClefType.Grand) && (n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 4 ||
-               n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 4 || n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
-               n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3))
+               n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 4 || n.NoteValue.Value.FullNoteFromNote() == FullNote.E && n.Octave == 2 ||
+               n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 2))
                 return (true);
 
             if ((BarType == ClefType.Alto) && (n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 5 ||
-               n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 5 || n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
+               n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 5 || n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2 ||
                n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3))
                 return (true);
 
             if ((BarType == ClefType.Tenor) && (n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 4 ||
-               n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 4 || n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3 ||
-               n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 3))
+               n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 4 || n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2 ||
+               n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 2))
                 return (true);
 
             return (false);
@@ -528,9 +528,9 @@ namespace ralnoVel.Core.Control.Music.Base
             else if (BarType == ClefType.Grand)
             {
                 greater = (ky + 6) * INTER_LINE_DISTANCE;
-                // In Grand, notes below octave 4 drop onto the lower staff by (kz + la - 1)
+                // In Grand, notes shown below octave 4 drop onto the lower staff by (kz + la - 1)
                 // spacings, 84 with the defaults.
-                if (n.Octave < 4)
+                if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
                     bottomAddition = (int)((kz + la - 1) * INTER_LINE_DISTANCE);
             }
 

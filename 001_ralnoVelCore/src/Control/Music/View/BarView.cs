@@ -141,9 +141,7 @@ namespace ralnoVel.Core.Control.Music.View
 
 		protected float TopBassGrandStaffLineY
 		{
-			// This adds two absolute Y values, so RenderY is counted twice. It is not
-			// TopBassStaffLineY.
-			get { return TopStaffLineY + TrebLowerLedgerY + BassUpperLedgerHeight; }
+			get { return TrebLowerLedgerY + 5 * INTER_LINE_DISTANCE + BassUpperLedgerHeight; }
 		}
 
 		protected float TopBassStaffLineY
@@ -178,8 +176,7 @@ namespace ralnoVel.Core.Control.Music.View
 			{
 				renderX = transX;
 			}
-			// A positive width argument overrides the view's allocated Width. The treble lines,
-			// however, are drawn out to int.MaxValue no matter what.
+			// A positive width argument overrides the view's allocated Width.
 			double measureWidth = width > 0 ? width : Width;
 			height = height + INTER_LINE_DISTANCE * TOP_TRB_LEDGER;
 			for (int i = 0; i < 5; ++i)
@@ -187,7 +184,7 @@ namespace ralnoVel.Core.Control.Music.View
 				// The step happens before each line is drawn, so the first staff line sits one
 				// spacing below the ledger zone.
 				height = height + INTER_LINE_DISTANCE;
-				GraphicsDelegate?.DrawLine(renderX, (int)height, int.MaxValue, (int)height);
+				GraphicsDelegate?.DrawLine(renderX, (int)height, (int)(renderX + measureWidth), (int)height);
 			}
 			height = height + INTER_LINE_DISTANCE * BOT_TREB_LEDGER;
 			if (BarType == ClefType.Grand)
@@ -219,7 +216,7 @@ namespace ralnoVel.Core.Control.Music.View
 
 			if (t == ClefType.Treble)
 			{
-				var keyNote = sharp ? new SimpleNote(NoteEnum.A, 4) : new MusicNote(NoteEnum.G, 4);
+				var keyNote = sharp ? new SimpleNote(NoteEnum.A, 4) : new MusicNote(NoteEnum.F, 4);
 				// This steps up from the clef's starting note until the pitch matches. The
 				// key-signature symbol then lands at the first matching position at or above that
 				// start. If no note ever matches, the loop does not end.
@@ -248,7 +245,7 @@ namespace ralnoVel.Core.Control.Music.View
 			}
 			else if (t == ClefType.Alto)
 			{
-				var keyNote = sharp ? new SimpleNote(NoteEnum.A, 3) : new MusicNote(NoteEnum.G, 3);
+				var keyNote = sharp ? new SimpleNote(NoteEnum.A, 3) : new MusicNote(NoteEnum.F, 3);
 				while (!keyNote.NoteValue.Value.EnharmonicMatch(n))
 				{
 					keyNote = keyNote.Inc();
@@ -260,7 +257,7 @@ namespace ralnoVel.Core.Control.Music.View
 			}
 			else if (t == ClefType.Tenor)
 			{
-				var keyNote = sharp ? new SimpleNote(NoteEnum.F, 3) : new MusicNote(NoteEnum.G, 3);
+				var keyNote = new SimpleNote(NoteEnum.F, 3);
 				while (!keyNote.NoteValue.Value.EnharmonicMatch(n))
 				{
 					keyNote = keyNote.Inc();
@@ -295,8 +292,8 @@ namespace ralnoVel.Core.Control.Music.View
 			{
 				if ((n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 4) ||
 					(n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 4) ||
-					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3) ||
-					(n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3))
+					(n.NoteValue.Value.FullNoteFromNote() == FullNote.E && n.Octave == 2) ||
+					(n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 2))
 				{
 					return true;
 				}
@@ -305,7 +302,7 @@ namespace ralnoVel.Core.Control.Music.View
 			{
 				if ((n.NoteValue.Value.FullNoteFromNote() == FullNote.A && n.Octave == 5) ||
 					(n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 5) ||
-					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3) ||
+					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2) ||
 					(n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3))
 				{
 					return true;
@@ -315,8 +312,8 @@ namespace ralnoVel.Core.Control.Music.View
 			{
 				if ((n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 4) ||
 					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 4) ||
-					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3) ||
-					(n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 3))
+					(n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2) ||
+					(n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 2))
 				{
 					return true;
 				}
@@ -473,10 +470,10 @@ namespace ralnoVel.Core.Control.Music.View
 			else if (BarType == ClefType.Grand)
 			{
 				topLineY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
-				// On a grand staff, notes below octave 4 drop to the bass staff. They are shifted
-				// down by the gap of both ledger zones less one spacing. With ledgers of 4 and
-				// spacing 12 that shift is 84.
-				if (n.Octave < 4)
+				// On a grand staff, notes shown below octave 4 drop to the bass staff. They are
+				// shifted down by the gap of both ledger zones less one spacing. With ledgers of 4
+				// and spacing 12 that shift is 84.
+				if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
 				{
 					extraHeight = (int)((BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) * INTER_LINE_DISTANCE);
 				}

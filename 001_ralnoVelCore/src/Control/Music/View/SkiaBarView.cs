@@ -129,7 +129,7 @@ namespace ralnoVel.Core.Control.Music.View
         {
             get
             {
-                return TopStaffLineY + TrebLowerLedgerY + BassUpperLedgerHeight;
+                return TrebLowerLedgerY + 5 * INTER_LINE_DISTANCE + BassUpperLedgerHeight;
             }
         }
 
@@ -151,11 +151,12 @@ namespace ralnoVel.Core.Control.Music.View
         }
 
         /// <summary>
-        /// The middle line of the upper staff, two spacings below the start of the staff area.
+        /// The middle line of the upper staff, three spacings below the top ledger space, as
+        /// DrawStaff draws its first line one spacing below that space.
         /// </summary>
         protected float MiddleLineY()
         {
-            return RenderY + INTER_LINE_DISTANCE * TOP_TRB_LEDGER + 2 * INTER_LINE_DISTANCE;
+            return RenderY + INTER_LINE_DISTANCE * TOP_TRB_LEDGER + 3 * INTER_LINE_DISTANCE;
         }
 
         /// <summary>
@@ -199,8 +200,8 @@ namespace ralnoVel.Core.Control.Music.View
                     y += INTER_LINE_DISTANCE;
 
                     // The bass staff lines are drawn from xOffset across w, with coordinates
-                    // truncated to whole pixels.
-                    canvas.DrawLine(xOffset, (int)y, (int)(xOffset + w), (int)y, _paint);
+                    // truncated to whole units and scaled like the treble lines.
+                    DrawLine(canvas, xOffset, (int)y, (int)(xOffset + w), (int)y);
                 }
                 y += INTER_LINE_DISTANCE * BOT_BASS_LEDGER;
             }
@@ -232,7 +233,7 @@ namespace ralnoVel.Core.Control.Music.View
             if (t == ClefType.Treble)
             {
                 // import tab of lowest note
-                SimpleNote tnote = sharp ? new SimpleNote(NoteEnum.A, 4) : new SimpleNote(NoteEnum.G, 4);
+                SimpleNote tnote = sharp ? new SimpleNote(NoteEnum.A, 4) : new SimpleNote(NoteEnum.F, 4);
                 while (!tnote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
                 {
                     tnote = tnote.Inc();
@@ -261,7 +262,7 @@ namespace ralnoVel.Core.Control.Music.View
             }
             if (t == ClefType.Alto)
             {
-                SimpleNote anote = sharp ? new SimpleNote(NoteEnum.A, 3) : new SimpleNote(NoteEnum.G, 3);
+                SimpleNote anote = sharp ? new SimpleNote(NoteEnum.A, 3) : new SimpleNote(NoteEnum.F, 3);
                 while (!anote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
                 {
                     anote = anote.Inc();
@@ -276,7 +277,7 @@ namespace ralnoVel.Core.Control.Music.View
             if (t == ClefType.Tenor)
             {
 
-                SimpleNote anote = sharp ? new SimpleNote(NoteEnum.F, 3) : new SimpleNote(NoteEnum.G, 3);
+                SimpleNote anote = new SimpleNote(NoteEnum.F, 3);
                 while (!anote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
                 {
                     anote = anote.Inc();
@@ -342,12 +343,12 @@ namespace ralnoVel.Core.Control.Music.View
                     return true;
                 }
 
-                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3)
+                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.E && n.Octave == 2)
                 {
                     return true;
                 }
 
-                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.D && n.Octave == 3)
+                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.C && n.Octave == 2)
                 {
                     return true;
                 }
@@ -365,7 +366,7 @@ namespace ralnoVel.Core.Control.Music.View
                     return true;
                 }
 
-                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3)
+                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2)
                 {
                     return true;
                 }
@@ -387,12 +388,12 @@ namespace ralnoVel.Core.Control.Music.View
                     return true;
                 }
 
-                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 3)
+                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.B && n.Octave == 2)
                 {
                     return true;
                 }
 
-                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 3)
+                if (n.NoteValue.Value.FullNoteFromNote() == FullNote.G && n.Octave == 2)
                 {
                     return true;
                 }
@@ -559,9 +560,9 @@ namespace ralnoVel.Core.Control.Music.View
             {
                 startPointY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
 
-                // On a grand staff, notes below octave 4 are pushed down past the gap between the
-                // staves: (4 + 4 - 1) * 12 = 84 px.
-                if (n.Octave < 4)
+                // On a grand staff, notes shown below octave 4 are pushed down past the gap between
+                // the staves: (4 + 4 - 1) * 12 = 84 px.
+                if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
                 {
                     offset = (int)((BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) * INTER_LINE_DISTANCE);
                 }
