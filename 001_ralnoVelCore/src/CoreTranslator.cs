@@ -18,13 +18,16 @@ namespace ralnoVel.Core
         public void Invalidate()
         {
             // A disposed listener's ObjectDisposedException is ignored so a language change never
-            // throws here.
-            try
+            // throws here, and the listeners after it are still told.
+            foreach (System.ComponentModel.PropertyChangedEventHandler handler in this.PropertyChanged?.GetInvocationList() ?? Array.Empty<Delegate>())
             {
-                //Raise our PropertyChanged event with a null property name, which means all properties changed
-                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(null));
+                try
+                {
+                    //Raise our PropertyChanged event with a null property name, which means all properties changed
+                    handler(this, new System.ComponentModel.PropertyChangedEventArgs(null));
+                }
+                catch (ObjectDisposedException) { }
             }
-            catch (ObjectDisposedException) { }
         }
 	}
 }

@@ -31,9 +31,9 @@ public static class MidiWriter
         track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, (byte) MidiCC.ResetAllControllers, 0)));
         track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.Program, (byte) 0, 0, new byte[1])));
         track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, (byte) MidiCC.Volume, 100)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent(10, 64, 0)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent(91, 0, 0)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent(93, 0, 0)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 10, 64)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 91, 0)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 93, 0)));
         track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.Meta, 0x21, 1, new byte[1])));
         foreach (MusicNote note in list)
         {

@@ -123,6 +123,7 @@ public class NotesFilter
     public void Reset()
     {
         _pitches.Clear();
+        _updatePitchesLiveIndex = -1;
     }
 
     private void Filter()
@@ -182,22 +183,18 @@ public class NotesFilter
             }
         }
 
-        // If MinimumVolume is negative FilteredNotes is not filled here at all, and the digest
-        // step below reads FilteredNotes[0].
-        if (MinimumVolume >= 0)
+        // A negative MinimumVolume keeps every reading.
+        for (int l = index; l < index + count; l++)
         {
-            for (int l = index; l < index + count; l++)
+            if (MinimumVolume < 0 || _pitches[l].Volume != null && _pitches[l].Volume > MinimumVolume)
             {
-                if (_pitches[l].Volume != null && _pitches[l].Volume > MinimumVolume)
-                {
-                    FilteredNotes.Add(_pitches[l]);
-                }
-                else
-                {
-                    // Quiet readings become empty notes so positions stay aligned with the reading
-                    // index.
-                    FilteredNotes.Add(new DetectedNote());
-                }
+                FilteredNotes.Add(_pitches[l]);
+            }
+            else
+            {
+                // Quiet readings become empty notes so positions stay aligned with the reading
+                // index.
+                FilteredNotes.Add(new DetectedNote());
             }
         }
 
@@ -238,8 +235,12 @@ public class NotesFilter
             if (last == null)
             {
                 Digest tmp = new Digest { Note = FilteredNotes[0], Index = 0 };
-                tmp.ClosenessList.Add(FilteredNotes[0].Closeness);
                 options.Add(tmp);
+            }
+            else
+            {
+                last.DigestCount = 0;
+                last.ClosenessList.Clear();
             }
 
             for (int l = startIndex; l < FilteredNotes.Count; l++)
@@ -329,7 +330,7 @@ public class NotesFilter
 
     /// <summary>
     /// Inside one window, notes seen in no more than a third of its readings are replaced by the
-    /// strictly least frequent note, or by an empty note if none.
+    /// strictly most frequent note, or by an empty note if none.
     /// </summary>
     private void FilterList(ObservableCollection<DetectedNote> fillList, int startIndex, int count)
     {
@@ -347,8 +348,8 @@ public class NotesFilter
             }
         }
 
-        // Ascending order, so ordered[0] is the rarest note, not the most common.
-        List<XX> ordered = counts.OrderBy(x => x.Count).ToList();
+        // Descending order, so ordered[0] is the most common note.
+        List<XX> ordered = counts.OrderByDescending(x => x.Count).ToList();
         int minForFail = count / 3;
 
         if (ordered != null)
@@ -403,7 +404,7 @@ public class NotesFilter
         Digest next = Digests.Count > digestIndex + 1 ? Digests[digestIndex + 1] : null;
 
         int startIndex = prev?.Index + prev?.DigestCount ?? 0;
-        int stopIndex = next?.Index ?? int.MaxValue;
+        int stopIndex = next?.Index ?? d.Index + d.DigestCount;
 
         int missedFromPrev = d.Index - startIndex;
         int missedFromNext = stopIndex - (d.Index + d.DigestCount);
@@ -545,8 +546,7 @@ public class NotesFilter
         };
 
     /// <summary>
-    /// Ordered longest first for the search in TryFindNextNote, except the Quaver/QuaverDot pair;
-    /// LENGTH is the count.
+    /// Ordered longest first for the search in TryFindNextNote; LENGTH is the count.
     /// </summary>
     private enum XEnum
     {
@@ -556,8 +556,8 @@ public class NotesFilter
         Minim,
         CrotchetDot,
         Crotchet,
-        Quaver,
         QuaverDot,
+        Quaver,
         SemiQuaverDot,
         SemiQuaver,
         DemiSemiQuaverDot,

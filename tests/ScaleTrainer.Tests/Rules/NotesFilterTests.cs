@@ -40,8 +40,7 @@ namespace ScaleTrainer.Tests.Rules
             filter.AddNotes(readings);
             filter.FilterAll();
 
-            // The glitch becomes silence, short runs go, and the two in-tune runs of A4 around it
-            // join into one covering the gap.
+            // The glitch becomes its window's common note, A4, and short runs go.
             Assert.Equal(new[] { "A4 0 20", "B4 22 12", "C5 34 12" },
                 digests.Select(d => $"{d.Note.NoteValue}{d.Note.Octave} {d.Index} {d.DigestCount}"));
             Assert.Equal(10, digests[0].MiddleTick);
@@ -51,7 +50,8 @@ namespace ScaleTrainer.Tests.Rules
         [Fact]
         public void FilterAll_AveragesClosenessOverTheRun()
         {
-            var readings = Readings(10, NoteEnum.D, 4, 100)
+            var readings = Readings(1, NoteEnum.D, 4, 91)
+                .Concat(Readings(9, NoteEnum.D, 4, 100))
                 .Concat(Readings(4, NoteEnum.G, 3, 96))
                 .Concat(Readings(13, NoteEnum.G, 3, 101))
                 .ToList();
@@ -62,8 +62,55 @@ namespace ScaleTrainer.Tests.Rules
             filter.FilterAll();
 
             Assert.Equal(2, digests.Count);
+            Assert.Equal(99.1f, digests[0].AvgCloseness, 3);
             Assert.Equal(16, digests[1].DigestCount);
             Assert.Equal(99.75f, digests[1].AvgCloseness, 3);
+        }
+
+        [Fact]
+        public void FilterAll_WithoutAVolumeGateKeepsEveryReading()
+        {
+            var digests = new ObservableCollectionFast<Digest>();
+            var filter = new NotesFilter(40, ref digests, false);
+
+            filter.AddNotes(Readings(10, NoteEnum.A, 4, 100, 0).Concat(Readings(11, NoteEnum.B, 4, 100)).ToList());
+            filter.FilterAll();
+
+            Assert.Equal(new[] { "A4 0 10", "B4 10 10" },
+                digests.Select(d => $"{d.Note.NoteValue}{d.Note.Octave} {d.Index} {d.DigestCount}"));
+        }
+
+        [Fact]
+        public void LiveFiltering_CountsEachReadingOnce_AndStartsAgainAfterReset()
+        {
+            var digests = new ObservableCollectionFast<Digest>();
+            var filter = new NotesFilter(40, ref digests, true) { MinimumVolume = 0.01 };
+
+            // Blocks of 10 readings: the first pass takes 0-9, the second 10-19.
+            filter.AddNotes(Readings(15, NoteEnum.A, 4, 100).ToList());
+            filter.AddNotes(Readings(10, NoteEnum.A, 4, 100).ToList());
+            Assert.Equal(20, digests.Single().DigestCount);
+
+            // A new recording, as the player's reset clears the digests and the filter.
+            digests.Clear();
+            filter.Reset();
+            filter.AddNotes(Readings(15, NoteEnum.B, 4, 100).ToList());
+            Assert.Equal("B4 0 10", digests.Select(d => $"{d.Note.NoteValue}{d.Note.Octave} {d.Index} {d.DigestCount}").Single());
+        }
+
+        [Fact]
+        public void UpdateNotesFromDigests_GivesEachRunItsLengthAtTheTempo()
+        {
+            // 40 ticks a second at 120 beats a minute: a crotchet is 20 ticks, a dotted quaver 15.
+            var digests = new ObservableCollectionFast<Digest>();
+            var filter = new NotesFilter(40, ref digests, false) { TempoBpm = 120, DigestTicksPerSecond = 40 };
+            filter.Digests.AddRange(new[] { (NoteEnum.A, 0, 20), (NoteEnum.B, 20, 13), (NoteEnum.C, 33, 20) }.Select(r =>
+                new Digest { Note = new DetectedNote { NoteValue = r.Item1, Octave = 4 }, Index = r.Item2, DigestCount = r.Item3 }));
+            var notes = new ObservableCollectionFast<MusicNote>();
+
+            filter.UpdateNotesFromDigests(notes);
+
+            Assert.Equal(new[] { "Crotchet False", "Quaver True", "Crotchet False" }, notes.Select(n => $"{n.Length} {n.IsDotted}"));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using ralnoVel.Core.Extensions.Music;
 using ralnoVel.Core.Services.AudioPitchDetection;
 using Xunit;
@@ -45,6 +47,29 @@ namespace ScaleTrainer.Tests.Rules
         public void ToMidiNote_OctaveBelongsToTheLetter(NoteEnum note, int octave, int midi)
         {
             Assert.Equal(midi, new SimpleNote(note, octave).ToMidiNote());
+        }
+
+        [Fact]
+        public void Index_CountsTheSemitonesOfTheSoundingPitch()
+        {
+            // Semitones above C1: A#4 and Bb4 are both 46.
+            Assert.Equal(46, new SimpleNote(NoteEnum.B_Flat, 4).Index());
+        }
+
+        [Fact]
+        public void Mpm_ReusedWithAShorterBufferHearsOnlyThatBuffer()
+        {
+            var mpm = new MPM(22050, 2048);
+            mpm.getPitch(Sine(2048, 55, 0));
+
+            // A4 with some hiss, as a microphone hears it.
+            Assert.InRange(mpm.getPitch(Sine(1024, 440, 0.5)), 435, 445);
+        }
+
+        static double[] Sine(int samples, double hz, double hiss)
+        {
+            var random = new Random(1);
+            return Enumerable.Range(0, samples).Select(i => Math.Sin(2 * Math.PI * hz * i / 22050) + hiss * (random.NextDouble() - 0.5)).ToArray();
         }
     }
 }

@@ -76,7 +76,8 @@ public class AudioPitchDetectionSink : AudioSink
 
     public override bool Process(short[] data, int len)
     {
-        _dynBuffer.Add(data);
+        // Only the len valid samples are queued, copied, as a source may reuse its array.
+        _dynBuffer.Add(data[..len]);
         // Below one block nothing is reported; samples stay queued for the next call.
         if (_dynBuffer.DataLength < RequiredBufferSize)
         {

@@ -61,9 +61,8 @@ namespace ralnoVel.Core.Audio.Sink
 
         public double ProcessBuffer(short[] data, int len)
         {
-            // The buffer only grows. A shorter call leaves stale values past len, and VolumeRMS
-            // still reads the whole array.
-            if (_buffer == null || _buffer.Length < len)
+            // The buffer takes each call's length, as VolumeRMS reads the whole array.
+            if (_buffer == null || _buffer.Length != len)
             {
                 _buffer = new double[len];
             }

@@ -5,8 +5,8 @@ using System.Linq;
 namespace ralnoVel.Core.Services.AudioPitchDetection
 {
     /// <summary>
-    /// McLeod pitch detection over a normalised square difference function; nsdf has a fixed
-    /// length, so input buffers must not be longer than it.
+    /// McLeod pitch detection over a normalised square difference function; nsdf takes the
+    /// length of each input buffer.
     /// </summary>
     public class MPM
     {
@@ -62,6 +62,8 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
         private void normalizedSquareDifference(double[] audioBuffer)
         {
             int tauMax = audioBuffer.Length;
+            if (nsdf.Length != tauMax)
+                nsdf = new double[tauMax];
 
             for (int tau = 0; tau < tauMax; tau++)
             {

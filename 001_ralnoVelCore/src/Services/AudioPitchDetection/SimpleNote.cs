@@ -1,4 +1,5 @@
 using System;
+using ralnoVel.Core.Extensions.Music;
 
 namespace ralnoVel.Core.Services.AudioPitchDetection
 {
@@ -19,14 +20,15 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
         public int Octave { get; set; }
 
         /// <summary>
-        /// Counts semitones from A in octave 1 when the enum's value 3 is A; a null note gives 0.
+        /// Counts semitones of the sounding pitch from C in octave 1, whatever the spelling; a null
+        /// note gives 0.
         /// </summary>
         public int Index()
         {
             if (NoteValue == null)
                 return 0;
 
-            int res = (int)NoteValue - 3;
+            int res = NoteValue.Value.SemitoneFromA() - 3;
             if (res < 0)
             {
                 res += 12;
@@ -56,8 +58,8 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
         }
 
         /// <summary>
-        /// Rewrites flats and odd sharps in place to one spelling per pitch class; Cb, B# and
-        /// others keep their octave number unchanged.
+        /// Rewrites flats and odd sharps in place to one spelling per pitch class; Cb and B# move
+        /// their octave number to the one of B and C (Cb4 becomes B3, B#3 becomes C4).
         /// </summary>
         public SimpleNote Normalize()
         {
@@ -81,12 +83,14 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
                     break;
                 case NoteEnum.C_Flat:
                     NoteValue = NoteEnum.B;
+                    Octave--;
                     break;
                 case NoteEnum.E_Sharp:
                     NoteValue = NoteEnum.F;
                     break;
                 case NoteEnum.B_Sharp:
                     NoteValue = NoteEnum.C;
+                    Octave++;
                     break;
                 case NoteEnum.F_Flat:
                     NoteValue = NoteEnum.E;
