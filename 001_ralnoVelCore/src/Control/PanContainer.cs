@@ -76,10 +76,10 @@ namespace ralnoVel.Core.Control
                         {
                             var maxX = InfTranslationXs - Width;
                             // TotalX counts from the gesture start, so it is added to the offset
-                            // saved at the last Completed and divided by the scale. Example:
-                            // InfWidth 1000, CustomScale 2 and Width 500 give maxX 1500, so the
-                            // offset stays in [-1500, 0].
-                            i.InfTranslationX = Math.Max(Math.Min(0, x + e.TotalX / CustomScale), -Math.Abs(maxX));
+                            // saved at the last Completed and divided by the scale, as is the limit.
+                            // Example: InfWidth 1000, CustomScale 2 and Width 500 give maxX 1500, so
+                            // the offset stays in [-750, 0].
+                            i.InfTranslationX = Math.Max(Math.Min(0, x + e.TotalX / CustomScale), -Math.Abs(maxX / CustomScale));
                         }
 
                         if (InfTranslationYs > Height)

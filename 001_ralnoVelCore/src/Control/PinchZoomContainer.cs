@@ -55,6 +55,7 @@ namespace ralnoVel.Core.Control
             {
                 startScale = CustomScale;
                 currentScale = startScale;
+                timerCount = 0;
                 // Anchoring at the top-left corner makes the zoom grow from that corner.
                 Content.AnchorX = 0;
                 Content.AnchorY = 0;

@@ -153,6 +153,7 @@ namespace ralnoVel.Core.Control
 
         protected override void OnBindingContextChanged()
         {
+            base.OnBindingContextChanged();
             // All bindings go to the view model's PopupPicker properties. With any other binding
             // context, none are set.
             if (BindingContext != null && BindingContext is BaseViewModel)

@@ -10,10 +10,13 @@ using ralnoVel.Core.Enums.Music;
 using ralnoVel.Core.Extensions.Music;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Model.Music;
+using ralnoVel.Core.Resources;
 using ralnoVel.Core.Services;
 using ralnoVel.Core.Services.AudioPitchDetection;
 using ralnoVel.Core.Views;
+using ScaleTrainer.Resources;
 using ScaleTrainer.View;
+using ScaleTrainer.ViewModel;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -149,6 +152,14 @@ namespace ScaleTrainer.Tests.Jobs
             Assert.Equal(end, tab.InfTranslationX);
             _app.Run(() => { panning.SendPanStarted(pan, 2); panning.SendPan(pan, 50, 0, 2); panning.SendPanCompleted(pan, 2); });
             Assert.Equal(end + 50, tab.InfTranslationX);
+            // Zoomed to 2, a drag moves the content half as far in its own units, and it stops
+            // where its end meets the view's.
+            _app.Run(() => tab.ViewScaling = pan.CustomScale = 2);
+            _app.Run(() => { panning.SendPanStarted(pan, 3); panning.SendPan(pan, -10000, 0, 3); panning.SendPanCompleted(pan, 3); });
+            var zoomedEnd = _app.Run(() => (tab.Width - 2 * tab.InfWidth) / 2);
+            Assert.Equal(zoomedEnd, tab.InfTranslationX);
+            _app.Run(() => { panning.SendPanStarted(pan, 4); panning.SendPan(pan, 50, 0, 4); panning.SendPanCompleted(pan, 4); });
+            Assert.Equal(zoomedEnd + 25, tab.InfTranslationX);
 
             // A pinch grows the zoom from where it stands; what is bound to it grows with it.
             var height = _app.Run(() => zoomed.Height);
@@ -175,6 +186,47 @@ namespace ScaleTrainer.Tests.Jobs
                 foreach (var name in new[] { "Btn1", "Btn2", "Btn3", "Btn4" })
                     MessagingCenter.Unsubscribe<BottomBar>(this, name);
             }
+        }
+
+        [Fact]
+        public void AChartCentresTheNoteAskedFor_WhenSomeHaveNoString_AndShrinksToFitAShortView()
+        {
+            _app.Home();
+            var guitar = new List<SimpleNote> { new SimpleNote(NoteEnum.E, 2), new SimpleNote(NoteEnum.A, 2), new SimpleNote(NoteEnum.D, 3), new SimpleNote(NoteEnum.G, 3), new SimpleNote(NoteEnum.B, 3), new SimpleNote(NoteEnum.E, 4) };
+            // C2 up to E5: the first four lie below the lowest string.
+            var notes = Enumerable.Range(0, 41).Select(i => new SimpleNote(NoteEnum.C, 2).Inc(i)).Select(n => new ColoredNote(new MusicNote(n.NoteValue, n.Octave), Color.Black)).ToList();
+            TabChart tab = null;
+            FingerboardChart fingerboard = null;
+            SKBitmap painted = null;
+            _app.Run(() =>
+            {
+                tab = new TabChart { BackgroundColor = Color.White, MaxTabFret = 12, StringNotes = guitar, BindingContext = notes };
+                tab.HeightRequest = tab.NativeHeight / 2;
+                fingerboard = new FingerboardChart { BackgroundColor = Color.White, MaxTabFret = 12, StringNotes = guitar, BindingContext = notes, ViewScaling = 1.25 };
+                ((SKGLView)tab.Content).PaintSurface += (s, e) => painted = SKBitmap.FromImage(e.Surface.Snapshot());
+                Show(new ContentPage { Content = new StackLayout { Children = { tab, fingerboard } } });
+            });
+
+            // The short tab draws all six strings, shrunk to its height.
+            bool Line(int y) => y >= 0 && Enumerable.Range(0, painted.Width).Count(x => painted.GetPixel(x, y).Red < 100) > painted.Width / 2;
+            Assert.Equal(6, Enumerable.Range(0, painted.Height).Count(y => Line(y) && !Line(y - 1)));
+
+            // A note near the end brings the end of the chart to the view's right edge, at any zoom.
+            _app.Run(() => { tab.CenterItem = 38; fingerboard.CenterItem = 40; });
+            Assert.Equal(_app.Run(() => tab.Width - tab.InfWidth), tab.InfTranslationX);
+            Assert.Equal(_app.Run(() => (fingerboard.Width - 1.25 * fingerboard.InfWidth) / 1.25), fingerboard.InfTranslationX);
+        }
+
+        [Fact]
+        public void ThePopupPickerSharesItsViewModelWithWhatItHolds()
+        {
+            _app.Home();
+            _app.TapTile(Strings.QuickStart);
+            var vm = _app.Page.BindingContext;
+            _app.Tap(((QuickStartViewModel)vm).NoteString);
+            var picker = _app.Shown<PopupPicker>().Single();
+            Assert.Same(vm, _app.Run(() => picker.Content.BindingContext));
+            _app.Tap(CoreStrings.BtnCancel);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace ralnoVel.Core.Control.Music.View
             propertyChanged: (bindable, value, newValue) =>
             {
                 var control = (BaseChart)bindable;
+                control.SetStringLists();
                 control._canvasView.InvalidateSurface();
             });
 
@@ -65,8 +66,8 @@ namespace ralnoVel.Core.Control.Music.View
         }
 
         /// <summary>
-        /// Open-string notes, one per string; the change callback relayouts because NativeHeight
-        /// depends on the string count.
+        /// Open-string notes, one per string; the change callback rebuilds the fret lists, however
+        /// the value arrives, and relayouts because NativeHeight depends on the string count.
         /// </summary>
         public static readonly BindableProperty StringNotesProperty = BindableProperty.Create(
             propertyName: "StringNotes",
@@ -77,27 +78,21 @@ namespace ralnoVel.Core.Control.Music.View
             propertyChanged: (bindable, value, newValue) =>
             {
                 var control = (BaseChart)bindable;
+                control.SetStringLists();
                 control.ForceLayout();
             });
 
         public IList<SimpleNote> StringNotes
         {
             get { return (IList<SimpleNote>)GetValue(StringNotesProperty); }
-            // SetStringLists runs only when the CLR setter is used; a value arriving through a
-            // binding goes through the callback and skips it.
             set { 
                 SetValue(StringNotesProperty, value);
-                SetStringLists();
             }
         }
 
 
-        /// <summary>
-        /// Registered under the same property name as StringNotes, so name-based change
-        /// notifications cannot tell the two apart.
-        /// </summary>
         public static readonly BindableProperty IgnoreStringsProperty = BindableProperty.Create(
-            propertyName: "StringNotes",
+            propertyName: "IgnoreStrings",
             returnType: typeof(IList<SimpleNote>),
             declaringType: typeof(BaseChart),
             defaultValue: null,
@@ -135,11 +130,11 @@ namespace ralnoVel.Core.Control.Music.View
                     double infWidth = InfWidth * CustomScale;
                     DependencyService.Get<IPlatformDebug>().Error("BaseChart InfWidth: " + InfWidth + " Width: " + Width + " InfTransX: " + InfTranslationX + "  NEW: " + (Width - infWidth));
                     // Stops scrolling past the right end: with InfWidth 500, scale 2 and Width 600
-                    // the offset cannot go below 600 - 1000 = -400. Reassigning the property
+                    // the offset cannot go below (600 - 1000) / 2 = -200. Reassigning the property
                     // queues one more main-thread pass, which then finds the value in range.
-                    if (infWidth > Width && InfTranslationX < Width - infWidth)
+                    if (infWidth > Width && InfTranslationX < (Width - infWidth) / CustomScale)
                     {
-                        InfTranslationX = Width - infWidth;
+                        InfTranslationX = (Width - infWidth) / CustomScale;
                     }
                     TranslateAndDraw();
                 });
@@ -233,7 +228,7 @@ namespace ralnoVel.Core.Control.Music.View
         protected abstract void TryCenterItem(int i);
 
 		/// <summary>
-		/// Unscaled X of each drawn note, in draw order, filled during DrawNotes.
+		/// Unscaled X of each note, in list order, filled during DrawNotes.
 		/// </summary>
 		protected List<float> XPositions { get; set; }
 		/// <summary>

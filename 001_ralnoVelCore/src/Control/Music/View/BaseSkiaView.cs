@@ -114,16 +114,15 @@ namespace ralnoVel.Core.Control.Music.View
         }
 
         /// <summary>
-        /// The effective multiplier from unscaled units to pixels. The setter only stores into a
-        /// field that the getter never reads.
+        /// The effective multiplier from unscaled units to pixels, as set when the size is
+        /// allocated: screen density times zoom, shrunk when the view is shorter than NativeHeight.
         /// </summary>
         public float Scale {
             get {
-                return (float)(BaseApp.ScreenMultiplier * CustomScale);
+                return _scale;
 			}
 			set {
-				// The stored value divides by CustomScale, while the getter multiplies by it.
-				_scale = (float)(BaseApp.ScreenMultiplier / CustomScale);
+				_scale = value;
 			}
 		}
 
@@ -186,8 +185,8 @@ namespace ralnoVel.Core.Control.Music.View
         {
             SetStrokeWidth(1);
             var rect = DependencyService.Get<IPlatformSkia>().GetTextBounds(text, 0, text.Length, _paint.TextSize, FontAssetPath(_fontName));
-            // Dividing by the zoom turns the pixel bounds back into zoom-independent units.
-            return new Size(rect.Width/CustomScale, rect.Height/CustomScale);
+            // Dividing by the scale turns the pixel bounds back into unscaled units.
+            return new Size(rect.Width/Scale, rect.Height/Scale);
         }
 
 		protected void DrawString(SKCanvas canvas, string s, int x, int y, float height)
@@ -307,6 +306,7 @@ namespace ralnoVel.Core.Control.Music.View
 				var temp = new SKPaint();
 				_paint.TextSize = fSize;
 				_paint.Typeface = temp.Typeface;
+				temp.Dispose();
 			}
 		}
 
@@ -333,8 +333,8 @@ namespace ralnoVel.Core.Control.Music.View
 			base.OnSizeAllocated(width, height);
 			if (Height > 0 && Width > 0) {
 				if (Height < NativeHeight) {
-					// When the view is shorter than its natural height, the code tries to shrink
-					// the drawing to fit.
+					// When the view is shorter than its natural height, the drawing is shrunk to
+					// fit.
 					Scale = (float)(Height * _defaultScale / NativeHeight);
 				}
 				else {

@@ -60,10 +60,10 @@ namespace ralnoVel.Core.Control.Music.View
                     {
                         InfTranslationX = (center - posX)/CustomScale;
                     }
-                    else if(infWidthCenter <= posX && InfWidth > Width)
+                    else if(infWidthCenter <= posX && InfWidth * CustomScale > Width)
                     {
                         // Near the end, the view snaps to show the right edge.
-                        InfTranslationX = -(InfWidth - Width);
+                        InfTranslationX = -(InfWidth * CustomScale - Width) / CustomScale;
                     }
                 }
                 else if(newValue == -1)
@@ -131,11 +131,13 @@ namespace ralnoVel.Core.Control.Music.View
 											SetColor(Color.Black);
 										}
 										DrawString(canvas, noteS, (int)(RenderX + size.Width / 2), (int)((INTER_LINE_DISTANCE * 2) + (INTER_LINE_DISTANCE * ((StringNotes.Count - 1) - stringNumber))) + TextHeight / 2, TextHeight);
-										if (XPositions != null)
-										{
-											XPositions.Add(RenderX);
-										}
 									}
+                                }
+                                // Every note gets an x, so XPositions is indexed like the notes; a
+                                // note not placed keeps the x of the one before it.
+                                if (XPositions != null)
+                                {
+                                    XPositions.Add(RenderX);
                                 }
                             }
                             SetStyle(FillStyle.FillAndStroke);

@@ -45,7 +45,7 @@ namespace ralnoVel.Core.Control.Music.View
         {
             lock (_lock)
             {
-                // Indexing XPositions with newValue assumes it is below XPositions.Count.
+                // XPositions holds one x per note, so a note's index is below XPositions.Count.
                 if (newValue >= 0 && XPositions != null && XPositions.Count > 0)
                 {
                     // XPositions holds unscaled x values, so they are multiplied by CustomScale to
@@ -61,12 +61,12 @@ namespace ralnoVel.Core.Control.Music.View
                     {
                         InfTranslationX = (mid - center) / CustomScale;
                     }
-                    else if (right <= center && InfWidth > Width)
+                    else if (right <= center && InfWidth * CustomScale > Width)
                     {
                         // Near the end, pin the view so the right edge of the piece meets the
                         // right edge of the control. This is skipped when the whole piece already
                         // fits.
-                        InfTranslationX = -(InfWidth - Width);
+                        InfTranslationX = -(InfWidth * CustomScale - Width) / CustomScale;
                     }
                 }
                 else if (newValue == -1)
@@ -110,15 +110,16 @@ namespace ralnoVel.Core.Control.Music.View
                             for (var i = 0; i < ia.Length; ++i)
                             {
                                 var note = ia[i];
-                                // Notes without a value are skipped, so they take no slot in
-                                // XPositions.
+                                // Every note gets an x, so XPositions is indexed like the notes; a
+                                // note that is not drawn takes the x where the next one is drawn.
+                                XPositions?.Add(RenderX);
                                 if (note.NoteValue == null)
                                     continue;
 
                                 int n;
                                 int strNo = StringNumber(note, out n, StringNotes, IgnoreStrings, MinTabFret, 0);
                                 // A negative string number means the note has no place on the tab.
-                                // It is neither drawn nor given an x position.
+                                // It is not drawn.
                                 if (strNo >= 0)
                                 {
 
@@ -137,9 +138,6 @@ namespace ralnoVel.Core.Control.Music.View
                                     }
                                     DrawString(canvas, s,
                                                RenderX, (int)(INTER_LINE_DISTANCE + INTER_LINE_DISTANCE * (StringNotes.Count - 1 - strNo)) + TextHeight / 2, TextHeight);
-                                    // XPositions only holds drawn notes. An index into the note
-                                    // list matches it only when every note was drawn.
-                                    XPositions?.Add(RenderX);
                                     // Each step is widened by half the extra width of a label
                                     // wider than one digit. This keeps two-digit frets from
                                     // crowding the next entry.
