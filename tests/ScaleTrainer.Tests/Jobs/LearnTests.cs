@@ -48,7 +48,7 @@ namespace ScaleTrainer.Tests.Jobs
                 Assert.True(_app.WaitFor(() => screen.Drawn != null && LibraryViewTests.DarkPixels(Shown(screen)) > score.BmpWidth() * score.BmpHeight() / 100, 5), "the score's screen is blank");
                 var zoom = _app.Shown<CustomScrollView>().Single(v => v.AllowPinchZoom);
                 var zoomed = Math.Min(4, 2 * _app.Run(() => zoom.CustomScale));
-                Pinch(zoom, 200, 300);
+                Pinch(_app, zoom, 200, 300);
                 Assert.Equal(zoomed, _app.Run(() => zoom.CustomScale));
                 Assert.Equal(zoomed, _app.Run(() => vm.CustomScale), 3);
                 Assert.True(_app.WaitFor(() => Math.Abs(score.Width - score.BmpWidth() * zoomed / ralnoVel.Core.BaseApp.ScreenMultiplier) < 1
@@ -105,10 +105,10 @@ namespace ScaleTrainer.Tests.Jobs
         }
 
         /// <summary>Two fingers on the view move from one spread to another (in pixels), as a person pinches.</summary>
-        void Pinch(Xamarin.Forms.View view, float from, float to)
+        internal static void Pinch(StartedApp app, Xamarin.Forms.View view, float from, float to)
         {
-            var touched = _app.Run(() => Platform.GetRenderer(view).View);
-            _app.Run(() =>
+            var touched = app.Run(() => Platform.GetRenderer(view).View);
+            app.Run(() =>
             {
                 touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, (500 - from / 2, 300)));
                 touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerDown, (500 - from / 2, 300), (500 + from / 2, 300)));

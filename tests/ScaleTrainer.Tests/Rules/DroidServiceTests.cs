@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Views;
 using Plugin.CurrentActivity;
 using ralnoVel.Core.Audio;
 using ralnoVel.Core.Control;
@@ -15,7 +14,6 @@ using ralnoVel.Droid.HockeyApp;
 using ScaleTrainer.Database;
 using ScaleTrainer.Tests.Jobs;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScaleTrainer.Tests.Rules
@@ -68,8 +66,8 @@ namespace ScaleTrainer.Tests.Rules
                     foreach (var round in new[] { 1, 2 })
                     {
                         _app.Run(() => vm.CustomScale = 1);
-                        Pinch(zoom);
-                        Pinch(zoom);
+                        LearnTests.Pinch(_app, zoom, 200, 300);
+                        LearnTests.Pinch(_app, zoom, 200, 300);
                         Assert.Equal(4, _app.Run(() => zoom.CustomScale));
                     }
                 }
@@ -78,20 +76,6 @@ namespace ScaleTrainer.Tests.Rules
                     _app.Run(() => vm.CustomScale = was);
                 }
             }, new SyllabusScale { Tonic = NoteEnum.D, Type = ScaleType.MajorArpeggio, NumOctaves = OctaveType.Octave1 });
-        }
-
-        /// <summary>Two fingers on the view spread from 200 to 300 pixels: twice the zoom.</summary>
-        void Pinch(Xamarin.Forms.View view)
-        {
-            var touched = _app.Run(() => Platform.GetRenderer(view).View);
-            _app.Run(() =>
-            {
-                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Down, (400, 300)));
-                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerDown, (400, 300), (600, 300)));
-                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Move, (350, 300), (650, 300)));
-                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.PointerUp, (350, 300), (650, 300)));
-                touched.DispatchTouchEvent(MotionEvent.Obtain(MotionEventActions.Up, (350, 300)));
-            });
         }
 
         [Fact]
