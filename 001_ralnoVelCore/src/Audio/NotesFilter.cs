@@ -41,9 +41,9 @@ public class NotesFilter
 
     /// <summary>
     /// Live filtering works in steps of this many readings; e.g. 40 readings/s with divider 4 gives
-    /// 10.
+    /// 10. Fewer readings a second than the divider still give steps of one.
     /// </summary>
-    public int DigestRefreshTicks => (int) _ticksPerSecond / TicksDivider;
+    public int DigestRefreshTicks => Math.Max(1, (int) _ticksPerSecond / TicksDivider);
 
     private int _updatePitchesLiveIndex = -1;
     private readonly float[] _actualNoteTimings = new float[(int) XEnum.LENGTH];
@@ -164,7 +164,7 @@ public class NotesFilter
             }
 
             // Rounds down to a multiple of the block size, e.g. 37 readings with block 10 gives
-            // 30; a block size of 0 throws.
+            // 30.
             int number = (_pitches.Count - 1) / DigestRefreshTicks * DigestRefreshTicks;
             if (_updatePitchesLiveIndex < 0)
             {

@@ -99,6 +99,18 @@ namespace ScaleTrainer.Tests.Rules
         }
 
         [Fact]
+        public void LiveFiltering_OfALowInstrumentsFewReadingsASecond_StepsOneReadingAtATime()
+        {
+            // A bass guitar's 27 readings a second, as the players ask 40 steps a second.
+            var digests = new ObservableCollectionFast<Digest>();
+            var filter = new NotesFilter(27, ref digests, true) { MinimumVolume = 0.01, TicksDivider = 40 };
+
+            filter.AddNotes(Readings(12, NoteEnum.E, 1, 100).ToList());
+
+            Assert.Equal(11, digests.Single().DigestCount);
+        }
+
+        [Fact]
         public void UpdateNotesFromDigests_GivesEachRunItsLengthAtTheTempo()
         {
             // 40 ticks a second at 120 beats a minute: a crotchet is 20 ticks, a dotted quaver 15.
