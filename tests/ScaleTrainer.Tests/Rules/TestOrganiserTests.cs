@@ -69,8 +69,10 @@ namespace ScaleTrainer.Tests.Rules
             var notes = Expected(scale);
             var alone = Expected(played);
 
-            var record = new TestOrganiser().AnalyseTest(played.Select((n, i) => Played(n, 4 + 10 * i, 100)).ToList(), ref notes, 2, 40);
-            var aloneRecord = new TestOrganiser().AnalyseTest(played.Select((n, i) => Played(n, 4 + 10 * i, 100)).ToList(), ref alone, 2, 40);
+            List<Digest> Digests() => played.Select((n, i) => Played(n, 4 + 10 * i, 100)).ToList();
+
+            var record = new TestOrganiser().AnalyseTest(Digests(), ref notes, 2, 40);
+            var aloneRecord = new TestOrganiser().AnalyseTest(Digests(), ref alone, 2, 40);
 
             // The same as for the three notes played, taken as a scale of their own.
             Assert.Equal(aloneRecord.BeatsPerMin, record.BeatsPerMin);
