@@ -46,7 +46,7 @@ public class NotesFilter
     public int DigestRefreshTicks => Math.Max(1, (int) _ticksPerSecond / TicksDivider);
 
     private int _updatePitchesLiveIndex = -1;
-    private readonly float[] _actualNoteTimings = new float[(int) XEnum.LENGTH];
+    private readonly float[] _actualNoteTimings = new float[(int) NoteLength.LENGTH];
 
     private int _targetTempo = -1;
 
@@ -77,19 +77,19 @@ public class NotesFilter
     /// zero.
     /// </summary>
     float TicksPerBeat => DigestTicksPerSecond / (TempoBpm / 60f);
-    private int _tempBpm;
+    private int _tempoBpm;
 
     public int TempoBpm
     {
-        get => _tempBpm;
+        get => _tempoBpm;
         set
         {
-            if (value == _tempBpm)
+            if (value == _tempoBpm)
             {
                 return;
             }
 
-            _tempBpm = value;
+            _tempoBpm = value;
         }
     }
 
@@ -98,10 +98,10 @@ public class NotesFilter
     /// <summary>
     /// The digest list is shared with the caller and updated in place under a lock on it.
     /// </summary>
-    public NotesFilter(float ticksPerSecond, ref ObservableCollectionFast<Digest> digestListList, bool updateLive)
+    public NotesFilter(float ticksPerSecond, ref ObservableCollectionFast<Digest> digestList, bool updateLive)
     {
         _ticksPerSecond = ticksPerSecond;
-        _digestList = digestListList;
+        _digestList = digestList;
         _updateLive = updateLive;
         Digests = new ObservableCollectionFast<Digest>();
     }
@@ -165,7 +165,7 @@ public class NotesFilter
 
             // Rounds down to a multiple of the block size, e.g. 37 readings with block 10 gives
             // 30.
-            int number = (_pitches.Count - 1) / DigestRefreshTicks * DigestRefreshTicks;
+            int wholeBlocksEnd = (_pitches.Count - 1) / DigestRefreshTicks * DigestRefreshTicks;
             if (_updatePitchesLiveIndex < 0)
             {
                 index = 0;
@@ -175,7 +175,7 @@ public class NotesFilter
                 index = _updatePitchesLiveIndex;
             }
 
-            count = number - index;
+            count = wholeBlocksEnd - index;
             // Less than one full block since the last pass means nothing is done yet.
             if (count < DigestRefreshTicks)
             {
@@ -221,12 +221,12 @@ public class NotesFilter
 
         lock (_digestList)
         {
-            ObservableCollectionFast<Digest> options = new ObservableCollectionFast<Digest>();
+            ObservableCollectionFast<Digest> digests = new ObservableCollectionFast<Digest>();
             Digest last = null;
             if (updatingOnlyLive)
             {
                 last = _digestList.LastOrDefault();
-                options.AddRange(_digestList);
+                digests.AddRange(_digestList);
             }
 
             // Live mode restarts grouping at the last digest's start, which is recounted from
@@ -234,8 +234,7 @@ public class NotesFilter
             int startIndex = last?.Index ?? 0;
             if (last == null)
             {
-                Digest tmp = new Digest { Note = FilteredNotes[0], Index = 0 };
-                options.Add(tmp);
+                digests.Add(new Digest { Note = FilteredNotes[0], Index = 0 });
             }
             else
             {
@@ -245,7 +244,7 @@ public class NotesFilter
 
             for (int l = startIndex; l < FilteredNotes.Count; l++)
             {
-                Digest d = options[options.Count - 1];
+                Digest d = digests[digests.Count - 1];
                 if (d.MatchesNote(FilteredNotes[l]))
                 {
                     d.DigestCount++;
@@ -253,28 +252,28 @@ public class NotesFilter
                 }
                 else
                 {
-                    Digest tmp = new Digest { Note = FilteredNotes[l], Index = l, DigestCount = 1 };
-                    tmp.ClosenessList.Add(FilteredNotes[l].Closeness);
-                    options.Add(tmp);
+                    Digest digest = new Digest { Note = FilteredNotes[l], Index = l, DigestCount = 1 };
+                    digest.ClosenessList.Add(FilteredNotes[l].Closeness);
+                    digests.Add(digest);
                 }
             }
 
             // Runs no longer than half the noise window are dropped; with NoiseFilter -1 this
             // keeps everything with a positive count.
-            for (int l = options.Count - 1; l >= 0; l--)
+            for (int l = digests.Count - 1; l >= 0; l--)
             {
-                if (options[l].DigestCount > NoiseFilter / 2)
+                if (digests[l].DigestCount > NoiseFilter / 2)
                 {
                     continue;
                 }
 
-                options.RemoveAt(l);
+                digests.RemoveAt(l);
             }
 
-            for (int l = options.Count - 1; l > 0; l--)
+            for (int l = digests.Count - 1; l > 0; l--)
             {
-                Digest d1 = options[l];
-                Digest d2 = options[l - 1];
+                Digest d1 = digests[l];
+                Digest d2 = digests[l - 1];
                 if (d1.Note.NoteValue == d2.Note.NoteValue && d1.Note.Octave == d2.Note.Octave && IsInTune(d1) &&
                     IsInTune(d2))
                 {
@@ -282,41 +281,40 @@ public class NotesFilter
                     // covering the gap: from index 10 to a run at 18 of length 4 gives 12.
                     int missedTicks = d1.Index - d2.Index + d1.DigestCount;
                     d2.DigestCount = missedTicks;
-                    options.Remove(d1);
+                    digests.Remove(d1);
                 }
             }
 
             // Saved before the digest list is replaced, so the next live pass starts after this
             // block.
             _updatePitchesLiveIndex = index + count;
-            foreach (Digest d in options)
+            foreach (Digest d in digests)
             {
                 d.FinaliseCloseness();
             }
 
             // Stops at l > 0, so the first digest is never dropped as untuned.
-            for (int l = options.Count - 1; l > 0; l--)
+            for (int l = digests.Count - 1; l > 0; l--)
             {
-                if (DropUntunedPc > 0 && !IsInTune(options[l]))
+                if (DropUntunedPc > 0 && !IsInTune(digests[l]))
                 {
 
-                    DependencyService.Get<IPlatformDebug>().Error("DROPPED Untuned " + options[l].Note.NoteValue);
-                    options.RemoveAt(l);
+                    DependencyService.Get<IPlatformDebug>().Error("DROPPED Untuned " + digests[l].Note.NoteValue);
+                    digests.RemoveAt(l);
                 }
             }
 
             _digestList.Clear();
-            _digestList.AddRange(options);
+            _digestList.AddRange(digests);
         }
 
-        var args = new DigestEventArgs();
-        DigestsUpdated?.Invoke(_digestList, args);
+        DigestsUpdated?.Invoke(_digestList, new DigestEventArgs());
     }
 
-    private bool IsInTune(Digest tmp)
+    private bool IsInTune(Digest digest)
     {
         // In tune means average closeness within DropUntunedPc of 100, e.g. 5 allows 95 to 105.
-        if (tmp.AvgCloseness < 100f - DropUntunedPc || tmp.AvgCloseness > 100f + DropUntunedPc)
+        if (digest.AvgCloseness < 100f - DropUntunedPc || digest.AvgCloseness > 100f + DropUntunedPc)
         {
             return false;
         }
@@ -334,22 +332,22 @@ public class NotesFilter
     /// </summary>
     private void FilterList(ObservableCollection<DetectedNote> fillList, int startIndex, int count)
     {
-        List<XX> counts = new List<XX>();
+        List<NoteCount> counts = new List<NoteCount>();
         for (int i = 0; i < count; i++)
         {
-            XX x = counts.FirstOrDefault(x => CheckNoteAndOctaveMatches(x, fillList[startIndex + i]));
+            NoteCount x = counts.FirstOrDefault(x => CheckNoteAndOctaveMatches(x, fillList[startIndex + i]));
             if (x != null)
             {
                 x.Count++;
             }
             else
             {
-                counts.Add(new XX() { Note = fillList[startIndex + i], Count = 1 });
+                counts.Add(new NoteCount() { Note = fillList[startIndex + i], Count = 1 });
             }
         }
 
         // Descending order, so ordered[0] is the most common note.
-        List<XX> ordered = counts.OrderByDescending(x => x.Count).ToList();
+        List<NoteCount> ordered = counts.OrderByDescending(x => x.Count).ToList();
         int minForFail = count / 3;
 
         if (ordered != null)
@@ -363,7 +361,7 @@ public class NotesFilter
                 }
             }
 
-            foreach (XX o in ordered)
+            foreach (NoteCount o in ordered)
             {
                 if (o.Count <= minForFail)
                 {
@@ -380,7 +378,7 @@ public class NotesFilter
         }
     }
 
-    private bool CheckNoteAndOctaveMatches(XX n1, DetectedNote n2)
+    private bool CheckNoteAndOctaveMatches(NoteCount n1, DetectedNote n2)
     {
         if (n1 == null || n2 == null)
         {
@@ -410,25 +408,25 @@ public class NotesFilter
         int missedFromNext = stopIndex - (d.Index + d.DigestCount);
 
         // Gaps under three quarters of a demisemiquaver are treated as no gap.
-        if (missedFromPrev < _targetNoteTimings[(int) XEnum.DemiSemiQuaver] * 0.75)
+        if (missedFromPrev < _targetNoteTimings[(int) NoteLength.DemiSemiQuaver] * 0.75)
         {
             missedFromPrev = 0;
         }
 
-        if (missedFromNext < _targetNoteTimings[(int) XEnum.DemiSemiQuaver] * 0.75)
+        if (missedFromNext < _targetNoteTimings[(int) NoteLength.DemiSemiQuaver] * 0.75)
         {
             missedFromNext = 0;
         }
 
         int actualLength = d.DigestCount + missedFromPrev / 2 + missedFromNext / 2;
-        for (int i = 0; i < (int) XEnum.LENGTH; i++)
+        for (int i = 0; i < (int) NoteLength.LENGTH; i++)
         {
             _actualNoteTimings[i] = actualLength / _targetNoteTimings[i];
         }
 
         // Tried longest first; the first length at least 0.75 of its target whose ratio fits
         // within the neighbour span wins.
-        for (int i = 0; i < (int) XEnum.LENGTH; i++)
+        for (int i = 0; i < (int) NoteLength.LENGTH; i++)
         {
             if (_actualNoteTimings[i] < 0.75f)
             {
@@ -437,7 +435,7 @@ public class NotesFilter
 
             if (stopIndex - startIndex > _actualNoteTimings[i])
             {
-                XEnum length = (XEnum) i;
+                NoteLength length = (NoteLength) i;
                 Digests[digestIndex].Note.Length = ToLength(length);
                 Digests[digestIndex].Note.IsDotted = IsDotted(length);
                 return;
@@ -450,27 +448,27 @@ public class NotesFilter
     {
         if (_targetNoteTimings == null)
         {
-            _targetNoteTimings = new float[(int) XEnum.LENGTH];
+            _targetNoteTimings = new float[(int) NoteLength.LENGTH];
         }
 
         // Only recomputed when tempo changes, but _targetTempo is never updated, so this runs
         // every call.
         if (_targetTempo != TempoBpm)
         {
-            _targetNoteTimings[(int) XEnum.SemiBreveDot] = TicksPerBeat * 6;
-            _targetNoteTimings[(int) XEnum.SemiBreve] = TicksPerBeat * 4;
-            _targetNoteTimings[(int) XEnum.MinimDot] = TicksPerBeat * 2 * 1.5f;
-            _targetNoteTimings[(int) XEnum.Minim] = TicksPerBeat * 2;
-            _targetNoteTimings[(int) XEnum.CrotchetDot] = TicksPerBeat * 1.5f;
-            _targetNoteTimings[(int) XEnum.Crotchet] = TicksPerBeat;
+            _targetNoteTimings[(int) NoteLength.SemiBreveDot] = TicksPerBeat * 6;
+            _targetNoteTimings[(int) NoteLength.SemiBreve] = TicksPerBeat * 4;
+            _targetNoteTimings[(int) NoteLength.MinimDot] = TicksPerBeat * 2 * 1.5f;
+            _targetNoteTimings[(int) NoteLength.Minim] = TicksPerBeat * 2;
+            _targetNoteTimings[(int) NoteLength.CrotchetDot] = TicksPerBeat * 1.5f;
+            _targetNoteTimings[(int) NoteLength.Crotchet] = TicksPerBeat;
 
             // Quarter 20 ticks: quaver 10, dotted quaver 15, demisemiquaver 2.5.
-            _targetNoteTimings[(int) XEnum.QuaverDot] = TicksPerBeat / 2 * 1.5f;
-            _targetNoteTimings[(int) XEnum.Quaver] = TicksPerBeat / 2;
-            _targetNoteTimings[(int) XEnum.SemiQuaverDot] = TicksPerBeat / 4 * 1.5f;
-            _targetNoteTimings[(int) XEnum.SemiQuaver] = TicksPerBeat /  4;
-            _targetNoteTimings[(int) XEnum.DemiSemiQuaverDot] = TicksPerBeat / 8 * 1.5f;
-            _targetNoteTimings[(int) XEnum.DemiSemiQuaver] = TicksPerBeat  / 8;
+            _targetNoteTimings[(int) NoteLength.QuaverDot] = TicksPerBeat / 2 * 1.5f;
+            _targetNoteTimings[(int) NoteLength.Quaver] = TicksPerBeat / 2;
+            _targetNoteTimings[(int) NoteLength.SemiQuaverDot] = TicksPerBeat / 4 * 1.5f;
+            _targetNoteTimings[(int) NoteLength.SemiQuaver] = TicksPerBeat /  4;
+            _targetNoteTimings[(int) NoteLength.DemiSemiQuaverDot] = TicksPerBeat / 8 * 1.5f;
+            _targetNoteTimings[(int) NoteLength.DemiSemiQuaver] = TicksPerBeat  / 8;
         }
     }
 
@@ -515,40 +513,40 @@ public class NotesFilter
     }
 
 
-    private bool IsDotted(XEnum l) =>
+    private bool IsDotted(NoteLength l) =>
         l switch
         {
-            XEnum.SemiBreveDot => true,
-            XEnum.MinimDot => true,
-            XEnum.CrotchetDot => true,
-            XEnum.QuaverDot => true,
-            XEnum.SemiQuaverDot => true,
-            XEnum.DemiSemiQuaverDot => true,
+            NoteLength.SemiBreveDot => true,
+            NoteLength.MinimDot => true,
+            NoteLength.CrotchetDot => true,
+            NoteLength.QuaverDot => true,
+            NoteLength.SemiQuaverDot => true,
+            NoteLength.DemiSemiQuaverDot => true,
             _ => false
         };
 
-    private Length? ToLength(XEnum l) =>
+    private Length? ToLength(NoteLength l) =>
         l switch
         {
-            XEnum.SemiBreveDot => Length.Semibreve,
-            XEnum.SemiBreve => Length.Semibreve,
-            XEnum.MinimDot => Length.Minim,
-            XEnum.Minim => Length.Minim,
-            XEnum.CrotchetDot => Length.Crotchet,
-            XEnum.Crotchet => Length.Crotchet,
-            XEnum.Quaver => Length.Quaver,
-            XEnum.QuaverDot => Length.Quaver,
-            XEnum.SemiQuaverDot => Length.SemiQuaver,
-            XEnum.SemiQuaver => Length.SemiQuaver,
-            XEnum.DemiSemiQuaverDot => Length.DemiSemiQuaver,
-            XEnum.DemiSemiQuaver => Length.DemiSemiQuaver,
+            NoteLength.SemiBreveDot => Length.Semibreve,
+            NoteLength.SemiBreve => Length.Semibreve,
+            NoteLength.MinimDot => Length.Minim,
+            NoteLength.Minim => Length.Minim,
+            NoteLength.CrotchetDot => Length.Crotchet,
+            NoteLength.Crotchet => Length.Crotchet,
+            NoteLength.Quaver => Length.Quaver,
+            NoteLength.QuaverDot => Length.Quaver,
+            NoteLength.SemiQuaverDot => Length.SemiQuaver,
+            NoteLength.SemiQuaver => Length.SemiQuaver,
+            NoteLength.DemiSemiQuaverDot => Length.DemiSemiQuaver,
+            NoteLength.DemiSemiQuaver => Length.DemiSemiQuaver,
             _ => null
         };
 
     /// <summary>
     /// Ordered longest first for the search in TryFindNextNote; LENGTH is the count.
     /// </summary>
-    private enum XEnum
+    private enum NoteLength
     {
         SemiBreveDot,
         SemiBreve,
@@ -565,7 +563,7 @@ public class NotesFilter
         LENGTH
     }
 
-    private class XX
+    private class NoteCount
     {
         public DetectedNote Note { get; set; }
         public int Count { get; set; }
