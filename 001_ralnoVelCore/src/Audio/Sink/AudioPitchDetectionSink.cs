@@ -87,9 +87,9 @@ public class AudioPitchDetectionSink : AudioSink
         List<DetectedNote> pitches = new List<DetectedNote>();
         while (_dynBuffer.DataLength >= RequiredBufferSize)
         {
-            short[] bytes = _dynBuffer.GetData(RequiredBufferSize);
+            short[] samples = _dynBuffer.GetData(RequiredBufferSize);
             // Quiet blocks still produce an empty note so the list keeps one entry per block.
-            if (RequiredMinVolume >= 0 && _volumeSink.ProcessBuffer(bytes, bytes.Length) < RequiredMinVolume)
+            if (RequiredMinVolume >= 0 && _volumeSink.ProcessBuffer(samples, samples.Length) < RequiredMinVolume)
             {
                 pitches.Add(
                     new DetectedNote()
@@ -98,9 +98,9 @@ public class AudioPitchDetectionSink : AudioSink
                 continue;
             }
 
-            double pitch = _mpm.getPitchFromShort(bytes);
+            double pitch = _mpm.getPitchFromShort(samples);
             DetectedNote note = NotePitchMap.GetPitchNote(pitch, AllowableAccuracyPc);
-            note.Volume = _volumeSink.ProcessBuffer(bytes, bytes.Length);
+            note.Volume = _volumeSink.ProcessBuffer(samples, samples.Length);
 
             note.Pitch = pitch;
             note.Id = _id++;
