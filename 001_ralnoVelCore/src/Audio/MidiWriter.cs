@@ -28,12 +28,12 @@ public static class MidiWriter
                 0,
                 new MidiEvent(MidiEvent.Meta, MidiMetaType.TimeSignature, 4, new byte[] { 4, 2, clocksPerClick, demiSemiQuaverPerQuarter })));
         track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.Meta, MidiMetaType.KeySignature, 2, new byte[2])));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, (byte) MidiCC.ResetAllControllers, 0)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.Program, (byte) 0, 0, new byte[1])));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, (byte) MidiCC.Volume, 100)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 10, 64)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 91, 0)));
-        track.AddMessage(new MidiMessage(0, new MidiEvent((byte) MidiEvent.CC, 93, 0)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.CC, MidiCC.ResetAllControllers, 0)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.Program, 0, 0, new byte[1])));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.CC, MidiCC.Volume, 100)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.CC, 10, 64)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.CC, 91, 0)));
+        track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.CC, 93, 0)));
         track.AddMessage(new MidiMessage(0, new MidiEvent(MidiEvent.Meta, 0x21, 1, new byte[1])));
         foreach (MusicNote note in list)
         {
