@@ -23,16 +23,16 @@ namespace ralnoVel.Core.Views
             if (BindingContext != null && carousel.ItemsSource == null)
             {
                 var vm = (IntroViewModel)BindingContext;
-                var datatmplates = new List<DataTemplate>();
+                var dataTemplates = new List<DataTemplate>();
                 for (int i = 0; i < vm.Pages.Count; i++)
                 {
                     // Only the final page gets the Done button; every other page gets Next.
-                    var pv = getView(vm.Pages[i], i == vm.Pages.Count - 1);
+                    var pageView = getView(vm.Pages[i], i == vm.Pages.Count - 1);
                     // Each template returns the same view instance built here, so a page is never
                     // rebuilt when the carousel re-creates it.
-                    datatmplates.Add(new DataTemplate(() => pv));
+                    dataTemplates.Add(new DataTemplate(() => pageView));
                 }
-                carousel.ItemsSource = datatmplates;
+                carousel.ItemsSource = dataTemplates;
             }
         }
 
