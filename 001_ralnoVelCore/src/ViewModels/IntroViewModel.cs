@@ -11,7 +11,7 @@ namespace ralnoVel.Core.ViewModels {
 	public class IntroViewModel : BaseViewModel {
 		Command _nextCommand;
 		Command _doneCommand;
-		int _myPostion;
+		int _myPosition;
 
 		public List<IntroPageEntry> Pages { get; set; }
 
@@ -31,7 +31,7 @@ namespace ralnoVel.Core.ViewModels {
 			MessagingCenter.Send(this, "ShowRoot");
 		}
 
-		public int MyPosition { get { return _myPostion; } set { _myPostion = value; RaisePropertyChanged(); } }
+		public int MyPosition { get { return _myPosition; } set { _myPosition = value; RaisePropertyChanged(); } }
 
 		public class IntroPageEntry {
 			public string ImageName {

@@ -140,7 +140,7 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
                 // Peaks at or below 0.5 are ignored for estimates but still raise globalMax.
                 if (nsdf[pos] > SMALL_CUTOFF)
                 {
-                    prabolicInterpolation(pos);
+                    parabolicInterpolation(pos);
                     ampEstimates.Add(turningPointY);
                     periodEstimates.Add(turningPointX);
 
@@ -196,7 +196,7 @@ namespace ralnoVel.Core.Services.AudioPitchDetection
         /// Fits a parabola through tau-1, tau and tau+1 to get a sub-sample peak position and
         /// height; peakPicking keeps tau between 1 and length-2.
         /// </summary>
-        private void prabolicInterpolation(int tau)
+        private void parabolicInterpolation(int tau)
         {
             double nsdfa = nsdf[tau - 1], nsdfb = nsdf[tau], nsdfc = nsdf[tau + 1];
             double bValue = tau;
