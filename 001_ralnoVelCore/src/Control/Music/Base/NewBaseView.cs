@@ -292,7 +292,7 @@ namespace ralnoVel.Core.Control.Music.Base
         {
             get
             {
-                return ky * INTER_LINE_DISTANCE + RenderY;
+                return TOP_TRB_LEDGER * INTER_LINE_DISTANCE + RenderY;
             }
         }
 
@@ -300,7 +300,7 @@ namespace ralnoVel.Core.Control.Music.Base
         {
             get
             {
-                return TopStaffLineY + INTER_LINE_DISTANCE * kz;
+                return TopStaffLineY + INTER_LINE_DISTANCE * BOT_TREB_LEDGER;
             }
         }
 
@@ -308,7 +308,7 @@ namespace ralnoVel.Core.Control.Music.Base
         {
             get
             {
-                return INTER_LINE_DISTANCE * la;
+                return INTER_LINE_DISTANCE * TOP_BASS_LEDGER;
             }
         }
 
@@ -337,9 +337,9 @@ namespace ralnoVel.Core.Control.Music.Base
             get
             {
                 float topBassStaffLine = 0;
-                topBassStaffLine += TOP_MARGIN + ky * INTER_LINE_DISTANCE + 5 * INTER_LINE_DISTANCE + kz * INTER_LINE_DISTANCE;
+                topBassStaffLine += TOP_MARGIN + TOP_TRB_LEDGER * INTER_LINE_DISTANCE + 5 * INTER_LINE_DISTANCE + BOT_TREB_LEDGER * INTER_LINE_DISTANCE;
                 if (BarType == ClefType.Grand)
-                    topBassStaffLine += la * INTER_LINE_DISTANCE;
+                    topBassStaffLine += TOP_BASS_LEDGER * INTER_LINE_DISTANCE;
                 return topBassStaffLine + RenderY;
             }
         }
@@ -372,7 +372,7 @@ namespace ralnoVel.Core.Control.Music.Base
                 transXAmount = transX;
 
             double w = width > 0 ? width : Width;
-            y += INTER_LINE_DISTANCE * ky;
+            y += INTER_LINE_DISTANCE * TOP_TRB_LEDGER;
             for (int j = 0; j < 5; j++)
             {
                 y += INTER_LINE_DISTANCE;
@@ -380,10 +380,10 @@ namespace ralnoVel.Core.Control.Music.Base
             }
             if (BarType == ClefType.Grand)
             {
-                // In Grand, the bass staff starts a gap of (kz + la) spacings below the last
-                // treble line. With the defaults that is 96, so its first line is 108 below the
-                // last treble line.
-                y += INTER_LINE_DISTANCE * (kz) + INTER_LINE_DISTANCE * (la);
+                // In Grand, the bass staff starts a gap of (BOT_TREB_LEDGER + TOP_BASS_LEDGER)
+                // spacings below the last treble line. With the defaults that is 96, so its first
+                // line is 108 below the last treble line.
+                y += INTER_LINE_DISTANCE * (BOT_TREB_LEDGER) + INTER_LINE_DISTANCE * (TOP_BASS_LEDGER);
                 for (int j = 0; j < 5; j++)
                 {
                     y += INTER_LINE_DISTANCE;
@@ -518,20 +518,20 @@ namespace ralnoVel.Core.Control.Music.Base
             // This offset fixes where octave 4 falls for each clef. At the defaults it is 120 for
             // Treble and Grand, 84 for Alto, 72 for Tenor and 48 for Bass.
             if (BarType == ClefType.Treble)
-                greater = (ky + 6) * INTER_LINE_DISTANCE;
+                greater = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Alto)
-                greater = (ky + 3) * INTER_LINE_DISTANCE;
+                greater = (TOP_TRB_LEDGER + 3) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Tenor)
-                greater = (ky + 2) * INTER_LINE_DISTANCE;
+                greater = (TOP_TRB_LEDGER + 2) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Bass)
-                greater = (ky + 0) * INTER_LINE_DISTANCE;
+                greater = (TOP_TRB_LEDGER + 0) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Grand)
             {
-                greater = (ky + 6) * INTER_LINE_DISTANCE;
-                // In Grand, notes shown below octave 4 drop onto the lower staff by (kz + la - 1)
-                // spacings, 84 with the defaults.
+                greater = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
+                // In Grand, notes shown below octave 4 drop onto the lower staff by
+                // (BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) spacings, 84 with the defaults.
                 if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
-                    bottomAddition = (int)((kz + la - 1) * INTER_LINE_DISTANCE);
+                    bottomAddition = (int)((BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) * INTER_LINE_DISTANCE);
             }
 
             // The letter index is shifted down by two and wrapped into 0..6, so octave steps in
@@ -555,32 +555,32 @@ namespace ralnoVel.Core.Control.Music.Base
             {
                 float height = 0;
                 height += TOP_MARGIN;
-                height += INTER_LINE_DISTANCE * ky;
+                height += INTER_LINE_DISTANCE * TOP_TRB_LEDGER;
                 for (int i = 0; i < 5; i++)
                 {
                     height += INTER_LINE_DISTANCE;
                 }
-                height += INTER_LINE_DISTANCE * kz;
+                height += INTER_LINE_DISTANCE * BOT_TREB_LEDGER;
 
                 if (BarType == ClefType.Grand)
                 {
-                    height += INTER_LINE_DISTANCE * la;
+                    height += INTER_LINE_DISTANCE * TOP_BASS_LEDGER;
                     for (int i = 0; i < 5; i++)
                     {
                         height += INTER_LINE_DISTANCE;
                     }
-                    height += INTER_LINE_DISTANCE * lb;
+                    height += INTER_LINE_DISTANCE * BOT_BASS_LEDGER;
                 }
                 height += BOTTOM_MARGIN;
                 return height;
             }
         }
 
-        protected int ky = 4;
-        protected int kz = 4;
-        protected int la = 4;
-        protected int lb = 4;
-        protected float lc = INTER_LINE_DISTANCE * 0.5f;
+        protected int TOP_TRB_LEDGER = 4;
+        protected int BOT_TREB_LEDGER = 4;
+        protected int TOP_BASS_LEDGER = 4;
+        protected int BOT_BASS_LEDGER = 4;
+        protected float BLOB_HEIGHT = INTER_LINE_DISTANCE * 0.5f;
         static protected float INTER_LINE_DISTANCE = 12;
 
         /// <summary>
