@@ -43,15 +43,15 @@ namespace ralnoVel.Core.Control.Music.Base
             typeof(NewBaseView), -1, BindingMode.OneWay, null, (bindable, value, newValue) =>
             {
                 NewBaseView b = (NewBaseView)bindable;
-                int oldValue = (int)newValue;
+                int index = (int)newValue;
 
                 b.HasChanged = true;
                 if (b.RenderAll)
                 {
-                    if (oldValue >= 0 && b.XPositions != null && b.XPositions.Count > 0 && oldValue < b.XPositions.Count)
+                    if (index >= 0 && b.XPositions != null && b.XPositions.Count > 0 && index < b.XPositions.Count)
                     {
-                        b.PositionX = (int)b.XPositions[oldValue];                        
-                        b.NextNoteIndex = oldValue;
+                        b.PositionX = (int)b.XPositions[index];                        
+                        b.NextNoteIndex = index;
                     }
                 }
                 else
@@ -416,7 +416,7 @@ namespace ralnoVel.Core.Control.Music.Base
                 case ClefType.Treble:
                     // Sharps and flats use different start notes, so each accidental lands on its
                     // usual line or space for this clef.
-                    var starting = sharp ? new SimpleNote(NoteEnum.A, 4) : (SimpleNote)new MusicNote(NoteEnum.F, 4);
+                    var starting = sharp ? new SimpleNote(NoteEnum.A, 4) : new MusicNote(NoteEnum.F, 4);
                     while (!starting.NoteValue.Value.EnharmonicMatch(n))
                         starting = starting.Inc();
                     var test = starting.Copy();
@@ -424,7 +424,7 @@ namespace ralnoVel.Core.Control.Music.Base
 
                     return HeightForNote(test);
                 case ClefType.Bass:
-                    var startingBass = sharp ? new SimpleNote(NoteEnum.A, 2) : (SimpleNote)new MusicNote(NoteEnum.F, 2);
+                    var startingBass = sharp ? new SimpleNote(NoteEnum.A, 2) : new MusicNote(NoteEnum.F, 2);
                     while (!startingBass.NoteValue.Value.EnharmonicMatch(n))
                         startingBass = startingBass.Inc();
                     var testBass = startingBass.Copy();
@@ -432,7 +432,7 @@ namespace ralnoVel.Core.Control.Music.Base
 
                     return HeightForNote(testBass);
                 case ClefType.Alto:
-                    var startingAlto = sharp ? new SimpleNote(NoteEnum.A, 3) : (SimpleNote)new MusicNote(NoteEnum.F, 3);
+                    var startingAlto = sharp ? new SimpleNote(NoteEnum.A, 3) : new MusicNote(NoteEnum.F, 3);
                     while (!startingAlto.NoteValue.Value.EnharmonicMatch(n))
                         startingAlto = startingAlto.Inc();
                     var testAlto = startingAlto.Copy();
@@ -513,21 +513,21 @@ namespace ralnoVel.Core.Control.Music.Base
 
             float halfInterval = INTER_LINE_DISTANCE / 2;
             int bottomAddition = 0;
-            float greater = 0;
+            float middleCY = 0;
 
             // This offset fixes where octave 4 falls for each clef. At the defaults it is 120 for
             // Treble and Grand, 84 for Alto, 72 for Tenor and 48 for Bass.
             if (BarType == ClefType.Treble)
-                greater = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Alto)
-                greater = (TOP_TRB_LEDGER + 3) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 3) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Tenor)
-                greater = (TOP_TRB_LEDGER + 2) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 2) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Bass)
-                greater = (TOP_TRB_LEDGER + 0) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 0) * INTER_LINE_DISTANCE;
             else if (BarType == ClefType.Grand)
             {
-                greater = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
                 // In Grand, notes shown below octave 4 drop onto the lower staff by
                 // (BOT_TREB_LEDGER + TOP_BASS_LEDGER - 1) spacings, 84 with the defaults.
                 if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
@@ -542,7 +542,7 @@ namespace ralnoVel.Core.Control.Music.Base
             // draws the note lower.
             int octaveDelta = (4 - n.Octave + (adjustForInstrument ? OctaveOffset : 0)) * 7;
             float height = ((-f + octaveDelta) * halfInterval);
-            return greater + height + bottomAddition + RenderY;
+            return middleCY + height + bottomAddition + RenderY;
         }
 
         /// <summary>
