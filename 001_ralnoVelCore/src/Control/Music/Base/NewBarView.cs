@@ -451,21 +451,21 @@ namespace ralnoVel.Core.Control.Music.Base
 
             if (BarType == ClefType.Grand)
             {
-                var lowAltoLedger = HeightForNote(new MusicNote(NoteEnum.C, 4));
-                float highTrebLedger; 
+                var middleC = HeightForNote(new MusicNote(NoteEnum.C, 4));
+                float outerLedger; 
                 // A smaller y is higher on the page, so this branch covers notes at or above
                 // middle C on a grand staff.
-                if (newNote <= lowAltoLedger)
+                if (newNote <= middleC)
                 {
-                    highTrebLedger = HeightForNote(new MusicNote(NoteEnum.A, 5));
-                    UpperLedger(newNote, highTrebLedger, ledgerList);
-                    LowerLedger(newNote, lowAltoLedger, ledgerList);
+                    outerLedger = HeightForNote(new MusicNote(NoteEnum.A, 5));
+                    UpperLedger(newNote, outerLedger, ledgerList);
+                    LowerLedger(newNote, middleC, ledgerList);
                 }
                 else
                 {
-                    highTrebLedger = HeightForNote(new MusicNote(NoteEnum.E, 2));
+                    outerLedger = HeightForNote(new MusicNote(NoteEnum.E, 2));
                     var offset = 0;
-                    LowerLedger(newNote, highTrebLedger, ledgerList, offset);
+                    LowerLedger(newNote, outerLedger, ledgerList, offset);
                 }
             }
         }
@@ -542,31 +542,31 @@ namespace ralnoVel.Core.Control.Music.Base
             
             var lineSpace = INTER_LINE_DISTANCE / 2;
             var bottOffset = 0;
-            float ePos = 0;
+            float middleCY = 0;
             if (BarType == ClefType.Treble)
             {
                 // 10th line
-                ePos = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
             }
             else if (BarType == ClefType.Alto)
             {
                 // 7th line
-                ePos = (TOP_TRB_LEDGER + 3) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 3) * INTER_LINE_DISTANCE;
             }
             else if (BarType == ClefType.Tenor)
             {
                 // 5th line
-                ePos = (TOP_TRB_LEDGER + 2) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 2) * INTER_LINE_DISTANCE;
             }
             else if (BarType == ClefType.Bass)
             {
                 // 3rd line
-                ePos = TOP_TRB_LEDGER * INTER_LINE_DISTANCE;
+                middleCY = TOP_TRB_LEDGER * INTER_LINE_DISTANCE;
             }
             else if (BarType == ClefType.Grand)
             {
                 // top line
-                ePos = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
+                middleCY = (TOP_TRB_LEDGER + 6) * INTER_LINE_DISTANCE;
                 // On a grand staff, notes shown below octave 4 are moved down into the bass staff
                 // by (4 + 4 - 1) * 12 = 84.
                 if (n.Octave - (adjustForInstrument ? OctaveOffset : 0) < 4)
@@ -575,23 +575,23 @@ namespace ralnoVel.Core.Control.Music.Base
                 }
             }
 
-            // This counts diatonic steps above E, wrapped into the range 0..6. E gives 0 and F
+            // This counts diatonic steps above C, wrapped into the range 0..6. C gives 0 and D
             // gives 1.
-            var enoteVal = (int) n.NoteValue.Value.FullNoteFromNote().Value - 2; // index of E in note list
-            if (enoteVal < 0)
+            var stepsAboveC = (int) n.NoteValue.Value.FullNoteFromNote().Value - 2; // index of C in note list
+            if (stepsAboveC < 0)
             {
-                enoteVal += 7;
+                stepsAboveC += 7;
             }
 
             // Each octave is 7 steps. Octave 4 gives 0 and octave 5 gives -7, which moves the note
             // up.
             var octDist = (4 - n.Octave + (adjustForInstrument ? OctaveOffset : 0)) * 7; 
 
-            // Treble example at RenderY 0: E4 gives 120, F4 gives 120 - 6 = 114, and E5 gives 120
+            // Treble example at RenderY 0: C4 gives 120, D4 gives 120 - 6 = 114, and C5 gives 120
             // - 42 = 78.
-            var noteOffset = (-enoteVal + octDist) * lineSpace;
+            var noteOffset = (-stepsAboveC + octDist) * lineSpace;
 
-            var newNote = ePos + noteOffset + bottOffset + RenderY;
+            var newNote = middleCY + noteOffset + bottOffset + RenderY;
 
             return newNote;
         }
