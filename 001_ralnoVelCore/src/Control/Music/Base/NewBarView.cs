@@ -200,7 +200,7 @@ namespace ralnoVel.Core.Control.Music.Base
             for (var line = 0; line < 5; line++)
             {
                 y += INTER_LINE_DISTANCE;
-                GraphicsDelegate?.DrawLine((int)transValue, (int)y, (int)(transValue + actualWidth), (int)y);
+                GraphicsDelegate?.DrawLine(transValue, (int)y, (int)(transValue + actualWidth), (int)y);
             }
 
             y += INTER_LINE_DISTANCE * BOT_TREB_LEDGER;
@@ -213,7 +213,7 @@ namespace ralnoVel.Core.Control.Music.Base
                     y += INTER_LINE_DISTANCE;
 
                     GraphicsDelegate?.DrawLine(
-                        (int)transValue,
+                        transValue,
                         (int)y,
                         (int)(transValue + actualWidth),
                         (int)y);
@@ -591,9 +591,7 @@ namespace ralnoVel.Core.Control.Music.Base
             // - 42 = 78.
             var noteOffset = (-stepsAboveC + octDist) * lineSpace;
 
-            var newNote = middleCY + noteOffset + bottOffset + RenderY;
-
-            return newNote;
+            return middleCY + noteOffset + bottOffset + RenderY;
         }
 
         public override float NativeHeight
