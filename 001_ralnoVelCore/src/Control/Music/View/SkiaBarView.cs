@@ -12,9 +12,9 @@ namespace ralnoVel.Core.Control.Music.View
 {
     public class SkiaBarView : BaseSkiaView
     {
-        public static readonly BindableProperty BarTypeProperty = BindableProperty.Create("BarType", typeof(ClefType), typeof(SkiaBarView), ClefType.Treble, propertyChanged: (bindabl, value, newValue) =>
+        public static readonly BindableProperty BarTypeProperty = BindableProperty.Create("BarType", typeof(ClefType), typeof(SkiaBarView), ClefType.Treble, propertyChanged: (bindable, value, newValue) =>
         {
-            SkiaBarView skiaMusic = (SkiaBarView)bindabl;
+            SkiaBarView skiaMusic = (SkiaBarView)bindable;
             ClefType oldType = (ClefType)value;
             ClefType newType = (ClefType)newValue;
             // Only a switch into or out of Grand changes NativeHeight. Moving between the other
@@ -44,9 +44,9 @@ namespace ralnoVel.Core.Control.Music.View
             }
         }
 
-        public static readonly BindableProperty KeyProperty = BindableProperty.Create("Key", typeof(MusicKey), typeof(SkiaBarView), null, propertyChanged: (bindabl, value, newValue) =>
+        public static readonly BindableProperty KeyProperty = BindableProperty.Create("Key", typeof(MusicKey), typeof(SkiaBarView), null, propertyChanged: (bindable, value, newValue) =>
         {
-            SkiaBarView skiaMusic = (SkiaBarView)bindabl;
+            SkiaBarView skiaMusic = (SkiaBarView)bindable;
             skiaMusic.Key = (MusicKey)newValue;
         });
 
@@ -62,9 +62,9 @@ namespace ralnoVel.Core.Control.Music.View
             }
         }
 
-        public static readonly BindableProperty OctaveOffsetProperty = BindableProperty.Create("OctaveOffset", typeof(int), typeof(SkiaBarView), 0, propertyChanged: (bindabl, value, newValue) =>
+        public static readonly BindableProperty OctaveOffsetProperty = BindableProperty.Create("OctaveOffset", typeof(int), typeof(SkiaBarView), 0, propertyChanged: (bindable, value, newValue) =>
         {
-            SkiaBarView skiaMusic = (SkiaBarView)bindabl;
+            SkiaBarView skiaMusic = (SkiaBarView)bindable;
             skiaMusic.OctaveOffset = (int)newValue;
         });
 
@@ -183,7 +183,7 @@ namespace ralnoVel.Core.Control.Music.View
             for (int i = 0; i < 5; i++)
             {
                 y += INTER_LINE_DISTANCE;
-                DrawLine(canvas, xOffset, (float)y, (float)(xOffset + w), (float)y);
+                DrawLine(canvas, xOffset, y, (float)(xOffset + w), y);
 
             }
 
@@ -234,7 +234,7 @@ namespace ralnoVel.Core.Control.Music.View
             {
                 // import tab of lowest note
                 SimpleNote tnote = sharp ? new SimpleNote(NoteEnum.A, 4) : new SimpleNote(NoteEnum.F, 4);
-                while (!tnote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
+                while (!tnote.NoteValue.Value.EnharmonicMatch(n))
                 {
                     tnote = tnote.Inc();
                 }
@@ -250,7 +250,7 @@ namespace ralnoVel.Core.Control.Music.View
             if (t == ClefType.Bass)
             {
                 SimpleNote bnote = sharp ? new SimpleNote(NoteEnum.A, 2) : new SimpleNote(NoteEnum.F, 2);
-                while (!bnote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
+                while (!bnote.NoteValue.Value.EnharmonicMatch(n))
                 {
                     bnote = bnote.Inc();
                 }
@@ -263,7 +263,7 @@ namespace ralnoVel.Core.Control.Music.View
             if (t == ClefType.Alto)
             {
                 SimpleNote anote = sharp ? new SimpleNote(NoteEnum.A, 3) : new SimpleNote(NoteEnum.F, 3);
-                while (!anote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
+                while (!anote.NoteValue.Value.EnharmonicMatch(n))
                 {
                     anote = anote.Inc();
                 }
@@ -278,7 +278,7 @@ namespace ralnoVel.Core.Control.Music.View
             {
 
                 SimpleNote anote = new SimpleNote(NoteEnum.F, 3);
-                while (!anote.NoteValue.Value.EnharmonicMatch((NoteEnum)n))
+                while (!anote.NoteValue.Value.EnharmonicMatch(n))
                 {
                     anote = anote.Inc();
                 }
@@ -627,8 +627,7 @@ namespace ralnoVel.Core.Control.Music.View
         { // sometimes measure was called before ondraw during the greater drawing process
             base.OnMeasure(widthConstraint, heightConstraint);
             var height = NativeHeight;
-            var calculated = new SizeRequest(new Xamarin.Forms.Size(widthConstraint, height));
-            return calculated;
+            return new SizeRequest(new Xamarin.Forms.Size(widthConstraint, height));
         }
 
         protected override void OnSkDraw(SKCanvas canvas, bool clearOnStart = true)
