@@ -255,7 +255,7 @@ namespace ralnoVel.Core.Control.Music.View
 		}
 
 		protected void DrawCircle(SKCanvas canvas, float x, float y, float radius) {
-			canvas.DrawCircle(x * Scale, y * Scale, (float)radius * Scale, _paint);
+			canvas.DrawCircle(x * Scale, y * Scale, radius * Scale, _paint);
 		}
 
 		protected void SetColor(Color color) {
@@ -270,11 +270,11 @@ namespace ralnoVel.Core.Control.Music.View
 			canvas.Translate(x * Scale, y * Scale);
 		}
 
-		protected virtual string FontAssetPath(FontName fap) {
-			if (fap == FontName.Default) {
+		protected virtual string FontAssetPath(FontName font) {
+			if (font == FontName.Default) {
 				return null;
 			}
-			if (fap == FontName.MusicSymbol) {
+			if (font == FontName.MusicSymbol) {
 				return MusicFontName;
 			}
 			return null;
