@@ -39,12 +39,12 @@ namespace ralnoVel.Core.Control.Music
             g.SetStyle(FillStyle.FillAndStroke);
             if (notes != null && StringNotes != null)
             {
-                ColoredNote[] ia;
+                ColoredNote[] noteArray;
                 lock (notes)
-                    ia = notes.ToArray();
-                for (var i = 0; i < ia.Length; ++i)
+                    noteArray = notes.ToArray();
+                for (var i = 0; i < noteArray.Length; ++i)
                 {
-                    var note = ia[i];
+                    var note = noteArray[i];
                     if (note.NoteValue == null)
                         continue;
 

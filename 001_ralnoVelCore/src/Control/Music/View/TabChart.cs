@@ -106,10 +106,10 @@ namespace ralnoVel.Core.Control.Music.View
                         lock (notes)
                         {
                             // Iterate over a copy taken while holding the list's lock.
-                            var ia = notes.ToArray();
-                            for (var i = 0; i < ia.Length; ++i)
+                            var noteArray = notes.ToArray();
+                            for (var i = 0; i < noteArray.Length; ++i)
                             {
-                                var note = ia[i];
+                                var note = noteArray[i];
                                 // Every note gets an x, so XPositions is indexed like the notes; a
                                 // note that is not drawn takes the x where the next one is drawn.
                                 XPositions?.Add(RenderX);
@@ -125,7 +125,7 @@ namespace ralnoVel.Core.Control.Music.View
 
                                     var s = n.ToString();
                                     var lblSize = SetTextSizeForHeight(TextHeight, s, Scale);
-                                    if (_nextNote >= 0 && _nextNote < ia.Length && i == _nextNote)
+                                    if (_nextNote >= 0 && _nextNote < noteArray.Length && i == _nextNote)
                                     {
                                         SetColor(Color.Gold);
                                         var xx = (float)(RenderX + lblSize.Width / 2.0);
