@@ -379,7 +379,7 @@ namespace ralnoVel.Core.Control.Music
             }
         }
 
-        private void DrawKeySignature(ClefType type)
+        private void DrawKeySignature(ClefType clef)
         {
             var key = Key.GetNonTheoreticalKey();
             var sc = key.SharpCount();
@@ -387,68 +387,68 @@ namespace ralnoVel.Core.Control.Music
             if (sc > 0)
             {
                 for (var i = 0; i < sc; i++)
-                    DrawSharp(MusicKey.Sharps[i], type);
+                    DrawSharp(MusicKey.Sharps[i], clef);
             }
             else if (fc > 0)
             {
                 for (var i = 0; i < fc; i++)
-                    DrawFlat(MusicKey.Flats[i], type);
+                    DrawFlat(MusicKey.Flats[i], clef);
             }
         }
 
-        private void DrawSharp(NoteEnum n, ClefType type)
+        private void DrawSharp(NoteEnum n, ClefType clef)
         {
-            var y = GetKeySigHeight(n, true, type);
-            var fONTSIZE = INTER_LINE_DISTANCE * 2;
+            var y = GetKeySigHeight(n, true, clef);
+            var fontSize = INTER_LINE_DISTANCE * 2;
             // Draw the symbol
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
-            GraphicsDelegate?.DrawString("d", RenderX, (int)y, fONTSIZE);
+            GraphicsDelegate?.DrawString("d", RenderX, (int)y, fontSize);
             RenderX += 10;
         }
 
-        private void DrawFlat(NoteEnum n, ClefType type)
+        private void DrawFlat(NoteEnum n, ClefType clef)
         {
-            var y = GetKeySigHeight(n, false, type);
-            var fONTSIZE = INTER_LINE_DISTANCE * 2;
+            var y = GetKeySigHeight(n, false, clef);
+            var fontSize = INTER_LINE_DISTANCE * 2;
             // Draw the symbol
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
-            GraphicsDelegate?.DrawString("f", RenderX, (int)y, fONTSIZE);
+            GraphicsDelegate?.DrawString("f", RenderX, (int)y, fontSize);
             RenderX += 10;
         }
 
         private void DrawSharp(MusicNote n, bool adjustForInstrument = false)
         {
             var y = HeightForNote(n, adjustForInstrument);
-            var fONTSIZE = INTER_LINE_DISTANCE * 2;
+            var fontSize = INTER_LINE_DISTANCE * 2;
 
             // Draw the symbol
 
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
-            GraphicsDelegate?.DrawString("d", RenderX, (int)y, fONTSIZE);
+            GraphicsDelegate?.DrawString("d", RenderX, (int)y, fontSize);
             RenderX += INCIDENTAL_WIDTH;
         }
 
         private void DrawFlat(MusicNote n, bool adjustForInstrument = false)
         {
             var y = HeightForNote(n, adjustForInstrument);
-            var fONTSIZE = INTER_LINE_DISTANCE * 2;
+            var fontSize = INTER_LINE_DISTANCE * 2;
 
             // Draw the symbol
 
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
-            GraphicsDelegate?.DrawString("f", RenderX, (int)y, fONTSIZE);
+            GraphicsDelegate?.DrawString("f", RenderX, (int)y, fontSize);
             RenderX += INCIDENTAL_WIDTH;
         }
 
         private void DrawNatural(MusicNote n, bool adjustForInstrument = false)
         {
             var y = HeightForNote(n, adjustForInstrument);
-            var fONTSIZE = INTER_LINE_DISTANCE * 2;
+            var fontSize = INTER_LINE_DISTANCE * 2;
 
             // Draw the symbol
 
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
-            GraphicsDelegate?.DrawString("e", RenderX, (int)y, fONTSIZE);
+            GraphicsDelegate?.DrawString("e", RenderX, (int)y, fontSize);
             RenderX += INCIDENTAL_WIDTH;
         }
 
@@ -663,30 +663,30 @@ namespace ralnoVel.Core.Control.Music
                     else tot--;
                 }
 
-                var tweekY = 0f;
+                var tweakY = 0f;
 
                 if ((int)groupedStems[0].Y == (int)groupedStems[groupedStems.Count - 1].Y)
                 {
                     if (groupedStems[0].Note.ToMidiNote() <
                         groupedStems[groupedStems.Count - 1].Note.ToMidiNote())
                     {
-                        tweekY = -(HEAD_HEIGHT / 4);
+                        tweakY = -(HEAD_HEIGHT / 4);
                     }
                     else if (groupedStems[0].Note.ToMidiNote() >
                              groupedStems[groupedStems.Count - 1].Note.ToMidiNote())
                     {
-                        tweekY = (HEAD_HEIGHT / 4);
+                        tweakY = (HEAD_HEIGHT / 4);
                     }
                 }
 
-                var l = new Line(new Point(groupedStems[0].X, groupedStems[0].Y - tweekY),
+                var beam = new Line(new Point(groupedStems[0].X, groupedStems[0].Y - tweakY),
                     new Point(groupedStems[groupedStems.Count - 1].X,
-                        groupedStems[groupedStems.Count - 1].Y + tweekY));
+                        groupedStems[groupedStems.Count - 1].Y + tweakY));
 
                 if (tot > 0)
-                    l.Y -= 35;
+                    beam.Y -= 35;
                 else
-                    l.Y += 42.5f;
+                    beam.Y += 42.5f;
 
                 foreach (var gs in groupedStems)
                 {
@@ -694,13 +694,13 @@ namespace ralnoVel.Core.Control.Music
                     {
                         var x = gs.X + HEAD_WIDTH;
                         var y = gs.Y + HEAD_HEIGHT / 2;
-                        GraphicsDelegate?.DrawLine(x, y, x, l.GetYForX(x));
+                        GraphicsDelegate?.DrawLine(x, y, x, beam.GetYForX(x));
                     }
                     else
                     {
                         var x = gs.X;
                         var y = gs.Y + HEAD_HEIGHT / 2;
-                        GraphicsDelegate?.DrawLine(x, y, x, l.GetYForX(x));
+                        GraphicsDelegate?.DrawLine(x, y, x, beam.GetYForX(x));
                     }
 
                     GraphicsDelegate?.SetColor(Color.Black);
@@ -709,29 +709,29 @@ namespace ralnoVel.Core.Control.Music
                 //Draw blob
                 GraphicsDelegate?.SetStrokeWidth(1);
                 var blob = new List<Xamarin.Forms.Point>();
-                var so = tot > 0;
+                var stemsUp = tot > 0;
                 Point leftPoint;
                 Point rightPoint;
 
                 if (tot > 0)
                 {
                     leftPoint = new Point(groupedStems[0].X + HEAD_WIDTH - 1,
-                        l.GetYForX(groupedStems[0].X + HEAD_WIDTH));
+                        beam.GetYForX(groupedStems[0].X + HEAD_WIDTH));
                     rightPoint = new Point(groupedStems[groupedStems.Count - 1].X + HEAD_WIDTH + 1,
-                        l.GetYForX(groupedStems[groupedStems.Count - 1].X + HEAD_WIDTH));
+                        beam.GetYForX(groupedStems[groupedStems.Count - 1].X + HEAD_WIDTH));
                 }
                 else
                 {
-                    leftPoint = new Point(groupedStems[0].X - 1, l.GetYForX(groupedStems[0].X));
+                    leftPoint = new Point(groupedStems[0].X - 1, beam.GetYForX(groupedStems[0].X));
                     rightPoint = new Point(groupedStems[groupedStems.Count - 1].X + 1,
-                        l.GetYForX(groupedStems[groupedStems.Count - 1].X));
+                        beam.GetYForX(groupedStems[groupedStems.Count - 1].X));
                 }
 
 
-                blob.Add(new Xamarin.Forms.Point(leftPoint.X, leftPoint.Y - (so ? 3 : -3)));
-                blob.Add(new Xamarin.Forms.Point(leftPoint.X, leftPoint.Y + (so ? 3 : -3)));
-                blob.Add(new Xamarin.Forms.Point(rightPoint.X, rightPoint.Y + (so ? 3 : -3)));
-                blob.Add(new Xamarin.Forms.Point(rightPoint.X, rightPoint.Y - (so ? 3 : -3)));
+                blob.Add(new Xamarin.Forms.Point(leftPoint.X, leftPoint.Y - (stemsUp ? 3 : -3)));
+                blob.Add(new Xamarin.Forms.Point(leftPoint.X, leftPoint.Y + (stemsUp ? 3 : -3)));
+                blob.Add(new Xamarin.Forms.Point(rightPoint.X, rightPoint.Y + (stemsUp ? 3 : -3)));
+                blob.Add(new Xamarin.Forms.Point(rightPoint.X, rightPoint.Y - (stemsUp ? 3 : -3)));
 
                 if (tot > 0)
                     GraphicsDelegate?.DrawFilledPoly(blob.ToArray(), Color.Black);
@@ -806,11 +806,11 @@ namespace ralnoVel.Core.Control.Music
         {
             if (CustomScale < 0)
             {
-                var ds = ServiceLocator.Current.Resolve<IDeviceService>();
+                var deviceService = ServiceLocator.Current.Resolve<IDeviceService>();
 
-                if (ds.IsPortrait)
+                if (deviceService.IsPortrait)
                 {
-                    var s = ds.ScreenDimsDp;
+                    var s = deviceService.ScreenDimsDp;
                     var min = Math.Min(s.X, s.Y);
                     var bh = Height;
                     var nScale = min / bh;
