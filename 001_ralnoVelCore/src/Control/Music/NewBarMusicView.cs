@@ -454,7 +454,7 @@ namespace ralnoVel.Core.Control.Music
 
         protected void DrawStaffGlyph()
         {
-            short multiDrawX = 32767;
+            short multiDrawX = short.MaxValue;
             DrawStaff(multiDrawX);
 
             GraphicsDelegate?.SetFont(FontName.MusicSymbol, FontSize.Large);
@@ -812,10 +812,8 @@ namespace ralnoVel.Core.Control.Music
                 {
                     var s = deviceService.ScreenDimsDp;
                     var min = Math.Min(s.X, s.Y);
-                    var bh = Height;
-                    var nScale = min / bh;
 
-                    CustomScale = nScale;
+                    CustomScale = min / Height;
                 }
             }
         }
