@@ -51,41 +51,41 @@ namespace ralnoVel.Core.Control
 
         private void OnPanUpdated(object sender, PanUpdatedEventArgs e)
         {
-            var i = Content as IInfiniteScrollingView;
+            var scrollingView = Content as IInfiniteScrollingView;
 
             switch (e.StatusType)
             {
                 case GestureStatus.Running:
 
-                    if (i != null)
+                    if (scrollingView != null)
                     {
-                        var InfTranslationXs = i.InfWidth * CustomScale;
-                        var InfTranslationYs = i.InfHeight * CustomScale;
+                        var scaledWidth = scrollingView.InfWidth * CustomScale;
+                        var scaledHeight = scrollingView.InfHeight * CustomScale;
 
                         DependencyService.Get<IPlatformDebug>().Error("x: " + x + " TX: " + e.TotalX
                             + " P1: " + Math.Min(0, x + e.TotalX)
-                            + " P2: " + -Math.Abs(i.InfWidth - BaseApp.ScreenWidth)
-                            + " InfW: " + i.InfWidth
-                            + " InfWS: " + InfTranslationXs
+                            + " P2: " + -Math.Abs(scrollingView.InfWidth - BaseApp.ScreenWidth)
+                            + " InfW: " + scrollingView.InfWidth
+                            + " InfWS: " + scaledWidth
                             + " SW: " + BaseApp.ScreenWidth
                             + " W: " + Content.Width);
 
                         // Content no wider than the container leaves the horizontal offset
                         // unchanged.
-                        if(InfTranslationXs > Width)
+                        if(scaledWidth > Width)
                         {
-                            var maxX = InfTranslationXs - Width;
+                            var maxX = scaledWidth - Width;
                             // TotalX counts from the gesture start, so it is added to the offset
                             // saved at the last Completed and divided by the scale, as is the limit.
                             // Example: InfWidth 1000, CustomScale 2 and Width 500 give maxX 1500, so
                             // the offset stays in [-750, 0].
-                            i.InfTranslationX = Math.Max(Math.Min(0, x + e.TotalX / CustomScale), -Math.Abs(maxX / CustomScale));
+                            scrollingView.InfTranslationX = Math.Max(Math.Min(0, x + e.TotalX / CustomScale), -Math.Abs(maxX / CustomScale));
                         }
 
-                        if (InfTranslationYs > Height)
+                        if (scaledHeight > Height)
                         {
-                            var maxY = InfTranslationYs - Height;
-                            i.InfTranslationY = Math.Max(Math.Min(0, y + e.TotalY / CustomScale), -Math.Abs(maxY));
+                            var maxY = scaledHeight - Height;
+                            scrollingView.InfTranslationY = Math.Max(Math.Min(0, y + e.TotalY / CustomScale), -Math.Abs(maxY));
                         }
 
                     }
@@ -100,10 +100,10 @@ namespace ralnoVel.Core.Control
                 // Keeping the final offset lets the next drag continue from here rather than jump
                 // back.
                 case GestureStatus.Completed:
-                    if (i != null)
+                    if (scrollingView != null)
                     {
-                        x = i.InfTranslationX;
-                        y = i.InfTranslationY;
+                        x = scrollingView.InfTranslationX;
+                        y = scrollingView.InfTranslationY;
                     }
                     else
                     {
