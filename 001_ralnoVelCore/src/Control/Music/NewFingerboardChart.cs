@@ -42,13 +42,13 @@ namespace ralnoVel.Core.Control.Music
             RenderX = (int)START_FRET_DISTANCE;
             if (notes != null && StringNotes != null)
             {
-                ColoredNote[] notes2;
+                ColoredNote[] noteArray;
                 lock (notes)
-                    notes2 = notes.ToArray();
+                    noteArray = notes.ToArray();
                 g.SetStyle(FillStyle.FillAndStroke);
-                for (int cn = 0; cn < notes2.Length; cn++)
+                for (int cn = 0; cn < noteArray.Length; cn++)
                 {
-                    ColoredNote cnote = notes2[cn];
+                    ColoredNote cnote = noteArray[cn];
                     if (cnote.NoteValue == null)
                         continue;
                     int index;

@@ -106,12 +106,12 @@ namespace ralnoVel.Core.Control.Music.View
                         {
                             // Works on a snapshot so the loop is not affected if the bound list
                             // changes while drawing.
-                            var notes2 = notes.ToArray();
+                            var noteArray = notes.ToArray();
                             SetStyle(FillStyle.FillAndStroke);
 
-                            for (int cn = 0; cn < notes2.Length; cn++)
+                            for (int cn = 0; cn < noteArray.Length; cn++)
                             {
-                                ColoredNote cnote = notes2[cn];
+                                ColoredNote cnote = noteArray[cn];
                                 if (cnote.NoteValue != null) {
 									int index = -1;
 									int stringNumber = StringNumber(cnote, out index, StringNotes, IgnoreStrings, MinTabFret);
@@ -122,7 +122,7 @@ namespace ralnoVel.Core.Control.Music.View
 										// Places the text between fret lines index-1 and index.
 										// Example: fret 2 gives 80 + 20 - width.
 										RenderX = (int)(INTER_FRET_DISTANCE * index + (INTER_FRET_DISTANCE / 2) - size.Width);
-										if (_nextNote >= 0 && _nextNote < notes2.Length && cn == _nextNote)
+										if (_nextNote >= 0 && _nextNote < noteArray.Length && cn == _nextNote)
 										{
 											SetColor(Color.Gold);
 											// The highlight circle is centred on the string line;
