@@ -188,7 +188,7 @@ namespace ralnoVel.Droid.Renderers
 			anim.FillAfter = true;
 			this.StartAnimation(anim);
 
-			XXXX(this.Element, normalisedScale);
+			ScaleNewBaseViews(this.Element, normalisedScale);
 
 			(Element as CustomScrollView).Scale = 1;
 		}
@@ -197,7 +197,7 @@ namespace ralnoVel.Droid.Renderers
 		/// Walks layout children until a NewBaseView is found, then sizes it to its bitmap times
 		/// the clamped scale.
 		/// </summary>
-		void XXXX(Element e, float normalisedScale)
+		void ScaleNewBaseViews(Element e, float normalisedScale)
 		{
 			var clampedScale = normalisedScale;
 
@@ -231,7 +231,7 @@ namespace ralnoVel.Droid.Renderers
 					{
 						Post(() =>
 						{
-							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("ScaleNewBaseViews  H " + ((VisualElement)e).Height + "  W "
 												   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " normalisedScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " DELAYED ");
 
 								(e as NewBaseView).ForceLayout();
@@ -239,7 +239,7 @@ namespace ralnoVel.Droid.Renderers
 					}
 					else
 					{
-						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("ScaleNewBaseViews  H " + ((VisualElement)e).Height + "  W "
 									   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " deltaScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " NOW  ");
 
 						(e as NewBaseView).ForceLayout();
@@ -250,7 +250,7 @@ namespace ralnoVel.Droid.Renderers
 			{
 				foreach (var c in (e as ILayoutController).Children)
 				{
-					XXXX(c, normalisedScale);
+					ScaleNewBaseViews(c, normalisedScale);
 				}
 			}
 		}
