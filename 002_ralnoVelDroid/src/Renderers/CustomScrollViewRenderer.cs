@@ -53,7 +53,7 @@ namespace ralnoVel.Droid.Renderers
 			var scale = ((CustomScrollView)Element).CustomScale;
 
 			// Scales outside 1 to 4 are ignored, not clamped.
-			if (scale >= 1 && scale <= 4.0)
+			if (scale >= 1 && scale <= MAX_MULTIPLIER)
 			{
 				// ApplyScale records lastSetScale before writing CustomScale, so the change event
 				// it raises sees an equal value and does not apply again.
@@ -84,7 +84,7 @@ namespace ralnoVel.Droid.Renderers
 
 				if (this.lastSetScale != scale)
 				{
-					if (scale >= 1 && scale <= 4.0)
+					if (scale >= 1 && scale <= MAX_MULTIPLIER)
 						{
 						mScale = 1 / scale;
 						MIN = 1 / MAX_MULTIPLIER;
@@ -204,8 +204,8 @@ namespace ralnoVel.Droid.Renderers
 			if (clampedScale < 1.0f)
 				clampedScale = 1.0f;
 
-			if (clampedScale > 4f)
-				clampedScale = 4.0f;
+			if (clampedScale > MAX_MULTIPLIER)
+				clampedScale = MAX_MULTIPLIER;
 
 			(Element as CustomScrollView).CustomScale = clampedScale;
 
@@ -223,8 +223,8 @@ namespace ralnoVel.Droid.Renderers
 
 					(e as NewBaseView).Aspect();
 
-					(e as NewBaseView).HeightRequest = (double)(bmpHeight * clampedScale / BaseApp.ScreenMultiplier);
-					(e as NewBaseView).WidthRequest = (double)(bmpWidth * clampedScale / BaseApp.ScreenMultiplier);
+					(e as NewBaseView).HeightRequest = bmpHeight * clampedScale / BaseApp.ScreenMultiplier;
+					(e as NewBaseView).WidthRequest = bmpWidth * clampedScale / BaseApp.ScreenMultiplier;
 
 					// During a layout pass, ForceLayout is posted to run after it.
 					if (this.IsInLayout)
