@@ -12,8 +12,8 @@ using ralnoVel.Core.Control;
 using ralnoVel.Core.Interfaces;
 using ralnoVel.Core.Model;
 using System.Threading.Tasks;
-using AAV = Android.Views.View;
-using AAVC = Android.Views.ViewGroup.LayoutParams;
+using AView = Android.Views.View;
+using ViewGroupLayoutParams = Android.Views.ViewGroup.LayoutParams;
 
 
 
@@ -55,7 +55,7 @@ namespace ralnoVel.Droid.Renderers
 				adView.AdSize = adSize;
 				adView.AdUnitId = adUnitId; // this is just our google ID
 
-				var masterLayout = new LinearLayout.LayoutParams(AAVC.WrapContent, AAVC.WrapContent);
+				var masterLayout = new LinearLayout.LayoutParams(ViewGroupLayoutParams.WrapContent, ViewGroupLayoutParams.WrapContent);
 				adView.LayoutParameters = masterLayout;
 				
 				
@@ -91,12 +91,12 @@ namespace ralnoVel.Droid.Renderers
 
 		class CustomAdListener : AdListener
 		{
-			AdControlViewRenderer r;
+			AdControlViewRenderer renderer;
 			Context ctx;
-			public CustomAdListener(Context t,AdControlViewRenderer r)
+			public CustomAdListener(Context context,AdControlViewRenderer renderer)
 			{
-				this.r = r;
-				ctx = t;
+				this.renderer = renderer;
+				ctx = context;
 			}
 
 			public override void OnAdLoaded()
@@ -104,12 +104,12 @@ namespace ralnoVel.Droid.Renderers
 
 				base.OnAdLoaded();
 				// The renderer resizes the bar to fit the ad that arrived.
-				r.OnAdLoaded();
+				renderer.OnAdLoaded();
 			}
 
 			public override void OnAdFailedToLoad(int ec)
 			{
-				r.OnAdLoadFailed(ec);
+				renderer.OnAdLoadFailed(ec);
 			}
 
 			public override void OnAdClicked()
@@ -137,7 +137,7 @@ namespace ralnoVel.Droid.Renderers
 		{
 			if (Control != null && Element != null)
 			{
-				Control.Measure(AAV.MeasureSpec.MakeMeasureSpec((int)Element.Width, MeasureSpecMode.Exactly), AAV.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+				Control.Measure(AView.MeasureSpec.MakeMeasureSpec((int)Element.Width, MeasureSpecMode.Exactly), AView.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 				Element.HeightRequest = 0;
 				ForceLayout();
 			}
@@ -148,7 +148,7 @@ namespace ralnoVel.Droid.Renderers
 			{
 				// Measure at the element's width with free height to learn how tall the loaded ad
 				// is.
-				Control.Measure(AAV.MeasureSpec.MakeMeasureSpec((int)Element.Width, MeasureSpecMode.Exactly), AAV.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+				Control.Measure(AView.MeasureSpec.MakeMeasureSpec((int)Element.Width, MeasureSpecMode.Exactly), AView.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 				// MeasuredHeight is in pixels while HeightRequest is in density-independent units:
 				// 150 px at density 3 gives 50.
 				Element.HeightRequest = Control.MeasuredHeight / Context.Resources.DisplayMetrics.Density;
