@@ -37,7 +37,7 @@ namespace ralnoVel.Droid.Audio.Sink
 
         private int WAV_HEADER_SIZE = 44;
         object _lock=new object();
-        private readonly SemaphoreSlim _startLivePeriodicSem = new SemaphoreSlim(0);
+        private readonly SemaphoreSlim _permissionAnsweredSem = new SemaphoreSlim(0);
         private int FILE_ID = 100;
 
         #region IAudioSink implementation
@@ -208,33 +208,33 @@ namespace ralnoVel.Droid.Audio.Sink
                 return true;
             }
 
-            var o = new BaseHockeyFormsActivity.PermissionObject();
-            o.OnAllowed = async () =>
+            var permissionObject = new BaseHockeyFormsActivity.PermissionObject();
+            permissionObject.OnAllowed = async () =>
             {
                 ret = true;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
                 if (onSuccessAction != null)
                     onSuccessAction();
             };
-            o.OnDenied = async () =>
+            permissionObject.OnDenied = async () =>
             {
                 ret = false;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
                 if (onFailAction != null)
                     onFailAction();
             };
-            o.Permission = new string[]{"android.permission.WRITE_EXTERNAL_STORAGE", "android.permission.READ_EXTERNAL_STORAGE"};
-            o.Rationale = CoreStrings.FileAccessPermissionRationale1;
-            o.OnSuccess = CoreStrings.FileAccessPermissionSuccess1;
-            o.OnFailure = CoreStrings.FileAccessPermissionFailure1;
-            o.RequestId = FILE_ID;
-            BaseHockeyFormsActivity.RequestPermission(o);
+            permissionObject.Permission = new string[]{"android.permission.WRITE_EXTERNAL_STORAGE", "android.permission.READ_EXTERNAL_STORAGE"};
+            permissionObject.Rationale = CoreStrings.FileAccessPermissionRationale1;
+            permissionObject.OnSuccess = CoreStrings.FileAccessPermissionSuccess1;
+            permissionObject.OnFailure = CoreStrings.FileAccessPermissionFailure1;
+            permissionObject.RequestId = FILE_ID;
+            BaseHockeyFormsActivity.RequestPermission(permissionObject);
 
             // Blocks a pool thread until either the allow or the deny callback releases the
             // semaphore.
             await Task.Factory.StartNew(() =>
             {
-                _startLivePeriodicSem.Wait();
+                _permissionAnsweredSem.Wait();
             });
             return ret;
         }

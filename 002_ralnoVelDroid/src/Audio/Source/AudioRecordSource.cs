@@ -33,7 +33,7 @@ namespace ralnoVel.Droid.Audio.Source
         /// Released once by the permission allow or deny callback. The waiting task blocks on it
         /// until the user answers.
         /// </summary>
-        private readonly SemaphoreSlim _startLivePeriodicSem = new SemaphoreSlim(0);
+        private readonly SemaphoreSlim _permissionAnsweredSem = new SemaphoreSlim(0);
 
 
         public AudioRecordSource()
@@ -89,33 +89,33 @@ namespace ralnoVel.Droid.Audio.Source
                 return true;
             }
 
-            var o = new BaseHockeyFormsActivity.PermissionObject();
-            o.OnAllowed = async () =>
+            var permissionObject = new BaseHockeyFormsActivity.PermissionObject();
+            permissionObject.OnAllowed = async () =>
             {
                 ret = true;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
                 if (onSuccessAction != null)
                     onSuccessAction();
             };
-            o.OnDenied = async () =>
+            permissionObject.OnDenied = async () =>
             {
                 ret = false;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
                 if (onFailAction != null)
                     onFailAction();
             };
-            o.Permission = new string[] {"android.permission.RECORD_AUDIO"};
-            o.Rationale = CoreStrings.RecordingPermissionRationale;
-            o.OnSuccess = CoreStrings.RecordingPermissionSuccess;
-            o.OnFailure = CoreStrings.RecordingPermissionFailure;
-            o.RequestId = AUDIO_REC_ID;
-            BaseHockeyFormsActivity.RequestPermission(o);
+            permissionObject.Permission = new string[] {"android.permission.RECORD_AUDIO"};
+            permissionObject.Rationale = CoreStrings.RecordingPermissionRationale;
+            permissionObject.OnSuccess = CoreStrings.RecordingPermissionSuccess;
+            permissionObject.OnFailure = CoreStrings.RecordingPermissionFailure;
+            permissionObject.RequestId = AUDIO_REC_ID;
+            BaseHockeyFormsActivity.RequestPermission(permissionObject);
 
             // The wait runs on a pool thread so that the calling context is not blocked while the
             // prompt is shown.
             await Task.Factory.StartNew(() =>
             {
-                _startLivePeriodicSem.Wait();
+                _permissionAnsweredSem.Wait();
             });
             return ret;
         }
@@ -132,27 +132,27 @@ namespace ralnoVel.Droid.Audio.Source
                 return true;
             }
 
-            var o = new BaseHockeyFormsActivity.PermissionObject();
-            o.OnAllowed = async () =>
+            var permissionObject = new BaseHockeyFormsActivity.PermissionObject();
+            permissionObject.OnAllowed = async () =>
             {
                 ret = true;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
             };
-            o.OnDenied = async () =>
+            permissionObject.OnDenied = async () =>
             {
                 ret = false;
-                _startLivePeriodicSem.Release();
+                _permissionAnsweredSem.Release();
             };
-            o.Permission = new string[] {"android.permission.RECORD_AUDIO"};
-            o.Rationale = CoreStrings.RecordingPermissionRationale;
-            o.OnSuccess = CoreStrings.RecordingPermissionSuccess;
-            o.OnFailure = CoreStrings.RecordingPermissionFailure;
-            o.RequestId = AUDIO_REC_ID;
-            BaseHockeyFormsActivity.RequestPermission(o);
+            permissionObject.Permission = new string[] {"android.permission.RECORD_AUDIO"};
+            permissionObject.Rationale = CoreStrings.RecordingPermissionRationale;
+            permissionObject.OnSuccess = CoreStrings.RecordingPermissionSuccess;
+            permissionObject.OnFailure = CoreStrings.RecordingPermissionFailure;
+            permissionObject.RequestId = AUDIO_REC_ID;
+            BaseHockeyFormsActivity.RequestPermission(permissionObject);
 
             await Task.Factory.StartNew(() =>
             {
-                _startLivePeriodicSem.Wait();
+                _permissionAnsweredSem.Wait();
             });
             return ret;
         }
