@@ -64,8 +64,8 @@ namespace ralnoVel.Droid.Audio.Sink
                     DataBytesLen = (int)_fs?.Position - WAV_HEADER_SIZE;
                     // The RIFF chunk size is the file length minus 8. For a 1044-byte file, the
                     // value is 1036.
-                    var len1 = BitConverter.GetBytes((int)(_fs.Position - 8));
-                    var len2 = BitConverter.GetBytes(16);
+                    var riffChunkSize = BitConverter.GetBytes((int)(_fs.Position - 8));
+                    var fmtChunkSize = BitConverter.GetBytes(16);
                     var format = BitConverter.GetBytes((short)1);
                     var numChannels = BitConverter.GetBytes((short)Channels);
                     var sampleRate = BitConverter.GetBytes(SampleRate);
@@ -73,14 +73,14 @@ namespace ralnoVel.Droid.Audio.Sink
                     // Byte rate: 2 bytes × 2 channels × 44100 Hz = 176400.
                     var byteRate = BitConverter.GetBytes(BytesPerSample * Channels * SampleRate);
                     var blockAlign = BitConverter.GetBytes((short)(BytesPerSample * Channels));
-                    var len3 = BitConverter.GetBytes(DataBytesLen);
+                    var dataChunkSize = BitConverter.GetBytes(DataBytesLen);
 
                     _fs?.Seek(0, SeekOrigin.Begin);
                     _fs?.Write(RIFF, 0, RIFF.Length);
-                    _fs?.Write(len1, 0, len1.Length);
+                    _fs?.Write(riffChunkSize, 0, riffChunkSize.Length);
                     _fs?.Write(WAVE, 0, WAVE.Length);
                     _fs?.Write(FMT, 0, FMT.Length);
-                    _fs?.Write(len2, 0, len2.Length);
+                    _fs?.Write(fmtChunkSize, 0, fmtChunkSize.Length);
                     _fs?.Write(format, 0, format.Length);
                     _fs?.Write(numChannels, 0, numChannels.Length);
                     _fs?.Write(sampleRate, 0, sampleRate.Length);
@@ -88,7 +88,7 @@ namespace ralnoVel.Droid.Audio.Sink
                     _fs?.Write(blockAlign, 0, blockAlign.Length);
                     _fs?.Write(bitsPerSample, 0, bitsPerSample.Length);
                     _fs?.Write(DATA, 0, DATA.Length);
-                    _fs?.Write(len3, 0, len3.Length);
+                    _fs?.Write(dataChunkSize, 0, dataChunkSize.Length);
 
                     _fs?.Flush();
 
@@ -147,15 +147,15 @@ namespace ralnoVel.Droid.Audio.Sink
                     return false;
                 }
 
-                byte[] data1 = new Byte[len * 2];
-                Array.Clear(data1, 0, data1.Length);
+                byte[] bytes = new Byte[len * 2];
+                Array.Clear(bytes, 0, bytes.Length);
                 for (int i = 0; i < len; i++)
                 {
                     // Low byte first, matching the little-endian WAV sample layout.
-                    data1[i * 2] = (byte)(data[i] & 0xff);
-                    data1[i * 2 + 1] = (byte)((data[i] & 0xff00) >> 8);
+                    bytes[i * 2] = (byte)(data[i] & 0xff);
+                    bytes[i * 2 + 1] = (byte)((data[i] & 0xff00) >> 8);
                 }
-                _fs?.Write(data1, 0, data1.Length);
+                _fs?.Write(bytes, 0, bytes.Length);
             }
 
             return true;
@@ -186,12 +186,12 @@ namespace ralnoVel.Droid.Audio.Sink
                 return true;
             }
 
-            var r  = ContextCompat.CheckSelfPermission(BaseHockeyFormsActivity.ActivityContext,
+            var writePermission  = ContextCompat.CheckSelfPermission(BaseHockeyFormsActivity.ActivityContext,
                 "android.permission.WRITE_EXTERNAL_STORAGE");
-            var r2  = ContextCompat.CheckSelfPermission(BaseHockeyFormsActivity.ActivityContext,
+            var readPermission  = ContextCompat.CheckSelfPermission(BaseHockeyFormsActivity.ActivityContext,
                 "android.permission.READ_EXTERNAL_STORAGE");
                 // Both read and write storage permissions are required.
-                if ( r == 0 && r2 == 0 )
+                if ( writePermission == 0 && readPermission == 0 )
             {
                 return true;
             }
