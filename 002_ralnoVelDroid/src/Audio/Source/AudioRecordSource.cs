@@ -177,7 +177,7 @@ namespace ralnoVel.Droid.Audio.Source
             {
                 await Task.Factory.StartNew(async () =>
                 {
-                    var ar = new AudioRecord(AudioSource.Mic,
+                    var recorder = new AudioRecord(AudioSource.Mic,
                         Config.SampleRate,
                         Config.Channels == 1 ? ChannelIn.Mono : ChannelIn.Stereo,
                         Config.BytesPerChannel == 1 ? Encoding.Pcm8bit : Encoding.Pcm16bit,
@@ -185,14 +185,14 @@ namespace ralnoVel.Droid.Audio.Source
 
                     // The enhancer is bound to this recorder's audio session, so it must be
                     // created after the AudioRecord.
-                    LoudnessEnhancer le = null;
+                    LoudnessEnhancer enhancer = null;
                     if (_gain >= 0)
                     {
-                        le = new LoudnessEnhancer(ar.AudioSessionId);
-                        le.SetTargetGain(_gain);
-                        le.SetEnabled(true);
+                        enhancer = new LoudnessEnhancer(recorder.AudioSessionId);
+                        enhancer.SetTargetGain(_gain);
+                        enhancer.SetEnabled(true);
                     }
-                    ar.StartRecording();
+                    recorder.StartRecording();
                     var data = new byte[bufferSizeBytes];
                     short[] shorts = null;
                     // Sized in samples across all channels. Each sample takes two bytes in the
@@ -204,7 +204,7 @@ namespace ralnoVel.Droid.Audio.Source
                     {
                         try
                         {
-                            var read = await ar.ReadAsync(data, 0, bufferSizeBytes);
+                            var read = await recorder.ReadAsync(data, 0, bufferSizeBytes);
                             if (read > 0)
                             {
                                 if (Config.BytesPerChannel==2)
@@ -238,10 +238,10 @@ namespace ralnoVel.Droid.Audio.Source
                     // task.
                     fs?.Flush(true);
                     fs?.Close();
-                    ar.Stop();
-                    ar.Release();
-                    ar.Dispose();
-                    le?.Release();
+                    recorder.Stop();
+                    recorder.Release();
+                    recorder.Dispose();
+                    enhancer?.Release();
                 }).Unwrap();
 
             }
