@@ -49,9 +49,9 @@ namespace ralnoVel.Droid.Services
 						var bFound = false;
 						// The default Firebase app may already be initialised; initialising it a
 						// second time is avoided.
-						foreach (var o in FirebaseApp.GetApps(BaseHockeyFormsActivity.ActivityContext))
+						foreach (var app in FirebaseApp.GetApps(BaseHockeyFormsActivity.ActivityContext))
 						{
-							if (o.Name.Equals("[DEFAULT]"))
+							if (app.Name.Equals("[DEFAULT]"))
 							{
 								bFound = true;
 							}
@@ -74,7 +74,7 @@ namespace ralnoVel.Droid.Services
 			// Nothing is sent unless initialisation set both a key and an instance.
 			if (!string.IsNullOrEmpty(Key) && (GAInstance != null))
 			{
-				GAInstance.SetCurrentScreen((Activity) BaseHockeyFormsActivity.ActivityContext, eventName, eventName);
+				GAInstance.SetCurrentScreen(BaseHockeyFormsActivity.ActivityContext, eventName, eventName);
 			}
 		}
 
