@@ -80,18 +80,18 @@ namespace ralnoVel.Droid.HockeyApp
             Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = this;
 
             ActivityContext = this;
-            var con = FindViewById(Android.Resource.Id.Content);
+            var contentView = FindViewById(Android.Resource.Id.Content);
             // Runs once after the first layout, when the content view has real sizes. Sizes in
             // density-independent units are pixels / density, e.g. 1080 px at density 3 gives 360.
-            con.OnLayoutOneShot(() =>
+            contentView.OnLayoutOneShot(() =>
             {
                 float density = ApplicationContext.Resources.DisplayMetrics.Density;
 
-                BaseApp.ScreenWidth = con.Width / density;
-                BaseApp.ScreenHeight = con.Height / density;
+                BaseApp.ScreenWidth = contentView.Width / density;
+                BaseApp.ScreenHeight = contentView.Height / density;
 
-                BaseApp.ScreenWidthPx = con.Width;
-                BaseApp.ScreenHeightPx = con.Height;
+                BaseApp.ScreenWidthPx = contentView.Width;
+                BaseApp.ScreenHeightPx = contentView.Height;
                 BaseApp.ScreenMultiplier = Resources.DisplayMetrics.Density;
             });
         }
