@@ -53,7 +53,7 @@ namespace ralnoVel.Droid.Renderers
 			var scale = ((CustomScrollView)Element).CustomScale;
 
 			// Scales outside 1 to 4 are ignored, not clamped.
-			if (scale >= 1 && scale <= 4.0)
+			if (scale >= 1 && scale <= MAX_MULTIPLIER)
 			{
 				// ApplyScale records lastSetScale before writing CustomScale, so the change event
 				// it raises sees an equal value and does not apply again.
@@ -84,7 +84,7 @@ namespace ralnoVel.Droid.Renderers
 
 				if (this.lastSetScale != scale)
 				{
-					if (scale >= 1 && scale <= 4.0)
+					if (scale >= 1 && scale <= MAX_MULTIPLIER)
 						{
 						mScale = 1 / scale;
 						MIN = 1 / MAX_MULTIPLIER;
@@ -188,7 +188,7 @@ namespace ralnoVel.Droid.Renderers
 			anim.FillAfter = true;
 			this.StartAnimation(anim);
 
-			XXXX(this.Element, normalisedScale);
+			ScaleNewBaseViews(this.Element, normalisedScale);
 
 			(Element as CustomScrollView).Scale = 1;
 		}
@@ -197,15 +197,15 @@ namespace ralnoVel.Droid.Renderers
 		/// Walks layout children until a NewBaseView is found, then sizes it to its bitmap times
 		/// the clamped scale.
 		/// </summary>
-		void XXXX(Element e, float normalisedScale)
+		void ScaleNewBaseViews(Element e, float normalisedScale)
 		{
 			var clampedScale = normalisedScale;
 
 			if (clampedScale < 1.0f)
 				clampedScale = 1.0f;
 
-			if (clampedScale > 4f)
-				clampedScale = 4.0f;
+			if (clampedScale > MAX_MULTIPLIER)
+				clampedScale = MAX_MULTIPLIER;
 
 			(Element as CustomScrollView).CustomScale = clampedScale;
 
@@ -223,15 +223,15 @@ namespace ralnoVel.Droid.Renderers
 
 					(e as NewBaseView).Aspect();
 
-					(e as NewBaseView).HeightRequest = (double)(bmpHeight * clampedScale / BaseApp.ScreenMultiplier);
-					(e as NewBaseView).WidthRequest = (double)(bmpWidth * clampedScale / BaseApp.ScreenMultiplier);
+					(e as NewBaseView).HeightRequest = bmpHeight * clampedScale / BaseApp.ScreenMultiplier;
+					(e as NewBaseView).WidthRequest = bmpWidth * clampedScale / BaseApp.ScreenMultiplier;
 
 					// During a layout pass, ForceLayout is posted to run after it.
 					if (this.IsInLayout)
 					{
 						Post(() =>
 						{
-							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+							Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("ScaleNewBaseViews  H " + ((VisualElement)e).Height + "  W "
 												   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " normalisedScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " DELAYED ");
 
 								(e as NewBaseView).ForceLayout();
@@ -239,7 +239,7 @@ namespace ralnoVel.Droid.Renderers
 					}
 					else
 					{
-						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("XXXX  H " + ((VisualElement)e).Height + "  W "
+						Xamarin.Forms.DependencyService.Get<IPlatformDebug>().Error("ScaleNewBaseViews  H " + ((VisualElement)e).Height + "  W "
 									   + ((VisualElement)e).Width + "  MaxRenderX " + (e as NewBaseView).MaxRenderX + " deltaScale " + (normalisedScale) + "  WR " + (e as NewBaseView).WidthRequest + "  HR " + (e as NewBaseView).HeightRequest + "  SW " + ralnoVel.Core.BaseApp.ScreenWidth + "  SH " + ralnoVel.Core.BaseApp.ScreenHeight + " NOW  ");
 
 						(e as NewBaseView).ForceLayout();
@@ -250,7 +250,7 @@ namespace ralnoVel.Droid.Renderers
 			{
 				foreach (var c in (e as ILayoutController).Children)
 				{
-					XXXX(c, normalisedScale);
+					ScaleNewBaseViews(c, normalisedScale);
 				}
 			}
 		}
