@@ -1,5 +1,5 @@
 using ralnoVel.Core.Interfaces;
-using Pnu = ScaleTrainer.Resources.Strings;
+using Strings = ScaleTrainer.Resources.Strings;
 
 [assembly: Xamarin.Forms.Dependency(typeof(ScaleTrainer.Config.AboutConfig))]
 namespace ScaleTrainer.Config
@@ -9,9 +9,9 @@ namespace ScaleTrainer.Config
     /// </summary>
     public class AboutConfig: IAboutSettings
     {
-        public string AppName() { return Pnu.AppName; }
-        public string MainDescription() { return Pnu.AboutMessage; }
+        public string AppName() { return Strings.AppName; }
+        public string MainDescription() { return Strings.AboutMessage; }
         public string TwitterLink() { return "https://twitter.com/example_handle"; }
-        public string Copyright() { return Pnu.AboutCopyright; }
+        public string Copyright() { return Strings.AboutCopyright; }
     }
 }
