@@ -12,26 +12,26 @@ namespace ScaleTrainer.Database.Extensions
     /// </summary>
     public static class SyllabusScaleExtensions
     {
-        public static string Summary(this MusicScale type)
+        public static string Summary(this MusicScale scale)
         {
             var desc = "";
 
             // The tonic's spelling is adjusted by whether the scale type is minor, so the same
             // tonic can read differently for major and minor.
-            desc += type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString();
+            desc += scale.Tonic.GetAdjustedKey(!scale.Type.IsMinor()).DisplayableString();
             // The result keeps a trailing space after the type name, and callers that append text
             // get it after that space.
-            desc += " " + type.Type.DisplayableString() + " ";
+            desc += " " + scale.Type.DisplayableString() + " ";
 
             return desc;
         }
 
-        public static string Summary(this SyllabusScale type)
+        public static string Summary(this SyllabusScale scale)
         {
             var desc = "";
 
-            desc += type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString();
-            desc += " " + type.Type.DisplayableString() + " ";
+            desc += scale.Tonic.GetAdjustedKey(!scale.Type.IsMinor()).DisplayableString();
+            desc += " " + scale.Type.DisplayableString() + " ";
 
             return desc;
         }
@@ -40,11 +40,11 @@ namespace ScaleTrainer.Database.Extensions
         /// Fills Strings.ScaleLongSummary with the tonic and type text plus the OctaveShort text
         /// built from the octave number.
         /// </summary>
-        public static string ListSummary(this SyllabusScale type)
+        public static string ListSummary(this SyllabusScale scale)
         {
             var desc = string.Format(Strings.ScaleLongSummary,
-                (type.Tonic.GetAdjustedKey(!type.Type.IsMinor()).DisplayableString() + " " + type.Type.DisplayableString()),
-                string.Format(Strings.OctaveShort, type.OctaveNumberString()));
+                (scale.Tonic.GetAdjustedKey(!scale.Type.IsMinor()).DisplayableString() + " " + scale.Type.DisplayableString()),
+                string.Format(Strings.OctaveShort, scale.OctaveNumberString()));
 
             return desc;
         }
@@ -52,20 +52,20 @@ namespace ScaleTrainer.Database.Extensions
         /// <summary>
         /// The slur note is added only when the scale is a SyllabusScale with Slurred set.
         /// </summary>
-        public static string DetailString(this MusicScale type)
+        public static string DetailString(this MusicScale scale)
         {
-            var desc = type.Summary() + ", " + type.OctaveString();
+            var desc = scale.Summary() + ", " + scale.OctaveString();
 
-            if (type is SyllabusScale syllScale && syllScale.Slurred)
+            if (scale is SyllabusScale syllScale && syllScale.Slurred)
                 desc += ", " + CoreStrings.WithSlurs + ".";
             return desc;
         }
 
-        public static string OctaveString(this MusicScale type)
+        public static string OctaveString(this MusicScale scale)
         {
             string val = null;
             // Any OctaveType other than One, Two or Three leaves the result null.
-            switch (type.NumOctaves)
+            switch (scale.NumOctaves)
             {
                 case ralnoVel.Core.Enums.Music.OctaveType.Octave1:
                     val = CoreStrings.OctaveOne;
@@ -83,11 +83,11 @@ namespace ScaleTrainer.Database.Extensions
         /// <summary>
         /// Returns null for octave types outside One to Three.
         /// </summary>
-        public static string OctaveNumberString(this MusicScale type)
+        public static string OctaveNumberString(this MusicScale scale)
         {
             string val = null;
 
-            switch (type.NumOctaves)
+            switch (scale.NumOctaves)
             {
                 case ralnoVel.Core.Enums.Music.OctaveType.Octave1:
                     return "1";
