@@ -42,11 +42,9 @@ namespace ScaleTrainer.Database.Extensions
         /// </summary>
         public static string ListSummary(this SyllabusScale scale)
         {
-            var desc = string.Format(Strings.ScaleLongSummary,
+            return string.Format(Strings.ScaleLongSummary,
                 (scale.Tonic.GetAdjustedKey(!scale.Type.IsMinor()).DisplayableString() + " " + scale.Type.DisplayableString()),
                 string.Format(Strings.OctaveShort, scale.OctaveNumberString()));
-
-            return desc;
         }
 
         /// <summary>
@@ -85,8 +83,6 @@ namespace ScaleTrainer.Database.Extensions
         /// </summary>
         public static string OctaveNumberString(this MusicScale scale)
         {
-            string val = null;
-
             switch (scale.NumOctaves)
             {
                 case ralnoVel.Core.Enums.Music.OctaveType.Octave1:
@@ -97,7 +93,7 @@ namespace ScaleTrainer.Database.Extensions
                     return "3";
             }
 
-            return val;
+            return null;
         }
     }
 }
