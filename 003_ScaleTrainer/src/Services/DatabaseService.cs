@@ -474,7 +474,7 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // Returns null when no built-in instrument has this id.
-                return _allInstruments.Where(i => (int)i.Id == id).FirstOrDefault();
+                return _allInstruments.Where(i => i.Id == id).FirstOrDefault();
             }
         }
 
@@ -575,7 +575,7 @@ namespace ScaleTrainer.Services
                 if (s != null)
                 {
                     var userId = GetCurrentUserId();
-                    foreach (var t in _db.Table<TestMeRecord>().Where(t => t.SyllabusId == (int)s.Id && t.UserId == userId).ToList())
+                    foreach (var t in _db.Table<TestMeRecord>().Where(t => t.SyllabusId == s.Id && t.UserId == userId).ToList())
                     {
                         _db.Delete<TestMeRecord>(t.Id);
                     }
@@ -610,12 +610,12 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // get current Syllabus
-                var syl = GetSyllabusById((int)sylId);
+                var syl = GetSyllabusById(sylId);
                 // add the new scale
                 syl.Scales.Add(s);
                 _db.InsertOrReplaceWithChildren(syl);
                 // get id of new scale and return it
-                var ns = GetSyllabusById((int)sylId).Scales.Where(a => a.NumOctaves == s.NumOctaves && a.StartOctave == s.StartOctave && a.Tonic == s.Tonic && a.Type == s.Type).FirstOrDefault();
+                var ns = GetSyllabusById(sylId).Scales.Where(a => a.NumOctaves == s.NumOctaves && a.StartOctave == s.StartOctave && a.Tonic == s.Tonic && a.Type == s.Type).FirstOrDefault();
                 if (ns != null)
                 {
                     return ns.Id;
@@ -640,14 +640,14 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // get current Syllabus
-                var syl = GetSyllabusById((int)sylId);
+                var syl = GetSyllabusById(sylId);
                 // find the scale and remove it
                 var fs = syl.Scales.Where(r => r.Id == s.Id).FirstOrDefault();
                 if (fs != null)
                 {
                     syl.Scales.Remove(fs);
                     _db.InsertOrReplaceWithChildren(syl);
-                    GetSyllabusById((int)syl.Id);
+                    GetSyllabusById(syl.Id);
                 }
             }
         }
