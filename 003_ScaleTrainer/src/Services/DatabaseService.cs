@@ -444,8 +444,7 @@ namespace ScaleTrainer.Services
         {
             lock (_lock)
             {
-                var p2 = _db.Table<PendingNotification>().Where(t => t.UserId == userID).ToList();
-                return p2;
+                return _db.Table<PendingNotification>().Where(t => t.UserId == userID).ToList();
             }
         }
 
@@ -662,8 +661,7 @@ namespace ScaleTrainer.Services
             {
                 try
                 {
-                    var syl = _db.GetWithChildren<Syllabus>(id, false);
-                    return syl;
+                    return _db.GetWithChildren<Syllabus>(id, false);
                 }
                 catch (Exception)
                 {
