@@ -87,7 +87,7 @@ namespace ScaleTrainer.View
 
             // FirstOrDefault gives null when no instrument has this id, and AddScale then throws
             // on its first use of inst.
-            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => (int)i.Id == (int)Enums.InstrumentEnum.Guitar);
+            var inst = DependencyService.Get<IDatabaseService>().GetAllInstruments().FirstOrDefault(i => i.Id == (int)Enums.InstrumentEnum.Guitar);
             for (int i = 0; i < scales.Count; i++)
             {
                 var scale = scales[i];
