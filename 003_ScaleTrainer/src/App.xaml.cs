@@ -51,8 +51,8 @@ namespace ScaleTrainer {
 				platformBs?.Start();
 
 				//Setup the custom application bootstrap
-				var ct = new Bootstrap(ioc);
-				ct.Start();
+				var bootstrap = new Bootstrap(ioc);
+				bootstrap.Start();
 
 				var uiHub = new UIEventHub(ioc);
 				ioc.Register(uiHub);
