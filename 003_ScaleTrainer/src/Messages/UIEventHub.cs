@@ -166,9 +166,9 @@ namespace ScaleTrainer.Messages
             await _gateway.Resolve<NavigationService>().PushAsync(new ralnoVel.Core.Views.AboutPage());
         }
 
-        private async Task OnShowSessionPage(ViewModel.TrainingPlanViewModel a, TrainingPlanRecord b)
+        private async Task OnShowSessionPage(ViewModel.TrainingPlanViewModel trainingPlanViewModel, TrainingPlanRecord record)
         {
-            await _gateway.Resolve<NavigationService>().PushAsync(new View.DatePickerPage(b));
+            await _gateway.Resolve<NavigationService>().PushAsync(new View.DatePickerPage(record));
         }
 
         private async Task OnShowSessionPage(ViewModel.TrainingPlanViewModel trainingPlanViewModel)
