@@ -92,7 +92,7 @@ namespace ScaleTrainer.Services
 					bool anotherLoop = (digList.Count == 1);
 					var current = digList[0];
 					digList.RemoveAt(0);
-					if ((current.Note).NoteValue == (nextNote).NoteValue && ((current.Note).Octave == (nextNote).Octave))
+					if (current.Note.NoteValue == nextNote.NoteValue && current.Note.Octave == nextNote.Octave)
 					{
 						var avgCloseness = current.AvgCloseness;
 						// Tuning window around 100: with TUNING_PC 5, closeness 95 to 105 counts
@@ -136,10 +136,10 @@ namespace ScaleTrainer.Services
 									var play = current.Note.NoteValue.Value.DisplayableString();
 									// The octave is shown only when it differs, so a wrong letter
 									// in the right octave reads without numbers.
-									if ((nextNote).Octave != (current.Note).Octave)
+									if (nextNote.Octave != current.Note.Octave)
 									{
-										expected = expected + (nextNote).Octave;
-										play = play + (current.Note).Octave;
+										expected = expected + nextNote.Octave;
+										play = play + current.Note.Octave;
 									}
 									NoteComment = string.Format(Strings.LearnExpecting, expected, play);
 								}
