@@ -615,7 +615,7 @@ namespace ScaleTrainer.ViewModel
             _filter = new NotesFilter(DigestTicksPerSecond, ref _digests, true);
             _filter.TicksDivider = 40; // 1 second divided into this many 'ticks', i.e. 40 will be 25mS per tick
             _filter.MinimumVolume = MinVolume;
-            _filter.NoiseFilter = (int)MinNoise; // tighten up the notes perhaps
+            _filter.NoiseFilter = MinNoise; // tighten up the notes perhaps
             _filter.DropUntunedPc = TUNING_PC;
             _filter.DigestsUpdated += (sender, args) =>
             {
