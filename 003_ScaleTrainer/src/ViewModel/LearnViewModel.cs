@@ -457,7 +457,7 @@ namespace ScaleTrainer.ViewModel
                 DB.AddUserInstrumentPrefs(prefs);
             }
 
-            var instr = System.Linq.Enumerable.FirstOrDefault(DB.GetAllInstruments(), t => t.Id == DB.GetCurrentUser().Instrument);
+            var instr = DB.GetAllInstruments().FirstOrDefault(t => t.Id == DB.GetCurrentUser().Instrument);
             _opts.Clear();
             _initialParams.Clear();
             _opts.Add(new PickerOption(Resources.Strings.BtnNotes, prefs.ShowScore));
@@ -688,8 +688,8 @@ namespace ScaleTrainer.ViewModel
                             {
                                 if (d.Note.NoteValue.HasValue)
                                 {
-                                    var n1 = ((cn.NoteValue.Value).DisplayableString());
-                                    var n2 = ((d.Note.NoteValue.Value).DisplayableString());
+                                    var n1 = cn.NoteValue.Value.DisplayableString();
+                                    var n2 = d.Note.NoteValue.Value.DisplayableString();
                                     // The octave is added to both names only when the octaves
                                     // differ. Two notes with the same letter then read as distinct
                                     // in the hint.
