@@ -184,7 +184,7 @@ namespace ScaleTrainer.ViewModel
             {
                 _minTabFret = value;
                 RaisePropertyChanged(()=>MinTabFret);
-                // At fret 0 the decrement button is dimmed, because OnMaxFret will not go below 0.
+                // At fret 0 the decrement button is dimmed, because OnDecMinFret will not go below 0.
                 // The increment button is dimmed once MaxTabFret is reached.
                 if (MinTabFret == 0)
                 {
@@ -349,8 +349,8 @@ namespace ScaleTrainer.ViewModel
                 IgnoreStrings.AddRange(inst.IgnoreStrings);
                 MinTabFret = 0;
                 NextNoteIndex = -1;
-                IncMinFret = new Command(OnMinFret);
-                DecMinFret = new Command(OnMaxFret);
+                IncMinFret = new Command(OnIncMinFret);
+                DecMinFret = new Command(OnDecMinFret);
             }
             PreviewBtnText = Resources.Strings.PreviewStart;
             RecordText = Resources.Strings.RecordStart;
@@ -532,7 +532,7 @@ namespace ScaleTrainer.ViewModel
         /// This raises the lowest fret and recomputes the score. SetScale may step it back if no
         /// octave fits.
         /// </summary>
-        private void OnMinFret()
+        private void OnIncMinFret()
         {
             MinTabFret++;
             SetScale(_ss, true);
@@ -541,7 +541,7 @@ namespace ScaleTrainer.ViewModel
         /// <summary>
         /// This lowers the lowest fret but never below 0, then recomputes the score.
         /// </summary>
-        private void OnMaxFret()
+        private void OnDecMinFret()
         {
             if (MinTabFret > 0)
             {
