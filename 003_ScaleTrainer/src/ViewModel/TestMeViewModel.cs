@@ -411,7 +411,7 @@ namespace ScaleTrainer.ViewModel
 		{
 			// AnalyseTest receives the notes list by reference and may replace it; ForceUpdate
 			// below refreshes the view after that.
-			TestMeRecord test = _testOrganiser.AnalyseTest(Digests, ref _notes, 2, DigestTicksPerSecond);
+			TestMeRecord test = _testOrganiser.AnalyseTest(Digests, ref _notes, TUNING_PC, DigestTicksPerSecond);
 			test.UserId = DB.GetCurrentUserId();
 			test.SyllabusId = DB.GetCurrentSyllabus().Id;
 			test.ScaleId = _ss.Id;
