@@ -590,7 +590,7 @@ namespace ScaleTrainer.ViewModel
 
 		private bool DoStartRecord()
 		{
-			IAudioFileSink _recFile = null;
+			IAudioFileSink recFile = null;
 
 			if (USE_FILE_AS_SOURCE)
 			{
@@ -605,17 +605,17 @@ namespace ScaleTrainer.ViewModel
 
 				if (RECORD_TO_FILE)
 				{
-					_recFile = DependencyService.Get<IAudioFileSink>();
-					_recFile.SampleRate = samplerate;
-					_recFile.BytesPerSample = bytesPerChannel;
-					_recFile.Channels = channels;
-					_recFile.SetPath(FILE);
+					recFile = DependencyService.Get<IAudioFileSink>();
+					recFile.SampleRate = samplerate;
+					recFile.BytesPerSample = bytesPerChannel;
+					recFile.Channels = channels;
+					recFile.SetPath(FILE);
 
 					// The file sink's permission is asked before the microphone's, and each
 					// request re-enters OnRecordCommand when granted.
-					if (!_recFile.CheckHasPermission())
+					if (!recFile.CheckHasPermission())
 					{
-						_recFile.RequestPermission(() => OnRecordCommand(), null);
+						recFile.RequestPermission(() => OnRecordCommand(), null);
 						return false;
 					}
 				}
@@ -627,18 +627,18 @@ namespace ScaleTrainer.ViewModel
 				}
 
 				// The file sink is hooked to the source only once both permissions are in place.
-				if (_recFile != null)
-					_recFile.SetSource(_src);
+				if (recFile != null)
+					recFile.SetSource(_src);
 			}
 
-			AudioPitchDetectionSink _sink = DependencyService.Get<AudioPitchDetectionSink>();
+			AudioPitchDetectionSink sink = DependencyService.Get<AudioPitchDetectionSink>();
 
-			_sink.Config = AudioConfig;
-			_sink.Listener = this;
+			sink.Config = AudioConfig;
+			sink.Listener = this;
 			// One pitch buffer per digest tick. Example: 44100 Hz at 20 ticks per second gives
 			// buffers of 2205 samples.
-			_sink.RequiredBufferSize = samplerate / (int)DigestTicksPerSecond;
-			_sink.RequiredMinVolume = MinVolume;
+			sink.RequiredBufferSize = samplerate / (int)DigestTicksPerSecond;
+			sink.RequiredMinVolume = MinVolume;
 
 			_filter = new NotesFilter(DigestTicksPerSecond, ref _digests, true);
 
@@ -652,7 +652,7 @@ namespace ScaleTrainer.ViewModel
 				List<Digest> digests = new List<Digest>();
 				digests.AddRange(Digests);
 			};
-			_sink.SetSource(_src);
+			sink.SetSource(_src);
 			_src.Start();
 
 			return true;
