@@ -217,9 +217,9 @@ namespace ScaleTrainer.ViewModel
             ShowPopupPicker(Strings.QuickStartNoteTitle, _noteList, _noteTypeList.IndexOf(Note), OnShowNotePickerDone);
         }
 
-        private void OnShowNotePickerDone(int obj)
+        private void OnShowNotePickerDone(int index)
         {
-            Note = _noteTypeList[obj];
+            Note = _noteTypeList[index];
             HidePopupPicker();
             // NoteString depends on both Note and ScaleType, so both picker callbacks raise it.
             RaisePropertyChanged("NoteString");
@@ -255,11 +255,11 @@ namespace ScaleTrainer.ViewModel
             ShowPopupPicker(Strings.QuickStartScaleTitle, _scaleList, _scaleTypeList.IndexOf(ScaleType), OnShowScalePickerDone);
         }
 
-        private void OnShowScalePickerDone(int obj)
+        private void OnShowScalePickerDone(int index)
         {
             // A scale change can make a minor key spelling apply, so NoteString is refreshed
             // below.
-            ScaleType = _scaleTypeList[obj];
+            ScaleType = _scaleTypeList[index];
             HidePopupPicker();
             RaisePropertyChanged("NoteString");
             CheckAddToSyllVisibility();
@@ -283,9 +283,9 @@ namespace ScaleTrainer.ViewModel
             ShowPopupPicker(Strings.QuickStartOctaveTitle, _octaveList, _octaveListType.IndexOf(OctaveType), OnShowOctaveDone);
         }
 
-        private void OnShowOctaveDone(int obj)
+        private void OnShowOctaveDone(int index)
         {
-            OctaveType = _octaveListType[obj];
+            OctaveType = _octaveListType[index];
             HidePopupPicker();
             CheckAddToSyllVisibility();
         }
