@@ -54,9 +54,9 @@ namespace ScaleTrainer.ViewModel
             RefreshList();
             // The picker index is cast straight to OctaveType, so these three entries must stay in
             // the same order as that enum.
-            list.Add(ralnoVel.Core.Resources.CoreStrings.OneOctave);
-            list.Add(string.Format(ralnoVel.Core.Resources.CoreStrings.MoreOctaves, "2"));
-            list.Add(string.Format(ralnoVel.Core.Resources.CoreStrings.MoreOctaves, "3"));
+            _octaveList.Add(ralnoVel.Core.Resources.CoreStrings.OneOctave);
+            _octaveList.Add(string.Format(ralnoVel.Core.Resources.CoreStrings.MoreOctaves, "2"));
+            _octaveList.Add(string.Format(ralnoVel.Core.Resources.CoreStrings.MoreOctaves, "3"));
         }
 
 
@@ -118,14 +118,14 @@ namespace ScaleTrainer.ViewModel
             NewScale.Tonic = keyItem.Note;
             NewScale.Type = ScaleType;
             // No item is preselected, and cancelling does nothing.
-            ShowPopupPicker(ralnoVel.Core.Resources.CoreStrings.OctavePrompt, list, -1, OnOctaveLength, () => { });
+            ShowPopupPicker(ralnoVel.Core.Resources.CoreStrings.OctavePrompt, _octaveList, -1, OnOctaveLength, () => { });
         }
 
-        private List<string> list = new List<string>();
+        private List<string> _octaveList = new List<string>();
 
-        private void OnOctaveLength(int obj)
+        private void OnOctaveLength(int index)
         {
-            OctaveType = (OctaveType)obj;
+            OctaveType = (OctaveType)index;
             NewScale.NumOctaves = OctaveType;
             var user = DB.GetCurrentUser();
             // A negative CurrentSyllabusId means there is no syllabus to add to, so nothing is
