@@ -19,13 +19,13 @@ namespace ScaleTrainer.View
             get { return (Command<SyllabusScale>)GetValue(ItemDeletedCommandProperty); }
             set { SetValue(ItemDeletedCommandProperty, value); }
         }
-        public ScaleListPage(int syllablusId = -1)
+        public ScaleListPage(int syllabusId = -1)
         {
             // A negative id, including the default -1, loads no syllabus and leaves _syllabus
             // null.
-            if (syllablusId >= 0)
+            if (syllabusId >= 0)
             {
-                _syllabus = DB.SyllabusById(syllablusId);
+                _syllabus = DB.SyllabusById(syllabusId);
             }
 
             InitializeComponent();
@@ -51,9 +51,9 @@ namespace ScaleTrainer.View
         {
             if (e.SelectedItem != null)
             {
-                var x = sender as ListView;
-                if (x != null)
-                    x.SelectedItem = null;
+                var listView = sender as ListView;
+                if (listView != null)
+                    listView.SelectedItem = null;
 
                 // The ListView's selection is cleared first so tapping the same scale again raises
                 // ItemSelected; the null check above skips the event that this clearing itself
@@ -64,11 +64,11 @@ namespace ScaleTrainer.View
         }
         private void MenuItem_OnClickedClicked(object sender, System.EventArgs e)
         {
-            var o = ((MenuItem)sender).CommandParameter as SyllabusScale;
+            var scale = ((MenuItem)sender).CommandParameter as SyllabusScale;
             var command = ItemDeletedCommand;
             // Does nothing when no delete command is bound or it refuses this scale.
-            if (command != null && command.CanExecute(o))
-                command.Execute(o);
+            if (command != null && command.CanExecute(scale))
+                command.Execute(scale);
         }
     }
 }
