@@ -14,14 +14,14 @@ namespace ScaleTrainer.View
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DatePickerPage : BasePage
     {
-        private TrainingPlanRecord _r = null;
+        private TrainingPlanRecord _planRecord = null;
         /// <summary>
         /// A null record opens the page for a new plan.
         /// </summary>
-        public DatePickerPage(TrainingPlanRecord r = null)
+        public DatePickerPage(TrainingPlanRecord planRecord = null)
         {
             InitializeComponent();
-            _r = r;
+            _planRecord = planRecord;
         }
 
         protected override void OnAppearing()
@@ -30,9 +30,9 @@ namespace ScaleTrainer.View
             // The view model comes from a static locator and may be shared; without a record it
             // keeps its previous state, and the record is set before IsEdit is switched on.
             if (BindingContext is DatePickerViewModel vm)
-                if(_r != null)
+                if(_planRecord != null)
                 {
-                    vm.PlanRecord = _r;
+                    vm.PlanRecord = _planRecord;
                     vm.IsEdit = true;
                 }
         }
