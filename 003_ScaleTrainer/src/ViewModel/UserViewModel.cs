@@ -102,19 +102,19 @@ namespace ScaleTrainer.ViewModel
 			}
 		}
 
-		public void OnEdit(UserPrefs vm)
+		public void OnEdit(UserPrefs user)
 		{
 			ShowPopupEdit
 			(
 				Strings.UserNamePrompt,
-				vm.Username,
+				user.Username,
 				CoreStrings.BtnDone,
 				() =>
 				{
 					// The name is written to the shared record before saving, so the change shows
 					// after the refresh.
-					vm.Username = PopupEditText;
-					DB.UpdateUser(vm);
+					user.Username = PopupEditText;
+					DB.UpdateUser(user);
 					RefreshContents();
 				},
 				CoreStrings.BtnCancel,
@@ -123,10 +123,10 @@ namespace ScaleTrainer.ViewModel
 
 		}
 
-		public void OnDelete(UserPrefs vm)
+		public void OnDelete(UserPrefs user)
 		{
 			// Deletes without a confirmation popup, unlike plan deletion.
-			DB.DeleteUser(vm.Id);
+			DB.DeleteUser(user.Id);
 			RefreshContents();
 		}
 	}
