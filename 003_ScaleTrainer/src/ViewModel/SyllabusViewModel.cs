@@ -132,11 +132,11 @@ namespace ScaleTrainer.ViewModel
         /// </summary>
         void RefreshContents()
         {
-            var temp = DB.GetAllSyllabus();
-            if (temp != null)
+            var syllabuses = DB.GetAllSyllabus();
+            if (syllabuses != null)
             {
                 SyllabusList.Clear();
-                SyllabusList.AddRange(temp);
+                SyllabusList.AddRange(syllabuses);
             }
         }
 
