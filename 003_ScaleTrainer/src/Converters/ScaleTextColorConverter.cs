@@ -31,8 +31,8 @@ namespace ScaleTrainer.Converters
 
             if (parameter == null)
             {
-                var temp = dbService.GetSyllabusScales().Where(s => s.Type == type).ToList();
-                if (temp.Count > 0)
+                var matches = dbService.GetSyllabusScales().Where(s => s.Type == type).ToList();
+                if (matches.Count > 0)
                     return Color.Black;
                 return Color.DarkGray;
             }
@@ -43,8 +43,8 @@ namespace ScaleTrainer.Converters
                 var view = (Xamarin.Forms.View)parameter;
                 var keyItem = view.BindingContext as ScaleKeyViewModel.KeyItem;
                 
-                var temp = dbService.GetSyllabusScales().Where(s => s.Tonic == keyItem.Note && s.Type == type).ToList();
-                if (temp.Count > 0)
+                var matches = dbService.GetSyllabusScales().Where(s => s.Tonic == keyItem.Note && s.Type == type).ToList();
+                if (matches.Count > 0)
                     return Color.Black;
 
                 
