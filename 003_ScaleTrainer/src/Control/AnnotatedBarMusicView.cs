@@ -108,26 +108,26 @@ namespace ScaleTrainer.Control
             // rotation and colour are reset at the end.
             GraphicsDelegate?.Rotate(0, 0, -90);
             GraphicsDelegate?.SetFont(ralnoVel.Core.Interfaces.FontName.Default, ralnoVel.Core.Interfaces.FontSize.Small);
-            string val = null;
+            string comment = null;
 
             if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Flat)
             {
                 GraphicsDelegate?.SetColor(Color.Blue);
-                val = ralnoVel.Core.Resources.CoreStrings.Flat;
+                comment = ralnoVel.Core.Resources.CoreStrings.Flat;
             }
             if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Sharp)
             {
                 GraphicsDelegate?.SetColor(Color.Blue);
-                val = ralnoVel.Core.Resources.CoreStrings.Sharp;
+                comment = ralnoVel.Core.Resources.CoreStrings.Sharp;
             }
             if (timedNote.State == ralnoVel.Core.Enums.Music.NoteState.Missing)
             {
                 GraphicsDelegate?.SetColor(Color.Red);
-                val = ralnoVel.Core.Resources.CoreStrings.Missing;
+                comment = ralnoVel.Core.Resources.CoreStrings.Missing;
             }
 
-            if (val != null)
-                GraphicsDelegate?.DrawString(val, (int)-y, (int)xPosition + HEAD_WIDTH / 2);
+            if (comment != null)
+                GraphicsDelegate?.DrawString(comment, (int)-y, (int)xPosition + HEAD_WIDTH / 2);
             GraphicsDelegate?.Rotate(0, 0, 90);
             GraphicsDelegate?.SetColor(Color.Black);
         }
