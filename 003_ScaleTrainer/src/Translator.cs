@@ -21,10 +21,10 @@ namespace ScaleTrainer
             {
                 // The thread's formatting culture picks the language, not CurrentUICulture.
                 CultureInfo ci = Thread.CurrentThread.CurrentCulture;
-                string val = Strings.ResourceManager.GetString(text, ci);
-                if (!string.IsNullOrEmpty(val))
+                string translation = Strings.ResourceManager.GetString(text, ci);
+                if (!string.IsNullOrEmpty(translation))
                 {
-                    return val;
+                    return translation;
                 }
                 return CoreStrings.ResourceManager.GetString(text, ci);
             }
