@@ -8,9 +8,9 @@ namespace ScaleTrainer.Database.Extensions
         /// <summary>
         /// Instruments not listed here give an empty string.
         /// </summary>
-        public static string ToShortName(this InstrumentEnum ss)
+        public static string ToShortName(this InstrumentEnum instrument)
         {
-            switch (ss)
+            switch (instrument)
             {
                 case InstrumentEnum.Guitar:
                     return Strings.InstrumentGuitar;
