@@ -12,40 +12,40 @@ namespace ScaleTrainer.Database.Extensions
         /// minute, so seconds within the current minute are ignored. A plan with no weekday set is
         /// never due and gives long.MaxValue.
         /// </summary>
-        public static long SecondsUntil(this TrainingPlanRecord ss, DateTime nowDateTime)
+        public static long SecondsUntil(this TrainingPlanRecord plan, DateTime nowDateTime)
         {
             var now = new DateTime(nowDateTime.Ticks);
-            long val = 0;
-            if (ss.IsForLaterToday(now))
+            long seconds = 0;
+            if (plan.IsForLaterToday(now))
             {
                 // Example: at 09:30 with a plan at 18:00, the result is 64800 - 34200 = 30600.
                 var distFromMidnight = SecondsFromMidnight(now.Hour, now.Minute);
-                var ssFromMidnight = SecondsFromMidnight(ss.Hour, ss.Min);
+                var planFromMidnight = SecondsFromMidnight(plan.Hour, plan.Min);
 
-                val += ssFromMidnight - distFromMidnight;
+                seconds += planFromMidnight - distFromMidnight;
             }
             else
             {
                 var distFromMidnight = SecondsFromMidnight(now.Hour, now.Minute);
                 // Counts the rest of today first, then adds whole days until a set weekday, then
                 // the plan's time on that day.
-                val += (24 * 60 * 60) - distFromMidnight;
+                seconds += (24 * 60 * 60) - distFromMidnight;
 
                 now = now.AddDays(1);
                 // With no weekday set the loop below would never find a day.
-                if (!ss.IsValid)
+                if (!plan.IsValid)
                     return long.MaxValue;
-                while(!ss.IsDaySet(now.DayOfWeek))
+                while(!plan.IsDaySet(now.DayOfWeek))
                 {
-                    val += 24 * 60 * 60;
+                    seconds += 24 * 60 * 60;
                     now = now.AddDays(1);
                 }
 
-                var ssFromMidnight = SecondsFromMidnight(ss.Hour, ss.Min);
-                val += ssFromMidnight;
+                var planFromMidnight = SecondsFromMidnight(plan.Hour, plan.Min);
+                seconds += planFromMidnight;
             }
 
-            return val;
+            return seconds;
         }
 
         static int SecondsFromMidnight(int hour, int min)
@@ -53,12 +53,12 @@ namespace ScaleTrainer.Database.Extensions
             return ((hour * 60) + min) * 60;
         }
 
-        public static string Summary(this TrainingPlanRecord ss)
+        public static string Summary(this TrainingPlanRecord plan)
         {
             //Keep track of whether we've got consecutive days
             var ret = "";
             // Order is Monday to Sunday, and IndexToShortName maps the indices in the same order.
-            var days = new bool[7] { ss.Mon, ss.Tue, ss.Wed, ss.Thu, ss.Fri, ss.Sat, ss.Sun };
+            var days = new bool[7] { plan.Mon, plan.Tue, plan.Wed, plan.Thu, plan.Fri, plan.Sat, plan.Sun };
             var lastItem = false;
             for (var i = 0; i < 7; i++)
             {
@@ -91,7 +91,7 @@ namespace ScaleTrainer.Database.Extensions
                 }
             }
 
-            ret = string.Format(Strings.TrainingSummary, ss.Hour, ss.Min, ret);
+            ret = string.Format(Strings.TrainingSummary, plan.Hour, plan.Min, ret);
 
             return ret;
         }
