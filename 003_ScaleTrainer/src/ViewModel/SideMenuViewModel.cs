@@ -151,13 +151,13 @@ namespace ScaleTrainer.ViewModel
 
                 // Fixed order: about, settings, training plan, then the purchase entries last.
                 SideItems.Add(_about);
-                var ss = new MasterPageItem()
+                var settingsItem = new MasterPageItem()
                 {
                     IconSource = "settings",
                     Title = CoreStrings.BtnSettings ,
                     OnSelectionAction = () => MessagingCenter.Instance.Send(Application.Current, "ShowSettingsPage"),
                 };
-                SideItems.Add(ss);
+                SideItems.Add(settingsItem);
                 SideItems.Add(new MasterPageItem()
                 {
                     IconSource = "history",
