@@ -81,22 +81,22 @@ namespace ScaleTrainer.Services
             // set. The flag is cleared further down, so on later starts this block is skipped.
             if (cs == null || (cs != null && cs.IsFirstStart))
             {
-                var vs = new Syllabus() { Name = Strings.SyllabusExample };
+                var syllabus = new Syllabus() { Name = Strings.SyllabusExample };
 
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorNaturalScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorNaturalScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh });
 
                 // The syllabus is added first because the default user needs its id. If a syllabus
                 // with this name already exists, for example after an earlier run failed before
                 // CoreSettings was written, the name is given a suffix such as "(1)".
-                var id = AddNewSyllabus(vs);
+                var id = AddNewSyllabus(syllabus);
 
                 // Instrument 2 matches the id given to the guitar in CreateInstruments.
                 // Instruments are looked up by id, not by list position.
