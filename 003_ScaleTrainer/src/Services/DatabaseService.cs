@@ -81,22 +81,22 @@ namespace ScaleTrainer.Services
             // set. The flag is cleared further down, so on later starts this block is skipped.
             if (cs == null || (cs != null && cs.IsFirstStart))
             {
-                var vs = new Syllabus() { Name = Strings.SyllabusExample };
+                var syllabus = new Syllabus() { Name = Strings.SyllabusExample };
 
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorNaturalScale });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
-                vs.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MajorScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorNaturalScale });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.C, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type = ralnoVel.Core.Enums.Music.ScaleType.MinorArpeggio });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.A, Type = ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh, OctaveStart = ralnoVel.Core.Enums.Music.OctaveStart.OneHigher });
+                syllabus.Scales.Add(new SyllabusScale() { NumOctaves = ralnoVel.Core.Enums.Music.OctaveType.Octave1, Tonic = ralnoVel.Core.Services.AudioPitchDetection.NoteEnum.D, Type =ralnoVel.Core.Enums.Music.ScaleType.DominantSeventh });
 
                 // The syllabus is added first because the default user needs its id. If a syllabus
                 // with this name already exists, for example after an earlier run failed before
                 // CoreSettings was written, the name is given a suffix such as "(1)".
-                var id = AddNewSyllabus(vs);
+                var id = AddNewSyllabus(syllabus);
 
                 // Instrument 2 matches the id given to the guitar in CreateInstruments.
                 // Instruments are looked up by id, not by list position.
@@ -444,8 +444,7 @@ namespace ScaleTrainer.Services
         {
             lock (_lock)
             {
-                var p2 = _db.Table<PendingNotification>().Where(t => t.UserId == userID).ToList();
-                return p2;
+                return _db.Table<PendingNotification>().Where(t => t.UserId == userID).ToList();
             }
         }
 
@@ -474,7 +473,7 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // Returns null when no built-in instrument has this id.
-                return _allInstruments.Where(i => (int)i.Id == id).FirstOrDefault();
+                return _allInstruments.Where(i => i.Id == id).FirstOrDefault();
             }
         }
 
@@ -575,7 +574,7 @@ namespace ScaleTrainer.Services
                 if (s != null)
                 {
                     var userId = GetCurrentUserId();
-                    foreach (var t in _db.Table<TestMeRecord>().Where(t => t.SyllabusId == (int)s.Id && t.UserId == userId).ToList())
+                    foreach (var t in _db.Table<TestMeRecord>().Where(t => t.SyllabusId == s.Id && t.UserId == userId).ToList())
                     {
                         _db.Delete<TestMeRecord>(t.Id);
                     }
@@ -610,12 +609,12 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // get current Syllabus
-                var syl = GetSyllabusById((int)sylId);
+                var syl = GetSyllabusById(sylId);
                 // add the new scale
                 syl.Scales.Add(s);
                 _db.InsertOrReplaceWithChildren(syl);
                 // get id of new scale and return it
-                var ns = GetSyllabusById((int)sylId).Scales.Where(a => a.NumOctaves == s.NumOctaves && a.StartOctave == s.StartOctave && a.Tonic == s.Tonic && a.Type == s.Type).FirstOrDefault();
+                var ns = GetSyllabusById(sylId).Scales.Where(a => a.NumOctaves == s.NumOctaves && a.StartOctave == s.StartOctave && a.Tonic == s.Tonic && a.Type == s.Type).FirstOrDefault();
                 if (ns != null)
                 {
                     return ns.Id;
@@ -640,14 +639,14 @@ namespace ScaleTrainer.Services
             lock (_lock)
             {
                 // get current Syllabus
-                var syl = GetSyllabusById((int)sylId);
+                var syl = GetSyllabusById(sylId);
                 // find the scale and remove it
                 var fs = syl.Scales.Where(r => r.Id == s.Id).FirstOrDefault();
                 if (fs != null)
                 {
                     syl.Scales.Remove(fs);
                     _db.InsertOrReplaceWithChildren(syl);
-                    GetSyllabusById((int)syl.Id);
+                    GetSyllabusById(syl.Id);
                 }
             }
         }
@@ -662,8 +661,7 @@ namespace ScaleTrainer.Services
             {
                 try
                 {
-                    var syl = _db.GetWithChildren<Syllabus>(id, false);
-                    return syl;
+                    return _db.GetWithChildren<Syllabus>(id, false);
                 }
                 catch (Exception)
                 {

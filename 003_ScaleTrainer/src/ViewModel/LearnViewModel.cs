@@ -184,7 +184,7 @@ namespace ScaleTrainer.ViewModel
             {
                 _minTabFret = value;
                 RaisePropertyChanged(()=>MinTabFret);
-                // At fret 0 the decrement button is dimmed, because OnMaxFret will not go below 0.
+                // At fret 0 the decrement button is dimmed, because OnDecMinFret will not go below 0.
                 // The increment button is dimmed once MaxTabFret is reached.
                 if (MinTabFret == 0)
                 {
@@ -349,8 +349,8 @@ namespace ScaleTrainer.ViewModel
                 IgnoreStrings.AddRange(inst.IgnoreStrings);
                 MinTabFret = 0;
                 NextNoteIndex = -1;
-                IncMinFret = new Command(OnMinFret);
-                DecMinFret = new Command(OnMaxFret);
+                IncMinFret = new Command(OnIncMinFret);
+                DecMinFret = new Command(OnDecMinFret);
             }
             PreviewBtnText = Resources.Strings.PreviewStart;
             RecordText = Resources.Strings.RecordStart;
@@ -457,7 +457,7 @@ namespace ScaleTrainer.ViewModel
                 DB.AddUserInstrumentPrefs(prefs);
             }
 
-            var instr = System.Linq.Enumerable.FirstOrDefault(DB.GetAllInstruments(), t => t.Id == DB.GetCurrentUser().Instrument);
+            var instr = DB.GetAllInstruments().FirstOrDefault(t => t.Id == DB.GetCurrentUser().Instrument);
             _opts.Clear();
             _initialParams.Clear();
             _opts.Add(new PickerOption(Resources.Strings.BtnNotes, prefs.ShowScore));
@@ -532,7 +532,7 @@ namespace ScaleTrainer.ViewModel
         /// This raises the lowest fret and recomputes the score. SetScale may step it back if no
         /// octave fits.
         /// </summary>
-        private void OnMinFret()
+        private void OnIncMinFret()
         {
             MinTabFret++;
             SetScale(_ss, true);
@@ -541,7 +541,7 @@ namespace ScaleTrainer.ViewModel
         /// <summary>
         /// This lowers the lowest fret but never below 0, then recomputes the score.
         /// </summary>
-        private void OnMaxFret()
+        private void OnDecMinFret()
         {
             if (MinTabFret > 0)
             {
@@ -615,7 +615,7 @@ namespace ScaleTrainer.ViewModel
             _filter = new NotesFilter(DigestTicksPerSecond, ref _digests, true);
             _filter.TicksDivider = 40; // 1 second divided into this many 'ticks', i.e. 40 will be 25mS per tick
             _filter.MinimumVolume = MinVolume;
-            _filter.NoiseFilter = (int)MinNoise; // tighten up the notes perhaps
+            _filter.NoiseFilter = MinNoise; // tighten up the notes perhaps
             _filter.DropUntunedPc = TUNING_PC;
             _filter.DigestsUpdated += (sender, args) =>
             {
@@ -688,8 +688,8 @@ namespace ScaleTrainer.ViewModel
                             {
                                 if (d.Note.NoteValue.HasValue)
                                 {
-                                    var n1 = ((cn.NoteValue.Value).DisplayableString());
-                                    var n2 = ((d.Note.NoteValue.Value).DisplayableString());
+                                    var n1 = cn.NoteValue.Value.DisplayableString();
+                                    var n2 = d.Note.NoteValue.Value.DisplayableString();
                                     // The octave is added to both names only when the octaves
                                     // differ. Two notes with the same letter then read as distinct
                                     // in the hint.
