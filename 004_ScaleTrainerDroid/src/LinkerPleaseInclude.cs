@@ -144,46 +144,46 @@ namespace ScaleTrainer.Droid
             nnc.Convert("", typeof(int), null, null);
         }
 
-        public void Include(Converters.IsCurrentUserConverter nnc)
+        public void Include(Converters.IsCurrentUserConverter converter)
         {
-            nnc = new Converters.IsCurrentUserConverter();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new Converters.IsCurrentUserConverter();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(Converters.IsUsersActiveSyllabusConverter nnc)
+        public void Include(Converters.IsUsersActiveSyllabusConverter converter)
         {
-            nnc = new Converters.IsUsersActiveSyllabusConverter();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new Converters.IsUsersActiveSyllabusConverter();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(ralnoVel.Core.Converter.IsNullOrEmpty nnc)
+        public void Include(ralnoVel.Core.Converter.IsNullOrEmpty converter)
         {
-            nnc = new ralnoVel.Core.Converter.IsNullOrEmpty();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new ralnoVel.Core.Converter.IsNullOrEmpty();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(ralnoVel.Core.Converter.NotNullOrEmpty nnc)
+        public void Include(ralnoVel.Core.Converter.NotNullOrEmpty converter)
         {
-            nnc = new ralnoVel.Core.Converter.NotNullOrEmpty();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new ralnoVel.Core.Converter.NotNullOrEmpty();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(ralnoVel.Core.Converter.NotConverter nnc)
+        public void Include(ralnoVel.Core.Converter.NotConverter converter)
         {
-            nnc = new ralnoVel.Core.Converter.NotConverter();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new ralnoVel.Core.Converter.NotConverter();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(ralnoVel.Core.Converter.AndNotConverter nnc)
+        public void Include(ralnoVel.Core.Converter.AndNotConverter converter)
         {
-            nnc = new ralnoVel.Core.Converter.AndNotConverter();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new ralnoVel.Core.Converter.AndNotConverter();
+            converter.Convert("", typeof(int), null, null);
         }
 
-        public void Include(ralnoVel.Core.Converter.OrNotConverter nnc)
+        public void Include(ralnoVel.Core.Converter.OrNotConverter converter)
         {
-            nnc = new ralnoVel.Core.Converter.OrNotConverter();
-            nnc.Convert("", typeof(int), null, null);
+            converter = new ralnoVel.Core.Converter.OrNotConverter();
+            converter.Convert("", typeof(int), null, null);
         }
 
         /// <summary>
