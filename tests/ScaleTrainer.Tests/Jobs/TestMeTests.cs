@@ -96,7 +96,7 @@ namespace ScaleTrainer.Tests.Jobs
                 }
                 _app.TapTile(Strings.HomeTestMe);
                 var vm = Assert.IsType<TestMeViewModel>(_app.Page.BindingContext);
-                Practice.Hears("test-me-" + (heard == null ? "silence" : "other"), played);
+                Practice.Hears("test-me-" + (heard == null ? "silence" : "other") + (noInstrument ? "-no-instrument" : ""), played);
                 _app.Run(() => vm.RecordCommand.Execute(null));
                 Assert.True(_app.WaitFor(() => Practice.HeardAll(vm.Digests, played.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length), Practice.Seconds(7) + 5));
                 _app.Run(() => vm.RecordCommand.Execute(null));
